@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace CalmeTo.Effects
+{
+    public class ShowHidePassEffect : RoutingEffect
+    {
+        public string EntryText { get; set; }
+
+        public ShowHidePassEffect() : base("Xamarin.ShowHidePassEffect")
+        {
+
+        }
+    }
+}

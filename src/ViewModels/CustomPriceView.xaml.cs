@@ -1,0 +1,76 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CalmeTo.ViewModels
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomPriceView : ContentView
+    {
+        public static readonly BindableProperty FromDateProperty = BindableProperty.Create(nameof(FromDate), typeof(string), typeof(CustomPriceView), "");
+        public static readonly BindableProperty ToDateProperty = BindableProperty.Create(nameof(ToDate), typeof(string), typeof(CustomPriceView), "");
+
+        public string FromDate
+        {
+            get { return GetValue(FromDateProperty).ToString(); }
+            set { SetValue(FromDateProperty, value); }
+        }
+
+        public string ToDate
+        {
+            get { return GetValue(ToDateProperty).ToString(); }
+            set { SetValue(ToDateProperty, value); }
+        }
+
+        public static readonly BindableProperty regularProperty = BindableProperty.Create(nameof(regular), typeof(string), typeof(CustomPriceView), string.Empty);
+
+        public string regular
+        {
+            get { return GetValue(regularProperty).ToString(); }
+            set { SetValue(regularProperty, value); }
+        }
+
+        public static readonly BindableProperty specialProperty = BindableProperty.Create(nameof(special), typeof(string), typeof(CustomPriceView), string.Empty);
+        public string special
+        {
+            get { return GetValue(specialProperty).ToString(); }
+            set { SetValue(specialProperty, value); }
+        }
+        public CustomPriceView()
+        {
+            InitializeComponent();
+
+            // Dates are read once here, so later changes to FromDate or ToDate do not switch which
+            // price stack is shown.
+            var culture = new CultureInfo("en-US");
+            var toDate = ToDate;
+            var fromDate = FromDate;
+            // An offer needs both dates; if either is empty, only the regular price is shown.
+            if (!String.IsNullOrEmpty(toDate) && !String.IsNullOrEmpty(fromDate))
+            {
+                // Dates are parsed in en-US form, so "03/04/2024" is March 4. Text that cannot be
+                // parsed throws FormatException.
+                var StartDate = Convert.ToDateTime(fromDate.ToString(), culture);
+                var EndDate = Convert.ToDateTime(toDate.ToString(), culture);
+                // Both ends are inclusive and compared with local time, so a date with no time
+                // part starts at midnight.
+                if (StartDate <= DateTime.Now && EndDate >= DateTime.Now)
+                {
+                    StackTwo.IsVisible = true;
+                }
+                else
+                {
+                    StackOne.IsVisible = true;
+                }
+            }
+            else
+            {
+                StackOne.IsVisible = true;
+                // StackTwo holds the struck-through regular price beside the red special price.
+                StackTwo.IsVisible = false;
+
+            }
+        }
+    }
+}
