@@ -1,0 +1,7 @@
+namespace CalmeTo.Models
+{
+    public class Todo
+    {
+        public string TodoId { get; set; }
+    }
+}
