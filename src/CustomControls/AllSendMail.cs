@@ -148,8 +148,8 @@ namespace CalmeTo.CustomControls
 			MimeKit.MimeMessage emails = new MimeKit.MimeMessage();
 			MimeKit.BodyBuilder bodyBuilder = new MimeKit.BodyBuilder();
 			emails.From.Add(new MimeKit.MailboxAddress("Green Market", FromEmail));
-			emails.Bcc.Add(new MimeKit.MailboxAddress(Bcc));
-			emails.To.Add(new MimeKit.MailboxAddress(ToEmail));
+			emails.Bcc.Add(MimeKit.MailboxAddress.Parse(Bcc));
+			emails.To.Add(MimeKit.MailboxAddress.Parse(ToEmail));
 			emails.Subject = subject;
 			bodyBuilder.HtmlBody = body;
 
@@ -161,9 +161,11 @@ namespace CalmeTo.CustomControls
 				try
 				{
 					// The third argument asks for SSL right at connect, which is how port 465 is
-					// used.
-					client.Connect("email-smtp.us-east-1.amazonaws.com", 465, true);
-					client.Authenticate("YOUR_SMTP_USERNAME", "YOUR_SMTP_PASSWORD");
+					// used; a plain SMTP server (CALMETO_SMTP) gets neither SSL nor a login.
+					var smtp = AppConfiguration.SmtpAddress.Split(':');
+					client.Connect(smtp[0], Convert.ToInt32(smtp[1]), !AppConfiguration.SmtpIsPlain);
+					if (!AppConfiguration.SmtpIsPlain)
+						client.Authenticate("YOUR_SMTP_USERNAME", "YOUR_SMTP_PASSWORD");
 					client.Send(emails);
 					// Passing true sends QUIT before closing, so the server ends the session
 					// cleanly.

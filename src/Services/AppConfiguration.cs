@@ -14,7 +14,33 @@ namespace CalmeTo.Services
         public static string AccessToken = "YOUR_ACCESS_TOKEN"; 
 
 
-        public static string BaseApiAddress { get => "https://shop.example/index.php/rest/"; }
+        /// <summary>
+        /// Each outside address is read from its environment variable at every use (so a test can
+        /// point it at its own server), else it is the address named here.
+        /// </summary>
+        public static string BaseApiAddress { get => Environment.GetEnvironmentVariable("CALMETO_API") ?? "https://shop.example/index.php/rest/"; }
+
+        /// <summary>
+        /// Media files (product and banner images) sit under pub/media of the shop's host.
+        /// </summary>
+        public static string MediaAddress => new Uri(new Uri(BaseApiAddress), "/pub/media/").ToString();
+
+        /// <summary>
+        /// The SMS gateway's send URL; its parameters follow a '?'.
+        /// </summary>
+        public static string SmsApiAddress => Environment.GetEnvironmentVariable("CALMETO_SMS") ?? "https://smsplus.sslwireless.com/api/v3/send-sms";
+
+        /// <summary>
+        /// host:port of the mail server. When CALMETO_SMTP sets it, it is plain SMTP without login.
+        /// </summary>
+        public static string SmtpAddress => Environment.GetEnvironmentVariable("CALMETO_SMTP") ?? "email-smtp.us-east-1.amazonaws.com:465";
+
+        public static bool SmtpIsPlain => Environment.GetEnvironmentVariable("CALMETO_SMTP") != null;
+
+        /// <summary>
+        /// The payment gateway's API base (sandbox), for SSLCommerzService.
+        /// </summary>
+        public static string PaymentApiAddress => Environment.GetEnvironmentVariable("CALMETO_PAYMENT") ?? "https://sandbox.sslcommerz.com/";
 
         public const string DatabaseFilename = "CalmeTo.db3";
 

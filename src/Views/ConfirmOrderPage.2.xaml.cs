@@ -473,7 +473,7 @@ namespace CalmeTo.Views
                                         string message = HttpUtility.UrlEncode(msgSender);
                                         string api_token = "YOUR_SMS_API_TOKEN";
                                         string sID = "YOUR_SMS_SID";
-                                        string url = "https://smsplus.sslwireless.com/api/v3/send-sms?";
+                                        string url = AppConfiguration.SmsApiAddress + "?";
                                         string parameters = "api_token=" + api_token + "&sid=" + sID + "&sms=" + message +
                                                             "&msisdn=" + to + "&csms_id=12345678";
 

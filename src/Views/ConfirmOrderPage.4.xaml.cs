@@ -382,7 +382,7 @@ namespace CalmeTo.Views
                                             string Encryptedmsg = System.Web.HttpUtility.UrlEncode(str_Unicode_EncMsg);
                                             string apiToken = "YOUR_SMS_API_TOKEN";
                                             string sid = "YOUR_SMS_SENDER_ID";
-                                            string url = "https://smsplus.sslwireless.com/api/v3/send-sms?";
+                                            string url = CalmeTo.Services.AppConfiguration.SmsApiAddress + "?";
                                             string data = "api_token=" + apiToken +
                                                 "&sid=" + sid +
                                                 "&sms=" + Encryptedmsg +
