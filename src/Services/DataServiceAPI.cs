@@ -23,7 +23,7 @@ namespace CalmeTo.Services
 
         async Task<string> SendAsync(HttpMethod method, string path, string json = null, string token = null)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(AppConfiguration.AccessName, token ?? AppConfiguration.AccessToken);
             var request = new HttpRequestMessage(method, AppConfiguration.BaseApiAddress + path);
             if (json != null)
@@ -327,7 +327,7 @@ namespace CalmeTo.Services
         /// </summary>
         public async Task<string> SendSMSAsync(string to, string message)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             var url = AppConfiguration.SmsApiAddress + "?api_token=YOUR_SMS_API_TOKEN&sid=YOUR_SMS_SID&sms=" + message + "&msisdn=" + to + "&csms_id=" + Guid.NewGuid().ToString("N").Substring(0, 20);
             var response = await client.GetAsync(url).ConfigureAwait(false);
             return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
