@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace CalmeTo.Tests
+{
+    /// <summary>
+    /// Runs the app through the phone stand-in (stubs/Phone, built before the tests) as a process with
+    /// the given settings, arguments and an empty data folder; sends it commands and returns the screen
+    /// printed after each (README: "Start").
+    /// </summary>
+    public sealed class PhoneSession : IDisposable
+    {
+        readonly Process process;
+        readonly string dataFolder = Path.Combine(Path.GetTempPath(), "calmeto-phone-" + Guid.NewGuid().ToString("N"));
+        readonly StringBuilder log = new StringBuilder();
+
+        /// <summary>The screen printed last (at start, then after each command).</summary>
+        public string Screen { get; private set; }
+
+        /// <summary>What the app wrote on stderr, for a failing test's message.</summary>
+        public string Log { get { lock (log) return log.ToString(); } }
+
+        public PhoneSession(IDictionary<string, string> settings = null, params string[] args)
+        {
+            Directory.CreateDirectory(dataFolder);
+            var start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+            };
+            start.ArgumentList.Add(PhoneDll());
+            foreach (var arg in args) start.ArgumentList.Add(arg);
+            start.Environment["XDG_DATA_HOME"] = dataFolder;
+            start.Environment["HOME"] = dataFolder;
+            foreach (var setting in settings ?? new Dictionary<string, string>()) start.Environment[setting.Key] = setting.Value;
+            process = Process.Start(start);
+            process.ErrorDataReceived += (_, e) => { lock (log) log.AppendLine(e.Data); };
+            process.BeginErrorReadLine();
+            Screen = ReadScreen();
+        }
+
+        /// <summary>Sends one command (tap, type, pick, check, answer, back, menu, scroll, network, push, wait, show) and returns the screen after it.</summary>
+        public string Send(string command)
+        {
+            process.StandardInput.WriteLine(command);
+            process.StandardInput.Flush();
+            return Screen = ReadScreen();
+        }
+
+        /// <summary>Waits (up to 30 s) until the text is on the screen; the screen is returned either way.</summary>
+        public string Wait(string text) => Send("wait " + text);
+
+        // A screen ends with an empty line; the phone ending ends it too.
+        string ReadScreen()
+        {
+            var screen = new StringBuilder();
+            var read = Task.Run(() =>
+            {
+                for (string line; (line = process.StandardOutput.ReadLine()) != null && line.Length > 0;) screen.AppendLine(line);
+            });
+            if (!read.Wait(TimeSpan.FromSeconds(90))) throw new TimeoutException("the phone printed no screen\n" + screen + Log);
+            return screen.ToString();
+        }
+
+        static string PhoneDll()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);  // tests/CalmeTo.Tests/bin/<configuration>/net10.0
+            var configuration = dir.Parent.Name;
+            while (!File.Exists(Path.Combine(dir.FullName, "CalmeTo.sln"))) dir = dir.Parent;
+            return Path.Combine(dir.FullName, "stubs", "Phone", "bin", configuration, "net10.0", "Phone.dll");
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                process.StandardInput.WriteLine("quit");
+                process.StandardInput.Close();
+            }
+            catch (IOException) { }
+            if (!process.WaitForExit(10000)) process.Kill(true);
+            process.Dispose();
+            Directory.Delete(dataFolder, true);
+        }
+    }
+}
