@@ -1,21 +1,15 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using CalmeTo.Mil;
-using CalmeTo.Model;
-using CalmeTo.Utils;
-using CalmeTo.Utils.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Runtime.CompilerServices;
-using CalmeTo.Utils.APModel;
 using CalmeTo.Behaviors;
 using CalmeTo.CustomControls;
 using CalmeTo.Effects;
 
 namespace CalmeTo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddAddress : ContentPage
     {
         private ImageButton ImgBack;
@@ -35,135 +29,6 @@ namespace CalmeTo.Views
         private CheckBox chkDefault;
         private Button BtnSubmit;
 
-        public AddAddress()
-        {
-            InitializeComponent();
-        }
-
-       
-        public void ImgBack_Clicked(object sender, EventArgs e)
-        {
-            Navigation.PopToRootAsync(true);
-        }
-
-        private void BtnSubmit_Clicked(object sender, EventArgs e)
-        {
-            // Disabling the button first keeps a second tap from starting another save while one
-            // is in flight. OnRegisteService enables it again once the service call finishes.
-            BtnSubmit.IsEnabled = false;
-            APModel_APIResponse models = new APModel_APIResponse();
-            // Fields are checked in form order, and only the first empty one is reported. A null
-            // and an empty string count the same, but whitespace passes.
-            if (FirstName.Text == null || FirstName.Text == "")
-            {
-                Application.Current.MainPage.DisplayAlert("Message", "Please enter First name","OK");
-                return;
-            }
-            models.FirstName = FirstName.Text;
-            if (LastName.Text == null || LastName.Text == "")
-            {
-                Application.Current.MainPage.DisplayAlert("Message", "Please enter Last name", "OK");
-                return;
-            }
-            models.LastName = LastName.Text;
-            if (MobileNumber.Text == null || MobileNumber.Text == "")
-            {
-                Application.Current.MainPage.DisplayAlert("Message", "Please enter Mobile Number", "OK");
-                return;
-            }
-            models.CellNumber = MobileNumber.Text;
-            if (Email.Text == null || Email.Text == "")
-            {
-                Application.Current.MainPage.DisplayAlert("Message", "Please enter Email", "OK");
-                return;
-            }
-            models.Email = Email.Text;
-            if (Password.Text == null || Password.Text == "")
-            {
-                Application.Current.MainPage.DisplayAlert("Message", "Please enter Password", "OK");
-                return;
-            }
-            if (GenderPicker.SelectedItem==null)
-            {
-                Application.Current.MainPage.DisplayAlert("Message", "Please select Gender", "OK");
-                return;
-            }
-            models.Password = Password.Text;
-            // The picker only offers "Male" and "Female", so any selection other than "Male" is
-            // sent as "Female".
-            models.Gender = (string)GenderPicker.SelectedItem == "Male" ? "Male" : "Female";
-            Debug.WriteLine("Address2" + EnvironmentSettings.Address2);
-            if (Address.Text==null || Address.Text=="")
-            {
-                Application.Current.MainPage.DisplayAlert("Message", "Please enter Address", "OK");
-                return;
-            }
-            // The street entry goes to Address2 and the City entry goes to Address, as the service
-            // model names them.
-            models.Address2 = Address.Text;
-            if (City.Text == null || City.Text == "")
-            {
-                Application.Current.MainPage.DisplayAlert("Message", "Please enter City", "OK");
-                return;
-            }
-            models.Address = City.Text;
-            Debug.WriteLine("Address3" + EnvironmentSettings.Address3);
-            models.IsActivated = true;
-            // Status is sent as the enum's numeric value in text form, not its name.
-            models.Status = ((int)Utils.UserStatus.Active).ToString();
-            models.IsDelete = false;
-            // Country is always sent as "Bangladesh" and ignores CountryPicker, whose only item is
-            // that country.
-            models.Country = "Bangladesh";
-            // The row holding this box is built hidden, so a user cannot tick it and it stays
-            // false unless code sets it.
-            if (chkDefault.IsChecked == true)
-            {
-                models.IsDefault = true;
-            }
-            else
-            {
-                models.IsDefault = false;
-            }
-            
-            // EmployeeLoginDataModel must already hold the signed-in employee before this page
-            // submits.
-            models.EmployeeId = EmployeeData.EmployeeLoginDataModel.EmployeeId;
-
-            OnRegisteService(models);
-        }
-        
-
-        /// <summary>
-        /// This is async void, so the click handler does not wait for it. A null result shows no
-        /// message, but the button is still enabled again.
-        /// </summary>
-        public async void OnRegisteService(APModel_APIResponse models)
-        {
-            var result = await ApplicationProgramming3.Instance.CreatePerson(models);
-            if (result != null)
-            {
-                if (result.StatusCode == 201)
-                {
-                    Debug.WriteLine(result.message.ToString());
-                    Application.Current.MainPage.DisplayAlert("Succcess", "Address is saved successfully", "Ok");
-
-                    // On status 201 this closes the topmost popup on the Rg.Plugins.Popup stack,
-                    // not this navigation page.
-                    Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(true);
-
-                }
-                else
-                {
-                    // For any status other than 201, the service's message is shown as it was
-                    // returned.
-                    Application.Current.MainPage.DisplayAlert("Succcess", result.message.ToString(), "Ok");
-                }
-            }
-
-            BtnSubmit.IsEnabled = true;
-        }
-
         private void InitializeComponent()
         {
             Resources = new ResourceDictionary();
@@ -182,7 +47,7 @@ namespace CalmeTo.Views
 
             var frameStyle = new Style(typeof(Frame));
             frameStyle.Setters.Add(new Setter { Property = Frame.HasShadowProperty, Value = false });
-            frameStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) });
+            frameStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) });
             frameStyle.Setters.Add(new Setter { Property = Frame.CornerRadiusProperty, Value = 5f });
             Resources.Add("FrameStyle", frameStyle);
 

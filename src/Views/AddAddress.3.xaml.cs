@@ -3,9 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CalmeTo.ApiClient;
 using CalmeTo.CustomControls;
-using CalmeTo.Database;
 using CalmeTo.Helpers;
 using CalmeTo.Models;
 using Xamarin.Forms;
@@ -20,7 +18,7 @@ namespace CalmeTo.Views
             return value == null ? "" : value.ToString();
         }
 
-        private async void Submit(object sender, EventArgs e)
+        private async void BtnSubmit_Clicked(object sender, EventArgs e)
         {
             try
             {
@@ -213,7 +211,7 @@ namespace CalmeTo.Views
                                         address.Add(new Address
                                         {
 
-                                            region = new Region
+                                            region = new Models.Region
                                             {
 
                                                 region = region.ToString(),

@@ -1,7 +1,6 @@
 using Plugin.Connectivity;
 using System;
 using System.Net.Http;
-using CalmeTo.ApiClasses;
 using CalmeTo.CustomControls;
 using CalmeTo.Models;
 using CalmeTo.ViewModels;
