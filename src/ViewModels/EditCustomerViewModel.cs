@@ -55,80 +55,10 @@ namespace CalmeTo.ViewModels
 
         async Task PutAsync()
         {
-            var item = customerAddresss;
             try
             {
-                var address = new JObject
+                if (await SaveAsync())
                 {
-                    ["region"] = new JObject
-                    {
-                        ["region_code"] = item.Region_code ?? "",
-                        ["region"] = item.Region ?? "",
-                        ["region_id"] = item.Region_id
-                    },
-                    ["region_id"] = item.Region_id,
-                    ["country_id"] = item.Country_id ?? "",
-                    ["street"] = new JArray { item.Street ?? "" },
-                    ["telephone"] = item.Phone ?? "",
-                    ["postcode"] = item.Postcode ?? "",
-                    ["city"] = item.City ?? "",
-                    ["firstname"] = item.FirstName ?? "",
-                    ["lastname"] = item.LastName ?? "",
-                    ["default_shipping"] = true,
-                    ["default_billing"] = true
-                };
-                var customer = new JObject
-                {
-                    ["email"] = item.Email ?? "",
-                    ["firstname"] = item.FirstName ?? "",
-                    ["lastname"] = item.LastName ?? "",
-                    ["middlename"] = "",
-                    ["gender"] = item.Gender == "Male" ? 1 : 2,
-                    ["store_id"] = 6,
-                    ["website_id"] = 1,
-                    ["addresses"] = new JArray { address },
-                    ["disable_auto_group_change"] = 0
-                };
-                var json = new JObject { ["customer"] = customer, ["password"] = item.Password ?? "" };
-
-                Customers saved;
-                var found = (await _apiCategory.GetCustomerByEmailAsync(item.Email)).LastOrDefault();
-                if (found != null)
-                {
-                    customer["id"] = found.id;
-                    customer["group_id"] = found.group_id;
-                    customer["created_at"] = found.created_at ?? "";
-                    customer["updated_at"] = found.updated_at ?? "";
-                    customer["created_in"] = found.created_in ?? "";
-                    if (found.gender != 0)
-                    {
-                        customer["gender"] = found.gender;
-                    }
-                    customer["store_id"] = found.store_id;
-                    customer["website_id"] = found.website_id;
-                    address["id"] = item.Address_id;
-                    address["customer_id"] = found.id;
-                    saved = await _apiCategory.PutCustomersAsync(json.ToString(), found.id);
-                }
-                else
-                {
-                    saved = await _apiCategory.PostCustomersObAsync(json);
-                }
-
-                if (!String.IsNullOrEmpty(saved.firstname))
-                {
-                    var add = saved.addresses.LastOrDefault();
-                    if (add != null)
-                    {
-                        item.Address_id = add.address_id;
-                        item.CustomerID = add.customer_id;
-                    }
-                    item.Default_address = Default_address;
-                    await _addressDatabase.SaveItemAsync(item);
-                    if (Default_address)
-                    {
-                        await _addressDatabase.UpdateStatusAsync(item.ID);
-                    }
                     await Application.Current.MainPage.Navigation.PopModalAsync();
                 }
                 else
@@ -141,6 +71,89 @@ namespace CalmeTo.ViewModels
                 Console.WriteLine("//------------ Error ---: " + ex.Message);
                 DependencyService.Get<IMessage>().LongAlert("Somethings wrong happened.");
             }
+        }
+
+        /// <summary>
+        /// Saves the address at the shop, then on the phone; false when the shop gives no customer
+        /// back.
+        /// </summary>
+        public async Task<bool> SaveAsync()
+        {
+            var item = customerAddresss;
+            var address = new JObject
+            {
+                ["region"] = new JObject
+                {
+                    ["region_code"] = item.Region_code ?? "",
+                    ["region"] = item.Region ?? "",
+                    ["region_id"] = item.Region_id
+                },
+                ["region_id"] = item.Region_id,
+                ["country_id"] = item.Country_id ?? "",
+                ["street"] = new JArray { item.Street ?? "" },
+                ["telephone"] = item.Phone ?? "",
+                ["postcode"] = item.Postcode ?? "",
+                ["city"] = item.City ?? "",
+                ["firstname"] = item.FirstName ?? "",
+                ["lastname"] = item.LastName ?? "",
+                ["default_shipping"] = true,
+                ["default_billing"] = true
+            };
+            var customer = new JObject
+            {
+                ["email"] = item.Email ?? "",
+                ["firstname"] = item.FirstName ?? "",
+                ["lastname"] = item.LastName ?? "",
+                ["middlename"] = "",
+                ["gender"] = item.Gender == "Male" ? 1 : 2,
+                ["store_id"] = 6,
+                ["website_id"] = 1,
+                ["addresses"] = new JArray { address },
+                ["disable_auto_group_change"] = 0
+            };
+            var json = new JObject { ["customer"] = customer, ["password"] = item.Password ?? "" };
+
+            Customers saved;
+            var found = (await _apiCategory.GetCustomerByEmailAsync(item.Email)).LastOrDefault();
+            if (found != null)
+            {
+                customer["id"] = found.id;
+                customer["group_id"] = found.group_id;
+                customer["created_at"] = found.created_at ?? "";
+                customer["updated_at"] = found.updated_at ?? "";
+                customer["created_in"] = found.created_in ?? "";
+                if (found.gender != 0)
+                {
+                    customer["gender"] = found.gender;
+                }
+                customer["store_id"] = found.store_id;
+                customer["website_id"] = found.website_id;
+                address["id"] = item.Address_id;
+                address["customer_id"] = found.id;
+                saved = await _apiCategory.PutCustomersAsync(json.ToString(), found.id);
+            }
+            else
+            {
+                saved = await _apiCategory.PostCustomersObAsync(json);
+            }
+
+            if (String.IsNullOrEmpty(saved.firstname))
+            {
+                return false;
+            }
+            var add = saved.addresses?.LastOrDefault();
+            if (add != null)
+            {
+                item.Address_id = add.address_id;
+                item.CustomerID = add.customer_id;
+            }
+            item.Default_address = Default_address;
+            await _addressDatabase.SaveItemAsync(item);
+            if (Default_address)
+            {
+                await _addressDatabase.UpdateStatusAsync(item.ID);
+            }
+            return true;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
