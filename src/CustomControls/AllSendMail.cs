@@ -1,14 +1,9 @@
 using ImageCircle.Forms.Plugin.Abstractions;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Services;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using CalmeTo.Api;
 using CalmeTo.CustomControls;
-using CalmeTo.HybridWebView;
-using CalmeTo.Modal;
-using CalmeTo.Renderers;
 using CalmeTo.Services;
 using CalmeTo.Views;
 using Xamarin.Forms;

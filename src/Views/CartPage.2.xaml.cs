@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CalmeTo.Models;
 using CalmeTo.Services;
-using CalmeTo.UTILITIES;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

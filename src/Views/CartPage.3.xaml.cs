@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CalmeTo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CartPage : ContentPage
     {
         /// <summary>

@@ -10,7 +10,6 @@ using CalmeTo.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using Rg.Plugins.Popup.Extensions;
 
 namespace CalmeTo.Views
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using CalmeTo.Controls;
 using CalmeTo.CustomControls;
 using CalmeTo.Data;
 using CalmeTo.Models;
@@ -14,7 +13,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Plugin.Settings;
 using ImageCircle.Forms.Plugin.Abstractions;
-using Rg.Plugins.Popup.Extensions;
 using CalmeTo;
 using CalmeTo.ViewModels;
 using Plugin.Settings.Abstractions;
@@ -62,6 +60,8 @@ namespace CalmeTo.Views
         public CartPage()
         {
             InitializeComponent();
+            // The XAML's DataTemplate is empty: each cart row is built by LoadCartItemTemplate.
+            CateogryList.ItemTemplate = new DataTemplate(LoadCartItemTemplate);
 
             CouponCode.WidthRequest = App.screenWidth * 60 / 100;
         }

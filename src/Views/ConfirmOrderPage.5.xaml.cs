@@ -1,19 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MPR.Interfaces.Models;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using CalmeTo.Helpers;
 using CalmeTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.InputKit.Shared;
 using Plugin.InputKit.Shared.Controls;
 
 namespace CalmeTo.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ConfirmOrderPage : ContentPage
 	{
         private ImageButton ImgBack;
@@ -34,13 +31,6 @@ namespace CalmeTo.Views
         private StackLayout aiLayout;
         private ActivityIndicator ai;
 
-        public List<CartList> cartForCheckingStock = new List<CartList>();
-
-        public ConfirmOrderPage()
-		{
-			InitializeComponent ();
-
-        }
 
         private void InitializeComponent()
         {
@@ -54,7 +44,7 @@ namespace CalmeTo.Views
 
             var frameStyle = new Style(typeof(Frame));
             frameStyle.Setters.Add(new Setter { Property = Frame.HasShadowProperty, Value = false });
-            frameStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) });
+            frameStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) });
             frameStyle.Setters.Add(new Setter { Property = Frame.CornerRadiusProperty, Value = 5f });
 
             var entryStyle = new Style(typeof(Entry));
@@ -452,7 +442,7 @@ namespace CalmeTo.Views
                 }
             };
             var bottomTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            bottomTap.Tapped += TapGestureRecognizer_Tapped;
+            bottomTap.Tapped += btnPlaceOrder_Clicked;
             bottomBar.GestureRecognizers.Add(bottomTap);
 
             var barStates = new VisualStateGroup { Name = "CommonStates" };
@@ -519,352 +509,6 @@ namespace CalmeTo.Views
         public void GoProductList()
         {
             Navigation.PopAsync(true);
-        }
-
-
-        private async void ImgBack_Clicked(object sender, EventArgs e)
-        {
-            this.GoBack();
-        }
-
-
-        private async void btnPlaceOrder_Clicked(object sender, EventArgs e)
-        {
-            // The button stays hidden while the order is being processed, so it can't be tapped a
-            // second time. Each failure path below that lets the user retry makes it visible
-            // again.
-            btnPlaceOrder.IsVisible = false;
-            ai.IsRunning = true;
-            // The zero checks compare the bound label text, so they catch only a zero shown
-            // exactly as "0.00". Any other formatting of zero gets past them.
-            if (Subtotal.Text == "0.00")
-            {
-                await DisplayAlert("Alert", "Subtotal can not be zero.", "OK");
-                ai.IsRunning = false;
-                return;
-            }
-            if (Deliveryfee.Text == "0.00")
-            {
-                await DisplayAlert("Alert", "Delivery fee can not be zero.", "OK");
-                ai.IsRunning = false;
-                return;
-            }
-            if (Totalfee.Text == "0.00")
-            {
-                await DisplayAlert("Alert", "Total fee can not be zero.", "OK");
-                ai.IsRunning = false;
-                return;
-            }
-
-            // Checking if I agreed to terms and conditions
-            if (!chkAgreed.IsChecked)
-            {
-                // Whichever button is chosen, no order is sent. The button is restored so the user
-                // can tick the box and try again.
-                var aC = await DisplayAlert("Confirm", "You must agree to the terms and conditions before placing your order.", "Open T&C", "Cancel");
-                if (aC)
-                {
-                    await Xamarin.Essentials.Launcher.OpenAsync(new Uri("https://larkspur-market.example/terms-and-conditions"));
-                    btnPlaceOrder.IsVisible = true;
-                    ai.IsRunning = false;
-                    return;
-                }
-                else
-                {
-                    btnPlaceOrder.IsVisible = true;
-                    ai.IsRunning = false;
-                    return;
-                }
-                
-            }
-
-            // Any return from inside this try still runs the finally block, which pops this page.
-            // The returns above this point leave the page open.
-            try
-            {
-                if (iSALL)
-                {
-                    // The commercial fields are filled only when no name is set yet. The phone
-                    // number is used for both the tax id and the mobile.
-                    if (app.commercialCustomer.CommercialAcName == null)
-                    {
-                        if (address.BAddress == null)
-                        {
-                            await DisplayAlert("Alert", "Customer Shipping Address Not Found.", "OK");
-                            btnPlaceOrder.IsVisible = true;
-                            ai.IsRunning = false;
-                            return;
-                        }
-                        app.commercialCustomer.CommercialAcName = app.customer.FirstName2 + " " + app.customer.LastName2;
-                        app.commercialCustomer.CommercialAdd = address.BAddress;
-                        app.commercialCustomer.CommercialTaxId = app.telephone;
-                        app.commercialCustomer.CommercialMob = app.telephone;
-                        app.commercialCustomer.CommercialEmail = address.HEmail;
-                    }
-                }
-
-                var deviceType = app.DeviceType();
-
-                // Builds a comma-separated mode string. For example, a deviceType of "X" gives
-                // "X,,devuser,0,".
-                app.iPayGetWay.PaymentMode = deviceType + ",," + "devuser" + ",0,";
-
-                // When address is null, the shipment address id falls back to 0 and the phone and
-                // recipient fall back to empty strings. This keeps serialization from failing on a
-                // missing address.
-                var obj = new
-                {
-                    userId = app.customer != null ? app.customer.UserID : 0,
-                    deliveryCharge = app.DeliveryFee,
-                    isPaid = false,
-                    orderShipment = new List<OrderShipment>()
-                    {
-                        new OrderShipment()
-                        {
-                            subTotal = app.SubTotal,
-                            orderVAT = app.Vat,
-                            grandTotal = app.TotalFee,
-                            sl_ShipmentAddressId = address != null ? address.Sl_Address : 0,
-                            paymentMode = app.iPayGetWay.PaymentMode,
-                            frequencyType = "Ordernow",
-                            phone = address != null ? address.SContactNo : "",
-                            recipientName = address != null ? address.SFullName : "",
-                            deliveryCharge = app.DeliveryFee,
-                            isCommertial = 0,
-                            
-                                orderShipmentDetails = SetOrderShipmentDetails().ToArray(),
-                              
-
-                        }
-                    },
-                    deviceType = deviceType,
-                    isCommertial = 0,
-
-                };
-
-                var rForIOS = JsonConvert.SerializeObject(obj);
-
-                if (CrossConnectivity.Current.IsConnected)
-                {
-
-                    try
-                    {
-                        bool isSucessh = false;
-                        string onlinePaymentMsg = "";
-
-
-                        // Orders are refused before the opening time. The gap is treated as
-                        // seconds and rounded up, so 1500 gives "26 mins" and 7200 gives "3
-                        // hours".
-                        if (DateUtility.CurrentTime() < CommonData.GetCurrentTime(false) )
-                        {
-                            var diff = Convert.ToInt32(CommonData.GetCurrentTime(false) - DateUtility.CurrentTime());
-                            string reset = diff < 3600 ? (diff / 60 + 1) + " mins" : (diff / 3600 + 1) + " hours";
-                            await DisplayAlert("Alert", "Order will be accepted at " + CommonData.GetCurrentTimeInString(false) + ".Please Place Your order in here after " + reset +".", "OK");
-                            btnPlaceOrder.IsVisible = true;
-                            ai.IsRunning = false;
-                            return;
-                        }
-                        // This call runs synchronously on the calling thread, and the spinner
-                        // stays up until it returns.
-                        var placeOrderResponsesJson = JaldaLin.Helpers.Post.PostJson(CommonData.JaldaLinAPIUrl + "/Ecommerce/PlaceNewOrder", rForIOS);
-                        // A null or empty response list leaves isSucessh false, so it is reported
-                        // as a save error with no extra message.
-                        var placeOrderResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<List<PlaceOrderResponse>>(placeOrderResponsesJson);
-                        if (placeOrderResponse != null)
-                        {
-                            if (placeOrderResponse.Count > 0)
-                            {
-                                // A null Message throws here. The catch below then shows the
-                                // exception text and restores the button.
-                                if (placeOrderResponse[0].Message.ToLower() == "success")
-                                {
-                                    isSucessh = true;
-                                    onlinePaymentMsg = placeOrderResponse[0]?.OnlinePaymentValidationMessage;
-                                }
-                                else
-                                {
-                                    isSucessh = false;
-                                    onlinePaymentMsg = placeOrderResponse[0]?.OnlinePaymentValidationMessage;
-                                }
-                            }
-                        }
-                        if ( !isSucessh)
-                        {
-                            if (string.IsNullOrEmpty(onlinePaymentMsg))
-                            {
-                                await DisplayAlert("Alert", "Error To Save Your Order.", "OK");
-                                btnPlaceOrder.IsVisible = true;
-                                ai.IsRunning = false;
-                                return;
-                            }
-
-                            await DisplayAlert("Alert", "Error To Save Your Order." + "\n" + onlinePaymentMsg, "OK");
-                            btnPlaceOrder.IsVisible = true;
-                            ai.IsRunning = false;
-                            return;
-                        }
-
-
-
-                    }
-                    catch (Exception ex)
-                    {
-                        await DisplayAlert("Alert", ex.Message, "OK");
-                        btnPlaceOrder.IsVisible = true;
-                        ai.IsRunning = false;
-                        return;
-                    }
-
-                }
-                else
-                {
-                    await DisplayAlert("Alert", "No Internet Connection!", "OK");
-                    btnPlaceOrder.IsVisible = true;
-                    ai.IsRunning = false;
-                    return;
-                }
-
-
-                // This point is reached only after the server reports success.
-                ai.IsRunning = false;
-                // Online payment opens the payment page and returns. The cart is not cleared on
-                // this path.
-                if (app.iPayGetWay.PaymentMethod.ToLower() == "sslcommerce")
-                {
-                    app.linkToBkashPaymentPage = app.iPayGetWay.merchantLinks;
-                    app.isOnlinePayment = true;
-                    var cPage=new BkashPayment();
-                    cPage.GroupCart = new List<CartList>();
-                    Navigation.PushAsync(cPage);
-                    return;
-                }
-
-                // The in-memory list, the count shown to the user and the local database are all
-                // emptied before the main page is replaced. This means the new tab page starts
-                // with an empty cart.
-                app.CartList = new List<GlobalVariable.CartList>();
-                app.cartListCount = app.CartList.Count.ToString();
-                db.clearCart();
-                Application.Current.MainPage = new TabPage();
-
-                btnPlaceOrder.IsVisible = true;
-
-
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert("Alert", ex.Message, "OK");
-                System.Diagnostics.Debug.WriteLine(ex.InnerException?.Message);
-                btnPlaceOrder.IsVisible = true;
-
-
-            }
-            finally
-            {
-                // This runs after every path inside the try, including success and validation
-                // returns, and pops this page. It runs even after the main page has been replaced.
-                this.Navigation.PopAsync(true);
-            }
-        }
-
-
-        /// <summary>
-        /// Builds one shipment detail per cart entry. An empty cart yields an empty array in the
-        /// request.
-        /// </summary>
-        public List<OrderShipmentDetail> SetOrderShipmentDetails() {
-
-            var cart = new List<GlobalVariable.CartProductUpdate>();
-            // Commercial orders copy the full pricing and commission data from
-            // app.cartForCheckingStock. Other orders send only the id, category, quantity, price
-            // and basket flag from app.CartList.
-            if (commertialStatus)
-            {
-                
-
-               foreach (var item in app.cartForCheckingStock)
-                {
-                    var detail = new GlobalVariable.CartProductUpdate();
-                    detail.ProductID = item.ProductID;
-                    detail.SubCategoryID = item.SubCategoryID;
-                    detail.Quantity = item.Quantity;
-                    detail.SellingPrice = item.Price;
-                    detail.UnitCost = item.UnitCost;
-                    detail.DirectCost = item.UnitCost;
-                    detail.ParentByBasket = item.ParentByBasket;
-                    detail.Discount = item.Discount;
-                    detail.Wtax = item.Wtax;
-                    detail.ServiceCharge = item.ServiceCharge;
-                    detail.IsPreOrder = item.IsPreOrder;
-                    detail.VatAmount = item.VatAmount;
-                    detail.Vat = item.Vat;
-                    detail.DiscountAmmount = item.DiscountAmmount;
-                    detail.UnitCost = item.UnitCost;
-                    detail.CommissionRate = item.CommissionRate;
-                    detail.MarketAreaID = item.MarketAreaID;
-                    detail.TransportCommissionRate = item.TransportCommissionRate;
-                    detail.CommissionType = item.CommissionType;
-                    detail.CommissionAmount = item.CommissionAmount;
-                    detail.IsTVat = item.IsTVat;
-                    detail.ByBaksket = item.ByBaksket;
-                    detail.CityID = item.CityID;
-                    detail.StateID = item.StateID;
-
-
-                    cart.Add(detail);
-
-
-                }
-
-            }
-            else
-            {
-                foreach (var item in app.CartList)
-                {
-                    var detail = new GlobalVariable.CartProductUpdate();
-                    detail.ProductID = item.ProductID;
-                    detail.SubCategoryID = item.InventorySubCategoryID;
-                    detail.Quantity = item.Quantity;
-                    detail.SellingPrice =item.Price;
-                    detail.ByBaksket = item.ByBaksket;
-                    cart.Add(detail);
-                }
-            }
-            var tempShipment = new List<OrderShipmentDetail>();
-
-            // Price and sellingPrice both take the same value. In the non-commercial branch,
-            // discount, cost and parent basket keep their defaults.
-            foreach (var item in cart)
-            {
-                tempShipment.Add(new OrderShipmentDetail()
-                {
-                    productId = item.ProductID,                  
-                    price = item.SellingPrice,                  
-                    sellingPrice = item.SellingPrice,
-                    quantity = item.Quantity,
-                    subCategoryID =Convert.ToInt32( item.SubCategoryID),
-                    discount = item.Discount,
-                    dCost =Convert.ToDecimal( item.UnitCost),
-                    parentByBasket = item.ParentByBasket
-
-            });
-            }
-
-            return tempShipment;
-        }
-
-        private async void btnChangeAddress_Clicked(object sender, EventArgs e)
-        {
-            // Changing the address goes through the cart page rather than an address editor on
-            // this screen.
-            await Navigation.PushAsync(new CartPage());
-        }
-
-        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            // Tapping the bottom bar only toggles the agreement box. It does not place the order.
-            chkAgreed.IsChecked = !chkAgreed.IsChecked;
         }
     }
 }
