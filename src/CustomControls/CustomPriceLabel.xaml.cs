@@ -7,7 +7,7 @@ namespace CalmeTo.CustomControls
 {
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public class CustomPriceLabel : StackLayout
+    public partial class CustomPriceLabel : StackLayout
     {
 
         Label regularPrice, specialPrice, OffregularPrice, todate, fromdate;

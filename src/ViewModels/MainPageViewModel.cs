@@ -40,6 +40,22 @@ namespace CalmeTo.ViewModels
         }
         public string imageContent = "";
 
+        /// <summary>
+        /// The home page binds its title and the carousel's shown slide here.
+        /// </summary>
+        public string Title { get; set; } = "Popular";
+
+        int _currentIndex;
+        public int CurrentIndex
+        {
+            get { return _currentIndex; }
+            set
+            {
+                _currentIndex = value;
+                OnPropertyChanged("CurrentIndex");
+            }
+        }
+
         bool _isBusy;
         public bool IsBusy
         {
@@ -98,6 +114,9 @@ namespace CalmeTo.ViewModels
             // Called without await, so the constructor returns before the first page arrives;
             // failures are caught and logged inside FirstLoadItemsCommand.
             FirstLoadItemsCommand();
+
+            // Starts the banner load that the home carousel shows (ImageNodeInfo).
+            GenerateSource();
         }
         /// <summary>
         /// Clears the list, loads page 1 and resets "current_page" to 1, so later threshold loads

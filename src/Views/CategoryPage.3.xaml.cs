@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CalmeTo.Models;
-using CalmeTo.Resources;
 using CalmeTo.Services;
 using CalmeTo.ViewModels;
 using Xamarin.Forms;
@@ -16,7 +15,7 @@ namespace CalmeTo.Views
         /// Takes the current selection and opens the subcategory list for its first item. Anything
         /// that is not a ChildrenData, or an empty selection, does nothing.
         /// </summary>
-        private async void Selected_Category(IEnumerable<object> currentSelectedContact)
+        private async void UpdateSelectionData(IEnumerable<object> previousSelectedContact, IEnumerable<object> currentSelectedContact)
         {
 #pragma warning disable CS8602 // Dereference of a possibly null reference.
             if (currentSelectedContact.FirstOrDefault() is ChildrenData)

@@ -34,11 +34,13 @@ namespace CalmeTo.Views
         public CategoryPage()
         {
             InitializeComponent();
+            AllCatlist.ItemTemplate = CreateCategoryTemplate();
         }
 
         public CategoryPage(string name, string id)
         {
             InitializeComponent();
+            AllCatlist.ItemTemplate = CreateCategoryTemplate();
 
             // name must not be null, since ToString is called on it.
             Title = name.ToString();

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using CalmeTo.ViewModels;
-using CalmeTo.NorletiaService;
 using CalmeTo.CustomControls;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -13,7 +12,6 @@ using Xamarin.Forms.Extended;
 
 namespace CalmeTo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LandingPage : ContentPage, INotifyPropertyChanged
     {
         private LandingPage PopularPage;
@@ -24,11 +22,6 @@ namespace CalmeTo.Views
         private ListView WeatherForecastList;
         private CollectionView ItemsCollectionView;
         private StackLayout ShowCartBar;
-
-        public LandingPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the page in code: resources and styles, toolbar items, the banner carousel, both
@@ -70,7 +63,7 @@ namespace CalmeTo.Views
             PopularPage = this;
             Resources = resources;
 
-            SetBinding(Page.TitleProperty, "Title");
+            this.SetBinding(Page.TitleProperty, "Title");
             BackgroundColor = Color.White;
 
             ToolbarLogo = new Image
@@ -294,208 +287,6 @@ namespace CalmeTo.Views
             rootGrid.Children.Add(ShowCartBar);
 
             Content = rootGrid;
-        }
-
-        private async void Search_Clicked(object sender, EventArgs e)
-        {
-            await Navigation.PushAsync(new Hometwo());
-        }
-
-        private async void ShoppingBag_Clicked(object sender, EventArgs e)
-        {
-            // Clearing the flag makes the next OnAppearing build GoPopularPage for products
-            // instead of gift cards.
-            Preferences.Set("ShowingGiftCards", false);
-
-            ItemsCollectionView.IsVisible = false;
-            WeatherForecastList.IsVisible = false;
-
-            await Navigation.PushAsync(new Cart());
-        }
-
-        private async void WeatherForecastList_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            ProductClass item = e.Item as ProductClass;
-
-            // Any exception from caching the product is written to the debug output and the
-            // handler continues on to navigation.
-            try
-            {
-                LocalCacheControls obj = new LocalCacheControls();
-                obj.SaveProduct(item);
-            }
-            catch (Exception ex)
-            {
-                Debug.WriteLine(ex);
-            }
-
-            ((ListView)sender).IsEnabled = false;
-            // The list is disabled while the details page is pushed so a second tap cannot push
-            // another page before this await completes.
-            await Shell.Current.Navigation.PushAsync(new ProductDetails { ID = item.ID, Name = item.Name });
-            ((ListView)sender).IsEnabled = true;
-        }
-
-        public event EventHandler<PropertyChangedEventArgs> PropertyChanged;
-        public void RaisePropertyChanged(string propertyName)
-        {
-            if (this.PropertyChanged != null)
-            {
-                this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-
-        public System.Action GoPopularPage;
-
-        protected async override void OnAppearing()
-        {
-            base.OnAppearing();
-
-            await UpdateUserResponse();
-
-            bool showingGiftCards = Preferences.Get("ShowingGiftCards", false);
-            // Both lists share grid row 2 and start hidden here; GoPopularPage makes exactly one
-            // of them visible after its items load.
-            ItemsCollectionView.IsVisible = false;
-            WeatherForecastList.IsVisible = false;
-
-            if (PopularPage != null)
-            {
-                // The action captures showingGiftCards as read when the page appeared, so a later
-                // change to that preference only takes effect on the next OnAppearing.
-                GoPopularPage = new Action(async () =>
-                {
-                    // Gift cards show in the ListView and products in the CollectionView, so each
-                    // branch makes its own list visible and hides the other.
-                    if (showingGiftCards)
-                    {
-                        WeatherForecast weatherForecast = DependencyService.Get<WeatherForecast>();
-                        await weatherForecast.LoadMoreItems();
-
-                        WeatherForecastList.IsVisible = true;
-                        ItemsCollectionView.IsVisible = false;
-                    }
-                    else
-                    {
-                        PopularProductsViewModel popularProductsViewModel = DependencyService.Get<PopularProductsViewModel>();
-                        await popularProductsViewModel.LoadMoreItems();
-
-                        WeatherForecastList.IsVisible = false;
-                        ItemsCollectionView.IsVisible = true;
-                    }
-                });
-            }
-
-            HomeViewModel homeQuery = DependencyService.Get<HomeViewModel>();
-            await homeQuery.OnAppearing();
-            await DependencyService.Get<PopularProductsViewModel>().OnAppearing();    // Update UI bindings at this point.
-
-            // The connection alert shows only while the stored flag is false, and the flag is then
-            // set, so later failures skip the popup.
-            if (homeQuery.Response.Result != "success")
-            {
-                bool result = preferencesResponse.Get<bool>("UserHomeConnectionExceptionPopupDisplayed", false);
-                if (!result)
-                {
-                    await DisplayAlert("Whoops", "The interwebs seem to have taken a snooze break. Let's try again in a little while, yeah?", "OK");
-                }
-
-                Preferences.Set(userHomeConnectionExceptionPopupDisplayed, true);
-            }
-
-            // Weather forecast 
-            if (DateTime.Now >= startTime.Date.AddHours(7) && DateTime.Now <= startTime.Date.AddHours(9) && startTime.Date.AddMinutes(1) >= DateTime.Now)
-            {
-                await homeQuery.RefreshHome();
-
-                WeatherForecast weatherForecast = DependencyService.Get<WeatherForecast>();
-                await weatherForecast.OnAppearing();
-            }
-
-            Preferences.Set(dayJustEnded, false);
-
-            if (DateTime.Now.DayOfWeek == DayOfWeek.Monday || DateTime.Now.DayOfWeek == DayOfWeek.Wednesday || DateTime.Now.DayOfWeek == DayOfWeek.Friday)
-            {
-                string lastSeventhPageInteractions = preferencesResponse.Get<string>("LastSeventhPageInteractions", "");
-                // The alert fires at most once per day name: the stored day name must differ from
-                // today's, so a second visit on the same Monday, Wednesday or Friday skips it.
-                if (UUIDInfo.usertype == "Fullservice Customer" && DateTime.Now.Hour >= 9 && (lastSeventhPageInteractions == null || lastSeventhPageInteractions == "" || lastSeventhPageInteractions != DateTime.Now.DayOfWeek.ToString()))
-                {
-                    Preferences.Set(incrementGiftCard, true);
-                    Preferences.Set(lastSeventhPageInteractionsKey, DateTime.Now.DayOfWeek.ToString());
-                    DisplayAlert("Sorry", "Due to a system outage gift cards could not be added. When you check your topup balance now it will reflect the gift cards which you normally receive on days with the sun.", "OK");
-                }
-            }
-
-            // The flag is cleared before the await so the free-products popup runs once per fresh
-            // start, even if the call throws or the page reappears during it.
-            if (Preferences.Get("AutoPopupAfterFreshStart", false) == true)
-            {
-                Preferences.Set("AutoPopupAfterFreshStart", false);
-
-                HomeViewModel homeViewModel = DependencyService.Get<HomeViewModel>();
-                await homeViewModel.showFreeProductsPlugin();
-            }
-        }
-
-        private void ItemsCollectionView_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (Preferences.Get("ShowingGiftCards", false))
-            {
-                if (e.CurrentSelection.Count > 0)
-                {
-                    // In gift-card mode a selection that is not an Item becomes null here and
-                    // still goes to ViewItem.
-                    Item itemToView = e.CurrentSelection.FirstOrDefault() as Item;
-
-                    ViewItem(itemToView);
-                }
-            }
-            else
-            {
-                object product = e.CurrentSelection.FirstOrDefault();
-                if (product is ProductClass)
-                {
-                    product = e.CurrentSelection.FirstOrDefault() as ProductClass;
-                }
-
-                // An empty selection, such as the one raised when SelectedItem is reset, yields
-                // null and stops here.
-                if (product == null)
-                {
-                    return;
-                }
-
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    try
-                    {
-                        LocalCacheControls obj = new LocalCacheControls();
-                        obj.SaveProduct((ProductClass)product);
-                    }
-                    catch (Exception ex)
-                    {
-                        Debug.WriteLine(ex);
-                    }
-                });
-
-                ((CollectionView)sender).SelectionChanged -= ItemsCollectionView_SelectionChanged;
-                // SelectionChanged is detached before SelectedItem is reset to null, because that
-                // reset raises SelectionChanged again; without it the null selection would
-                // re-enter this handler. It is reattached afterwards so the next tap still
-                // navigates.
-                Shell.Current.GoToAsync(nameof(ProductDetails) + $"?ID={((ProductClass)product).ID}&Name={((ProductClass)product).Name}");
-
-                ((CollectionView)sender).SelectedItem = null;
-                ((CollectionView)sender).SelectionChanged += ItemsCollectionView_SelectionChanged;
-            }
-        }
-
-        async void ViewItem(Item item)
-        {
-            preferencesResponse.Set(lastDisplayedGiftCardQRCodeKey, DateTime.Now);
-
-            await Shell.Current.GoToAsync(nameof(QRCodePage) + $"?ID={userPreferences.Get<string>("ID", "")}&PIN={userPreferences.Get<string>("PIN", "")}&Amount={item.Amount}&Name={item.Name}&ItemIndex={item.InternalIndex}");
         }
     }
 }

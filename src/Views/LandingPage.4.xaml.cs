@@ -3,18 +3,12 @@ namespace CalmeTo.Views
     using Newtonsoft.Json;
     using Plugin.FirebasePushNotification;
     using PanCardView;
-    using PanCardView.EventArgs;
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using Utility.Connectivity;
-    using Utility;
-    using CalmeTo.ApiClient;
     using CalmeTo.CustomControls;
-    using CalmeTo.Libraries;
 
     using CalmeTo.ViewModels;
-    using CalmeTo.Views.Profile;
     using Xamarin.Essentials;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
@@ -22,395 +16,8 @@ namespace CalmeTo.Views
     /// <summary>
     /// Landing page.
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LandingPage : ContentPage
     {
-        #region Variable Declaration
-        /// <summary>
-        /// The list dictionary view model.
-        /// </summary>
-        public ListDictionaryViewModel listDictionaryViewModel;
-
-        #endregion
-
-        #region Contructor
-
-        public LandingPage()
-        {
-            InitializeComponent();
-            var currentBuild = DependencyService.Get<IAppVersionAndBuild>().BuildVersion;
-            SettingsViewModel.Instance.AppVersionNo = currentBuild;
-            base.Title = $"Home";
-
-
-            Preferences.Remove(SettingStorageKeys.IsUserLoginKey);
-          
-
-            if (!Preferences.ContainsKey(SettingStorageKeys.GuestUserTokenKey))
-            {
-                try
-                {
-                    var result = StoreAPIImplement.GetGuestUserTokenAsync();
-                    System.Diagnostics.Debug.WriteLine("result.Data");
-                    System.Diagnostics.Debug.WriteLine(result.Data);
-                    System.Diagnostics.Debug.WriteLine(result.Response);
-                    System.Diagnostics.Debug.WriteLine(result.Status);
-
-                    GuestUserSave(result.Data);
-
-                    CalmeTo.Views.InventoryPage.GetInventoryInfo(result.Data);
-                }
-                catch (Exception e)
-                {
-                    System.Diagnostics.Debug.WriteLine(e);
-                }
-            }
-            else
-            {
-                try
-                {
-                    var token = Settings.GuestUserTokenKey;
-                    if (string.IsNullOrEmpty(token))
-                    {
-                        var result = StoreAPIImplement.GetGuestUserTokenAsync();
-                        System.Diagnostics.Debug.WriteLine("result.Data");
-                        System.Diagnostics.Debug.WriteLine(result.Data);
-                        System.Diagnostics.Debug.WriteLine(result.Response);
-                        System.Diagnostics.Debug.WriteLine(result.Status);
-                        GuestUserSave(result.Data);
-
-                        CalmeTo.Views.InventoryPage.GetInventoryInfo(result.Data);
-                    }
-                    else
-                    {
-                        CalmeTo.Views.InventoryPage.GetInventoryInfo(token);
-                    }
-
-                }
-                catch(Exception e)
-                {
-                    System.Diagnostics.Debug.WriteLine(e);
-                    switch (e.Message)
-                    {
-                        case StaticDatas.InvalidToken:
-                            try
-                            {
-                                var result = StoreAPIImplement.ReferExpiredToken(Settings.GuestUserTokenKey);
-                                if (result.Status == StaticDatas.OkStatus)
-                                {
-                                    GuestUserSave(result.Data);
-                                    LoginViewModel.Instance.OnReLoginAsync(CalmeTo.Views.Login.LoginMethod);
-
-                                }
-
-
-
-                            }
-                            catch (Exception ex)
-                            {
-                                Helpers.ShowSnanckbarWithOutButton(CalmeTo.Views.Login.RefreshTokenErrorMessage);
-                            }
-
-                            break;
-
-                        case StaticDatas.NotFoundToken:
-                            try
-                            {
-                                var result = StoreAPIImplement.ReferMissingToken(Settings.GuestUserTokenKey);
-                                if (result.Status == StaticDatas.OkStatus)
-                                {
-                                    GuestUserSave(result.Data);
-                                    LoginViewModel.Instance.OnReLoginAsync(CalmeTo.Views.Login.LoginMethod);
-
-                                }
-
-
-                            }
-                            catch (Exception ex)
-                            {
-                                Helpers.ShowSnanckbarWithOutButton(CalmeTo.Views.Login.RefreshTokenErrorMessage);
-                            }
-
-                            break;
-
-                        default:
-
-                            Helpers.ShowErrorMessageOnServerError();
-                            break;
-
-                    }
-                }
-            }
-        }
-
-
-        #endregion
-
-        #region Overriden Methods
-
-        #region OnAppearing
-
-        /// <summary>
-        /// Ons the appearing.
-        /// </summary>
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            this.listDictionaryViewModel = new ListDictionaryViewModel();
-            this.BindingContext = this.listDictionaryViewModel;
-            InitData();
-            Helpers.RefreshCartInfoFromServer();
-
-            if (Preferences.ContainsKey(SettingStorageKeys.IsUserLoginKey))
-            {
-                if (Indicator.Opacity == 0)
-                {
-                    Indicator.Opacity = 1;
-                    Indicator.WidthRequest = 150;
-                    Indicator.IsRunning = true;
-                    Indicator.IsEnabled = true;
-                    Indicator.IsEnabled = true;
-                    Indicator.IsVisible = true;
-                }
-
-                Task.Run(async () =>
-                {
-
-                    var _firebaseToken = await FirebasePushNotificationManager.GetTokenAsync();
-
-                    if (!String.IsNullOrEmpty(_firebaseToken))
-                    {
-                        HomeStoreAPIImplement.UpdateNotificationKey(_firebaseToken);
-                    }
-                });
-            }
-
-
-
-        }
-
-        #endregion 
-
-        #endregion
-
-
-        #region Methods
-
-        public void InitData()
-        {
-            if (Preferences.ContainsKey(SettingStorageKeys.IsUserLoginKey))
-            {
-                OnGetUserRequested();
-            }
-            else
-            {
-                OnGetAllDataRequested();
-            }
-
-        }
-
-        public void OnGetAllDataRequested(bool isRefresh = false)
-        {
-            try
-            {
-                List<CategoryProductModel>landingPageproductResponse= HomeStoreAPIImplement.GetLandingPageProductList();
-                OnGetAllDataComplete(null, landingPageproductResponse, isRefresh);
-                
-
-                Device.BeginInvokeOnMainThread(DisplayInformation.showinformation);
-            }
-            catch (Exception e)
-            {
-                System.Diagnostics.Debug.WriteLine(e);
-                 OnGetAllDataComplete("-1", null, isRefresh);
-           
-            }
-        }
-
-      
-
-        void OnGetAllDataComplete(String response, List<CategoryProductModel> landingPageproductResponse, bool isCacheUpdate)
-        {
-            if (response == null && landingPageproductResponse != null)
-            {
-                this.listDictionaryViewModel.CardProductList = landingPageproductResponse;
-                landingProductList.IsVisible = true;
-                noInternetView.IsVisible = false;
-                Indicator.IsRunning = false;
-                Indicator.IsVisible = false;
-                loadingStack.IsVisible = false;
-                Indicator.IsEnabled = false;
-                loadingStack.IsVisible = false;
-                Indicator.Opacity = 0;
-                BindingContext = listDictionaryViewModel;
-
-                if (!isCacheUpdate)
-                {
-                    OnGetAllDataRequested(true);
-                }
-            }
-            else
-            {
-                try
-                {
-                    if (LocalCacheUtils.HomeDataCache.HttpCacheDataExists())
-                    {
-                        List<CategoryProductModel> landingPageproductResponse2 = HomeDataMapper.Mapper.MapToServerDataFromCache(LocalCacheUtils.HomeDataCache.FetchCacheData());
-                        listDictionaryViewModel.CardProductList = landingPageproductResponse2;
-                        landingProductList.IsVisible = true;
-                        noInternetView.IsVisible = false;
-                        Indicator.IsRunning = false;
-                        Indicator.IsVisible = false;
-                        loadingStack.IsVisible = false;
-                        Indicator.IsEnabled = false;
-                        loadingStack.IsVisible = false;
-                        Indicator.Opacity = 0;
-                        BindingContext = listDictionaryViewModel;
-
-                        if (!isCacheUpdate)
-                        {
-                            OnGetAllDataRequested(true);
-                        }
-                    }
-                    else
-                    {
-                        landingProductList.IsVisible = false;
-                        noInternetView.IsVisible = true;
-                        Indicator.IsRunning = false;
-                        Indicator.IsVisible = false;
-                        loadingStack.IsVisible = false;
-                        Indicator.IsEnabled = false;
-                        loadingStack.IsVisible = false;
-                        Indicator.Opacity = 0;
-                        Helpers.ShowErrorMessageOnServerError();
-                    }
-                }catch(Exception exx)
-                {
-                    System.Diagnostics.Debug.WriteLine(exx);
-                    landingProductList.IsVisible = false;
-                    noInternetView.IsVisible = true;
-                    Indicator.IsRunning = false;
-                    Indicator.IsVisible = false;
-                    loadingStack.IsVisible = false;
-                    Indicator.IsEnabled = false;
-                    loadingStack.IsVisible = false;
-                    Indicator.Opacity = 0;
-                    Helpers.ShowErrorMessageOnServerError();
-                }
-                
-           
-            }
-        }
-
-        /// <summary>
-        /// Loads the user's store settings and contact information.
-        /// </summary>
-        public void OnGetUserRequested()
-        {
-            try
-            {
-                UserResponse res = StoreAPIImplement.GetUserRequest();
-
-                if (res.latitude != null)
-                {
-                    Settings.Lat = res.latitude;
-                }
-                else
-                {
-                    Settings.Lat = "0";
-                }
-                if (res.longitude != null)
-                {
-                    Settings.Lng = res.longitude;
-                }
-                else
-                {
-                    Settings.Lng = "0";
-                }
-
-                Config.currencyId = res.store_currency_id;
-                Config.store_language_id = res.store_language_id;
-
-
-
-                Device.BeginInvokeOnMainThread(DisplayInformation.showinformation);
-
-                var response = StoreAPIImplement.GetBuyerContactNumberRequest();
-               
-                UserInfoPageViewModel.Instance.ProfileView = UserInfoPageViewModel.Instance.InitData(response);
-
-                UserInfoPageViewModel.Instance.ContactView = UserInfoPageViewModel.Instance.InitContact(response);
-
-                if (response.status == StaticDatas.OkStatus)
-                {
-                    response.old_password = TorleraStoreUtils.Decrypt(response.old_password, StaticTorleraIdentityKeys.PasswordForEncrypt);
-                    UserInfoPageViewModel.Instance.SaveViewToPreferance(response);
-
-                    var cacheViewModel = new UserInfoPageViewModel();
-                    cacheViewModel.ContactView = cacheViewModel.InitContact(response);
-                    cacheViewModel.ProfileView = cacheViewModel.GetProfileView();
-                    LocalCacheUtils.UserInfoPageCache.SetHttpCacheData(cacheViewModel, UserInfoPageViewModel.CacheDuration);
-
-                    OnGetUserInfoComplete(null, response);
-                }
-                else
-                {
-                    OnGetUserInfoComplete(response.message, null);
-                }
-
-
-
-
-
-            }
-            catch (Exception e)
-            {
-                System.Diagnostics.Debug.WriteLine(e);
-                OnGetUserInfoComplete(e.ToString(), null);
-
-            }
-
-        }
-
-        /// <summary>
-        /// Falls back to the cached user information when the server gave none.
-        /// </summary>
-        /// <param name="searchResponse">Error message.</param>
-        /// <param name="response">Response.</param>
-        void OnGetUserInfoComplete(string searchResponse, UserResponse response)
-        {
-            if (response == null)
-            {
-                try
-                {
-                    if (LocalCacheUtils.UserInfoPageCache.HttpCacheDataExists())
-                    {
-                        var viewModel = LocalCacheUtils.UserInfoPageCache.FetchCacheData();
-                        UserInfoPageViewModel.Instance.ProfileView = viewModel.ProfileView;
-                        UserInfoPageViewModel.Instance.ContactView = viewModel.ContactView;
-                    }
-                }
-                catch(Exception e)
-                {
-                    System.Diagnostics.Debug.WriteLine(e);
-                }
-                
-            }
-           
-            
-        }
-
-        public void GuestUserSave(GuestUser guestUser)
-        {
-            Settings.GuestUserTokenKey = guestUser.response.token;
-            Settings.GuestUserTokenExpiresKey = guestUser.response.expires;
-        }
-
-
-
-
-        #endregion
-
         #region Templates
 
         /// <summary>
@@ -639,6 +246,21 @@ namespace CalmeTo.Views
                 }
 
                 return null;
+            }
+        }
+
+        /// <summary>
+        /// The popular list's row template that InitializeComponent names: a LandingProductCell
+        /// styled from the page's resources.
+        /// </summary>
+        private sealed class ProductRowTemplate
+        {
+            internal LandingPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                return new LandingProductCell(root.Resources);
             }
         }
 

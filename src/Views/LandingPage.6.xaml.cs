@@ -7,8 +7,11 @@ namespace CalmeTo.Views
 {
     public partial class LandingPage : ContentPage, INotifyPropertyChanged
     {
-        private sealed partial class ProductItemTemplate
+        private sealed partial class ProductCardTemplate
         {
+            internal LandingPage root;
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one product card. The image sits in the narrow first column (0.2 of 1.2 star,
             /// about a sixth of the width) and the details grid fills the rest. All bindings are by

@@ -13,7 +13,6 @@ using System.Text.RegularExpressions;
 using CalmeTo.Services;
 using FFImageLoading.Forms;
 using System.ComponentModel;
-using CalmeTo.Effect;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Plugin.Settings;
@@ -54,7 +53,7 @@ namespace CalmeTo.Views
             // bindings are not active during InitializeComponent.
             Device.BeginInvokeOnMainThread(() =>
             {
-                BindingContext = new LandingViewModel();
+                BindingContext = new MainPageViewModel();
             });
             // The toolbar logo takes 40% of the screen width; for a width of 400 it is 160.
             ToolbarLogo.WidthRequest = (App.screenWidth * 40) / 100;

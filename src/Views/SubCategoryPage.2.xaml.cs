@@ -10,13 +10,18 @@ using Xamarin.Forms.Xaml;
 
 namespace CalmeTo.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SubCategoryPage : ContentPage
 	{
-		public SubCategoryPage ()
-		{
-			InitializeComponent ();
-		}
+		private ToolbarItem Search;
+		private ToolbarItem ShoppingBag;
+		private ActivityIndicator activityin;
+		private FlowListView CategoryList;
+		private Label catName;
+		private CollectionView AllCatlist;
+		private Label ProductTitle;
+		private ListView CateogryList;
+		private StackLayout NoDataFound;
+		private CollectionView ItemsCollectionView;
 
 		/// <summary>
 		/// Builds the whole page in code. Every string binding below resolves against the page's
@@ -121,7 +126,7 @@ namespace CalmeTo.Views
 			};
 			// Taps on category cells go to the view model command, not to a code-behind handler.
 			CategoryList.SetBinding(FlowListView.FlowItemTappedCommandProperty, new Binding("ItemTappedCommand"));
-			CategoryList.SetValue(FlowListView.FlowColumnTemplateProperty, new DataTemplate(CreateCategoryColumnTemplate));
+			CategoryList.SetValue(FlowListView.FlowColumnTemplateProperty, CreateCategoryCardTemplate());
 			mainStack.Children.Add(CategoryList);
 
 			catName = new Label
@@ -140,7 +145,7 @@ namespace CalmeTo.Views
 				BackgroundColor = Color.White,
 				SelectionMode = SelectionMode.Single,
 				ItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical) { Span = 2 },
-				ItemTemplate = new DataTemplate(CreateAllCategoryTemplate)
+				ItemTemplate = CreateActiveCategoryTemplate()
 			};
 			AllCatlist.SelectionChanged += CollectionViewListSelectionChanged;
 			mainStack.Children.Add(AllCatlist);
@@ -171,7 +176,7 @@ namespace CalmeTo.Views
 			// for more items.
 			infiniteScroll.SetBinding(InfiniteScrollBehavior.IsLoadingMoreProperty, new Binding("IsBusy"));
 			CateogryList.Behaviors.Add(infiniteScroll);
-			CateogryList.ItemTemplate = new DataTemplate(CreateCategoryListTemplate);
+			CateogryList.ItemTemplate = CreateProductItemTemplate();
 
 			// The footer shows "Loading..." only while IsBusy is true.
 			var footer = new Grid { Padding = new Thickness(6) };

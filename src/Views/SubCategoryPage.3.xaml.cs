@@ -5,7 +5,6 @@ using System.Linq;
 
 using CalmeTo.Models;
 using CalmeTo.Services;
-using CalmeTo.Views.Popup;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -16,7 +15,7 @@ namespace CalmeTo.Views {
         /// Selecting a card pushes a new instance of this same page for that child, so navigation
         /// can nest as deep as the category tree goes.
         /// </summary>
-        private async void AllCatlist_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private async void CollectionViewListSelectionChanged(object sender, SelectionChangedEventArgs e) {
             // If the selection is cleared or holds something other than ChildrenData, Id and name
             // both become null and the page is still pushed with them.
             string Id = (e.CurrentSelection.FirstOrDefault() as ChildrenData)?.id.ToString();

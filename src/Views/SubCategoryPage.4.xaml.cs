@@ -2,14 +2,11 @@ using CalmeTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
-using CalmeTo.Model;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
-using CalmeTo.Model.Response;
 using DLToolkit.Forms.Controls;
 using Newtonsoft.Json;
 using CalmeTo.CustomControls;
-using static CalmeTo.Model.Common;
 using System.Net.Http;
 
 namespace CalmeTo.Views

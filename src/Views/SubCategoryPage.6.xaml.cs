@@ -1,6 +1,5 @@
 using CalmeTo.CustomControls;
 using CalmeTo.Models;
-using CalmeTo.Models.ProductModel;
 using CalmeTo.Services;
 using CalmeTo.ViewModels;
 using Xamarin.Forms;
@@ -8,36 +7,14 @@ using Xamarin.Forms.Xaml;
 
 namespace CalmeTo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubCategoryPage : ContentPage
     {
-        Data _data;
-        RecommendationProductsViewModel _viewModel;
-        public SubCategoryPage()
-        {
-            _viewModel = new RecommendationProductsViewModel();
-            InitializeComponent();
-            _data = new Data();
-        }
-
-        /// <summary>
-        /// Looks up a resource by key, first in this page's own Resources and then in the
-        /// application's. The fallback uses the indexer, so a key missing from both places throws
-        /// instead of returning null.
-        /// </summary>
-        object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
         /// <summary>
         /// Builds the view for one product row in code. Every binding uses a property-name string,
         /// so renaming a model property silently blanks its field because there is no compile-time
         /// check.
         /// </summary>
-        View CreateProductItemView()
+        View CreateProductTemplate()
         {
             var itemGrid = new Grid
             {
