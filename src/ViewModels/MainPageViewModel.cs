@@ -309,7 +309,7 @@ namespace CalmeTo.ViewModels
                     int id = 1;
                     foreach (var item in IMAGElist)
                     {
-                        string img = "https://shop.example/pub/media/" + item.ToString();
+                        string img = AppConfiguration.MediaAddress + item.ToString();
 
                         nodeImageInfo.Add(new MyMainModel
                         {

@@ -15,8 +15,8 @@ namespace CalmeTo.Views
             Title = "Scroll View";
             InitializeComponent();
 
-            // Set after InitializeComponent so the XAML bindings (Products, RefreshItemsCommand,
-            // isBusy) resolve against this view model; the Title binding then replaces the title
+            // Set after InitializeComponent so the XAML bindings (Products, RefreshCommand,
+            // IsBusy) resolve against this view model; the Title binding then replaces the title
             // set above.
             BindingContext = new ScrollViewModel();
         }
