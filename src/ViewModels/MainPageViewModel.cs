@@ -163,7 +163,7 @@ namespace CalmeTo.ViewModels
 
         /// <summary>
         /// Adds the next page when the list nears its end. Both the page counter and the total come
-        /// from application properties, and "Product_total_count" is read here but never written.
+        /// from application properties; "Product_total_count" is written by DataServiceAPI.
         /// </summary>
         public async Task GetNextPageOfData(int lastindex)
         {
