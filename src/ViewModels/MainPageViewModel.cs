@@ -40,6 +40,22 @@ namespace CalmeTo.ViewModels
         }
         public string imageContent = "";
 
+        /// <summary>
+        /// The home page binds its title and the carousel's shown slide here.
+        /// </summary>
+        public string Title { get; set; } = "Popular";
+
+        int _currentIndex;
+        public int CurrentIndex
+        {
+            get { return _currentIndex; }
+            set
+            {
+                _currentIndex = value;
+                OnPropertyChanged("CurrentIndex");
+            }
+        }
+
         bool _isBusy;
         public bool IsBusy
         {
@@ -98,6 +114,9 @@ namespace CalmeTo.ViewModels
             // Called without await, so the constructor returns before the first page arrives;
             // failures are caught and logged inside FirstLoadItemsCommand.
             FirstLoadItemsCommand();
+
+            // Starts the banner load that the home carousel shows (ImageNodeInfo).
+            GenerateSource();
         }
         /// <summary>
         /// Clears the list, loads page 1 and resets "current_page" to 1, so later threshold loads
@@ -144,7 +163,7 @@ namespace CalmeTo.ViewModels
 
         /// <summary>
         /// Adds the next page when the list nears its end. Both the page counter and the total come
-        /// from application properties, and "Product_total_count" is read here but never written.
+        /// from application properties; "Product_total_count" is written by DataServiceAPI.
         /// </summary>
         public async Task GetNextPageOfData(int lastindex)
         {
@@ -290,7 +309,7 @@ namespace CalmeTo.ViewModels
                     int id = 1;
                     foreach (var item in IMAGElist)
                     {
-                        string img = "https://shop.example/pub/media/" + item.ToString();
+                        string img = AppConfiguration.MediaAddress + item.ToString();
 
                         nodeImageInfo.Add(new MyMainModel
                         {
