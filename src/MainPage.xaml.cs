@@ -12,7 +12,6 @@ using System.Net.Mail;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using MailKit.Net.Smtp;
-using CalmeTo.EmailClasses;
 using CalmeTo.Services;
 using Xamarin.Auth;
 using Newtonsoft.Json;

@@ -24,9 +24,7 @@ namespace Phone
     static class Program
     {
         /// <summary>The app as its head project loads it, with the screen size in dp that the head sets.</summary>
-        // TODO(issue 7): switch this line on when App.xaml.cs compiles, and drop the one after it:
-        // public static Func<Application> LoadApplication = () => { CalmeTo.App.screenWidth = 360; CalmeTo.App.screenHeight = 640; return new CalmeTo.App(); };
-        public static Func<Application> LoadApplication = () => throw new InvalidOperationException("CalmeTo.App is not compiled yet (issue 7)");
+        public static Func<Application> LoadApplication = () => { CalmeTo.App.screenWidth = 360; CalmeTo.App.screenHeight = 640; return new CalmeTo.App(); };
 
         public static UiThread Ui;
         /// <summary>Open DisplayAlert / DisplayActionSheet dialogs, until answered.</summary>

@@ -125,7 +125,7 @@ namespace Phone
         public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input)));
         public Color GetNamedColor(string name) => Color.Default;
         public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => await Http.GetStreamAsync(uri, cancellationToken);
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no renderer here caches images");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
         public void OpenUriAction(Uri uri) => Program.Notify("OPEN " + uri);
         public void StartTimer(TimeSpan interval, Func<bool> callback) => Program.Ui.StartTimer(interval, callback);
         public void QuitApplication() => Program.Quit();
@@ -146,5 +146,20 @@ namespace Phone
         public override Size PixelScreenSize => new Size(1080, 1920);
         public override Size ScaledScreenSize => new Size(360, 640);
         public override double ScalingFactor => 3;
+    }
+
+    /// <summary>The app's own file store (Xamarin.Forms keeps its image cache there): a folder in the data folder.</summary>
+    sealed class AppStore : IIsolatedStorageFile
+    {
+        static readonly string Root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "store");
+        static string Full(string path) => Path.Combine(Root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 }
