@@ -275,7 +275,8 @@ namespace Phone
         sealed class State { public string Requested, Shown; }
 
         static readonly ConditionalWeakTable<WebView, State> States = new ConditionalWeakTable<WebView, State>();
-        static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() });
+        public static readonly CookieContainer Cookies = new CookieContainer();
+        static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = Cookies });
         public static int Loading;
 
         public static string Url(WebView web)

@@ -1,5 +1,5 @@
 // Stands in for what a head project registers: Xamarin.Forms' system resources and Properties store,
-// and the app's platform services (toasts, snackbars, toolbar badges, the store's rating page), each
+// and the app's platform services (toasts, snackbars, toolbar badges, the store's rating page, sign-in, web cookies), each
 // showing on the screen what a user would see.
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,11 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
+using System.Linq;
+using System.Net;
 using CalmeTo.CustomControls;
+using CalmeTo.NetworkResources;
+using CalmeTo.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -23,7 +27,8 @@ namespace Phone
             DependencyService.RegisterSingleton<ISnackbar>(new Snackbars());
             DependencyService.RegisterSingleton<IToolbarItemBadgeService>(new Badges());
             DependencyService.RegisterSingleton<IAppRating>(new AppRating());
-            // The other interfaces the app gets from DependencyService or from Splat's Locator register here.
+            DependencyService.RegisterSingleton<IGoogleAuthService>(new GoogleSignIn());
+            Splat.Locator.CurrentMutable.Register(() => new CookieStore(), typeof(IPlatformCookieStore));
 
             var subscriber = new object();
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (_, a) => Program.Ui.Enqueue(() => Program.Alerts.Add(a)));
@@ -91,5 +96,23 @@ namespace Phone
     sealed class AppRating : IAppRating
     {
         public void RateApp() => Program.Notify("OPEN market://details?id=com.companyname.calmeto");
+    }
+
+    /// <summary>The sign-in stand-in: Google sign-in never completes here, the shopper is not signed in.</summary>
+    sealed class GoogleSignIn : IGoogleAuthService
+    {
+        public void Autheticate(IGoogleAuthenticationDelegate googleAuthenticationDelegate) =>
+            Program.Ui.Enqueue(googleAuthenticationDelegate.OnAuthenticationCanceled);
+    }
+
+    /// <summary>The web views' cookies.</summary>
+    sealed class CookieStore : IPlatformCookieStore
+    {
+        public IEnumerable<Cookie> CurrentCookies => WebViews.Cookies.GetAllCookies().Cast<Cookie>();
+
+        public void DumpAllCookiesToLog()
+        {
+            foreach (var cookie in CurrentCookies) Console.Error.WriteLine("cookie " + cookie);
+        }
     }
 }

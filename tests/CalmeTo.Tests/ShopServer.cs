@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 
 namespace CalmeTo.Tests
@@ -13,6 +15,10 @@ namespace CalmeTo.Tests
     public sealed class ShopServer : IDisposable
     {
         readonly Process process;
+        static readonly HttpClient Http = new HttpClient();
+
+        /// <summary>The settings lines it printed (CALMETO_*), for a phone session.</summary>
+        public Dictionary<string, string> Settings { get; } = new Dictionary<string, string>();
 
         public ShopServer()
         {
@@ -28,9 +34,20 @@ namespace CalmeTo.Tests
                     throw new InvalidOperationException("the shop stand-in ended before it was ready");
                 var eq = line.IndexOf('=');
                 if (line.StartsWith("CALMETO_") && eq > 0)
+                {
+                    Settings[line.Substring(0, eq)] = line.Substring(eq + 1);
                     Environment.SetEnvironmentVariable(line.Substring(0, eq), line.Substring(eq + 1));
+                }
             }
         }
+
+        /// <summary>A test-only endpoint (/_test/sms, /_test/mails, /_test/orders): its JSON.</summary>
+        public string Get(string path) => Http.GetStringAsync(Root + path).Result;
+
+        /// <summary>A test-only call (/_test/payment/succeed-next, /_test/reset).</summary>
+        public void Post(string path) => Http.PostAsync(Root + path, null).Result.EnsureSuccessStatusCode();
+
+        string Root => new Uri(new Uri(Settings["CALMETO_API"]), "/").ToString().TrimEnd('/');
 
         public void Dispose()
         {
