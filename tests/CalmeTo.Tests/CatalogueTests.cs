@@ -9,10 +9,6 @@ using CalmeTo.Services;
 using CalmeTo.ViewModels;
 using Xunit;
 
-// The shop tests point the process-wide CALMETO_API (and the database tests XDG_DATA_HOME) at
-// their own loopback server or folder, so the test classes run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace CalmeTo.Tests
 {
     /// <summary>

@@ -6,6 +6,10 @@ using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 
+// The shop tests point the process-wide CALMETO_* settings (and the database tests XDG_DATA_HOME) at
+// their own server or folder, so the test classes run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CalmeTo.Tests
 {
     /// <summary>
