@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using CalmeTo.Models;
@@ -12,8 +13,8 @@ namespace CalmeTo.Views
     {
         /// <summary>
         /// Declared async void, so a caller cannot await it or catch what it throws. Every path
-        /// that returns normally still ends in GetSubTotal, so the totals on screen are refreshed
-        /// whether the coupon was applied, rejected or not found.
+        /// that returns normally still ends in GetSubTotal (without re-applying the coupon), so the
+        /// totals on screen are refreshed whether the coupon was applied, rejected or not found.
         /// </summary>
         public async void SetDiscountByCouponCode(string couponText)
         {
@@ -506,9 +507,8 @@ namespace CalmeTo.Views
                             // CouponCodeConditions returns "amount#..." and only the part before
                             // '#' is used as the discount.
                             var cc = CouponDis.Split('#');
-                            // The discount must be a whole number. A decimal or non-numeric first
-                            // part makes Convert.ToInt32 throw.
-                            Discount_amount = Convert.ToInt32(cc[0].ToString());
+                            // The amount is formatted "N0" (group separators, e.g. "1,000").
+                            Discount_amount = int.Parse(cc[0], NumberStyles.Number);
 
                             // A zero discount counts as "not applicable", even when the rule
                             // itself was active and in date.
@@ -673,7 +673,7 @@ namespace CalmeTo.Views
             }
             // The subtotal is recomputed after the coupon state has been settled, so it reads
             // whatever discount was stored or removed above.
-            GetSubTotal();
+            GetSubTotal(false);
         }
     }
 }

@@ -93,7 +93,7 @@ namespace CalmeTo.Views
                 VerticalOptions = LayoutOptions.Start
             };
             Grid.SetColumn(skuLabel, 1);
-            skuLabel.SetBinding(Label.TextProperty, "sku");
+            skuLabel.SetBinding(Label.TextProperty, "Sku");
 
             var titleGrid = new Grid
             {
@@ -145,9 +145,6 @@ namespace CalmeTo.Views
             // The handlers are attached to every button this template creates. They receive the
             // tapped row's button as sender, and its CommandParameter identifies the item.
             minusButton.Clicked += Minusbtn_Clicked;
-            // CommandParameter binds to "Sku" while the SKU label binds to "sku". Binding paths
-            // are case-sensitive, so the two resolve only if the item type has a property matching
-            // each spelling.
             minusButton.SetBinding(ImageButton.CommandParameterProperty, "Sku");
 
             var plusButton = new ImageButton

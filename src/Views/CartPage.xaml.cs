@@ -220,7 +220,7 @@ namespace CalmeTo.Views
                         // from the row.
                         var netprice = (price * qq);
                         // Reusing CartID makes SaveItemAsync replace the existing row instead of
-                        // adding a new one.
+                        // adding a new one; a quantity below MinSaleQty deletes it.
                         Cart cart = new Cart()
                         {
                             CartID = newid,
@@ -235,7 +235,10 @@ namespace CalmeTo.Views
                             IsTaxClass = ((uacc.taxclassid != "0") || uacc.taxclassid != "") ? uacc.taxclassid.ToString() : "0",
                             Done = false
                         };
-                        await _cartDatabase.SaveItemAsync(cart);
+                        if (qq >= Convert.ToDecimal(uacc.extension_attributes.stock_item.MinSaleQty))
+                            await _cartDatabase.SaveItemAsync(cart);
+                        else
+                            await _cartDatabase.DeleteItemAsync(cart);
                     }
                     else
                     {
@@ -444,7 +447,7 @@ namespace CalmeTo.Views
             }
         }
 
-        public async void GetSubTotal()
+        public async void GetSubTotal(bool reapplyCoupon = true)
         {
             try {
                 bool hasCart = false;
@@ -554,8 +557,10 @@ namespace CalmeTo.Views
                     {
                         string CoupnCode = Application.Current.Properties["CouponCode"].ToString();
                         // The coupon is re-applied against the current basket. That call is not
-                        // awaited, so disamount below may still hold the previously stored amount.
-                        SetDiscountByCouponCode(CoupnCode);
+                        // awaited, so disamount below may still hold the previously stored amount
+                        // until it ends by refreshing the totals.
+                        if (reapplyCoupon)
+                            SetDiscountByCouponCode(CoupnCode);
                         disamount = Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
                         Discount.Text = "৳ " + disamount.ToString();
                     }
