@@ -7,6 +7,8 @@
 //   CALMETO_SMS=http://127.0.0.1:<port>/sms/api/v3/send-sms  SMS gateway send URL
 //   CALMETO_SMTP=127.0.0.1:<smtp port>                     plain SMTP (no TLS, no login)
 //   CALMETO_PAYMENT=http://127.0.0.1:<port>/sslcommerz/     payment gateway API base
+//   CALMETO_SITE=http://127.0.0.1:<port>/                   the shop's web site (its cms pages)
+//   CALMETO_INVOICE=http://127.0.0.1:<port>/sslcommerz/     the payment gateway's invoice site
 //
 // REST (under /rest/V1/, Bearer token: the integration token of shop.json; customers/me: a customer
 // token from integration/customer/token; customers/me/password: either). A search takes Magento's
@@ -32,6 +34,8 @@
 //     next payment succeed, to success_url?tran_id=&status=VALID&val_id=&amount=&currency=
 //   GET  /sslcommerz/validator/api/validationserverAPI.php?val_id=&store_id=&store_passwd=&format=json
 //     -> {"status": "VALID", val_id, tran_id, amount, currency} or {"status": "INVALID_TRANSACTION"}
+//   GET  /sslcommerz/invoice-form?refer=   the invoice payment page for that reference (HTML)
+// Web site: GET /<cms page identifier> (shop.json "cmsPages"; / is "home") -> the page as HTML, else 404.
 //
 // Test-only:
 //   GET  /_test/sms      the SMS sent, oldest first
@@ -130,6 +134,8 @@ app.MapPost("/sslcommerz/gwprocess/v4/api.php", async (HttpRequest r) =>
 });
 app.MapGet("/sslcommerz/EasyCheckOut/{session}", (string session) => shop.Pay(session) is string url ? Results.Redirect(url) : Results.NotFound());
 app.MapGet("/sslcommerz/validator/api/validationserverAPI.php", (HttpRequest r) => Json(shop.ValidatePayment(k => r.Query[k].ToString())));
+app.MapGet("/sslcommerz/invoice-form", (string refer) => Results.Content("<html><body><h1>Invoice " + System.Net.WebUtility.HtmlEncode(refer) + "</h1></body></html>", "text/html"));
+app.MapGet("/{**page}", (string page) => shop.Page(page) is string html ? Results.Content(html, "text/html") : Results.NotFound());
 
 app.MapGet("/_test/{what}", (string what) => what is "sms" or "mails" or "orders" ? Json(shop.Recorded(what)) : Results.NotFound());
 app.MapPost("/_test/payment/succeed-next", () =>
@@ -149,5 +155,7 @@ Console.WriteLine("CALMETO_API=" + url + "/rest/");
 Console.WriteLine("CALMETO_SMS=" + url + "/sms/api/v3/send-sms");
 Console.WriteLine("CALMETO_SMTP=127.0.0.1:" + smtp.Port);
 Console.WriteLine("CALMETO_PAYMENT=" + url + "/sslcommerz/");
+Console.WriteLine("CALMETO_SITE=" + url + "/");
+Console.WriteLine("CALMETO_INVOICE=" + url + "/sslcommerz/");
 Console.WriteLine("SHOP READY");
 await app.WaitForShutdownAsync();

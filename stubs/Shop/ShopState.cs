@@ -44,7 +44,7 @@ namespace Shop
                 {
                     data[name] = new JArray();
                 }
-                foreach (var category in List("categories"))
+                foreach (var category in List("categories").Where(c => !c.ContainsKey("children")))
                 {
                     category["children"] = string.Join(",", List("categories").Where(c => (string)c["parent_id"] == (string)category["id"]).Select(c => (string)c["id"]));
                 }
@@ -180,6 +180,18 @@ namespace Shop
             {
                 var block = Find("cmsBlocks", "id", id) ?? Find("cmsBlocks", "identifier", id);
                 return block != null ? Ok(block) : Fail(404, "The CMS block with the \"" + id + "\" ID doesn't exist. Verify the ID and try again.");
+            }
+        }
+
+        /// <summary>
+        /// A page of the shop's web site (a cms page by its identifier; the site's root is "home"), as HTML.
+        /// </summary>
+        public string Page(string path)
+        {
+            lock (gate)
+            {
+                var page = Find("cmsPages", "identifier", string.IsNullOrEmpty(path?.Trim('/')) ? "home" : path.Trim('/'));
+                return page == null ? null : "<html><head><title>" + page["title"] + "</title></head><body><h1>" + page["title"] + "</h1>" + page["content"] + "</body></html>";
             }
         }
 
