@@ -130,6 +130,10 @@ namespace Phone
                     if (drawer == null) said.Add("unknown target: menu");
                     else drawer.IsPresented = true;
                     break;
+                case "open" when typeof(CalmeTo.App).Assembly.GetTypes().FirstOrDefault(t => (t.Name == rest || t.FullName == rest) && (typeof(Page).IsAssignableFrom(t) || typeof(View).IsAssignableFrom(t))) is Type type:
+                    var opened = Activator.CreateInstance(type);
+                    app.MainPage.Navigation.PushModalAsync(new NavigationPage(opened as Page ?? new ContentPage { Title = type.Name, Content = (View)opened }));
+                    break;
                 case "network" when rest == "on" || rest == "off":
                     StandIns.SetNetwork(rest == "on");
                     break;
@@ -151,6 +155,7 @@ namespace Phone
                 case "pick":
                 case "check":
                 case "scroll":
+                case "open":
                 case "network":
                     said.Add("unknown target: " + rest);
                     break;

@@ -186,6 +186,9 @@ namespace Phone
                     case WebView web:
                         Line("WebView", name, WebViews.Url(web), web);
                         break;
+                    case ProgressBar bar:
+                        Line("ProgressBar", name, (int)Math.Round(bar.Progress * 100) + "%", bar);
+                        break;
                     case Picker picker:
                         Line("Picker", name, picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : $"({picker.Title})", picker);
                         break;
