@@ -230,13 +230,13 @@ namespace CalmeTo
             }
             // getUrlpage never receives null here, so every one of these entries opens
             // ExternalLinkWebViewPage with a (title, url) pair.
-            menulist.Add(new MasterPageItem() { ItemID = 3, Title = "Delivery Location", Icon = "deliverylocation.png", TargetType = getUrlpage("Delivery Location"), args = new object[] { "Delivery Location", "https://www.shop.example/" } });
+            menulist.Add(new MasterPageItem() { ItemID = 3, Title = "Delivery Location", Icon = "deliverylocation.png", TargetType = getUrlpage("Delivery Location"), args = new object[] { "Delivery Location", AppConfiguration.SiteAddress } });
             
-            menulist.Add(new MasterPageItem() { ItemID = 4, Title = "Terms & Conditions", Icon = "termsandconditions.png", TargetType = getUrlpage("Terms & Conditions"), args = new object[] { "Terms & Conditions", "https://www.shop.example/terms-and-conditions/" } });
-            menulist.Add(new MasterPageItem() { ItemID = 5, Title = "Return & Refund Policy", Icon = "refundpolicy.png", TargetType = getUrlpage("Return & Refund Policy"), args = new object[] { "Return & Refund Policy", "https://www.shop.example/return-refund-policy" } });
-            menulist.Add(new MasterPageItem() { ItemID = 6, Title = "Privacy policy", Icon = "Privacypolicy.png", TargetType = getUrlpage("Privacy policy"), args = new object[] { "Privacy policy", "https://www.shop.example/privacy-policy-cookie-restriction-mode/" } });
-            menulist.Add(new MasterPageItem() { ItemID = 7, Title = "About Us", Icon = "aboutus2.png", TargetType = getUrlpage("About Us"), args = new object[] { "About Us", "https://www.shop.example/about-us/" } });
-            menulist.Add(new MasterPageItem() { ItemID = 8, Title = "Contact Us", Icon = "contact_us.png", TargetType = getUrlpage("Contact Us"), args = new object[] { "Contact Us", "https://www.shop.example/contact/" } });
+            menulist.Add(new MasterPageItem() { ItemID = 4, Title = "Terms & Conditions", Icon = "termsandconditions.png", TargetType = getUrlpage("Terms & Conditions"), args = new object[] { "Terms & Conditions", AppConfiguration.SiteAddress + "terms-and-conditions/" } });
+            menulist.Add(new MasterPageItem() { ItemID = 5, Title = "Return & Refund Policy", Icon = "refundpolicy.png", TargetType = getUrlpage("Return & Refund Policy"), args = new object[] { "Return & Refund Policy", AppConfiguration.SiteAddress + "return-refund-policy" } });
+            menulist.Add(new MasterPageItem() { ItemID = 6, Title = "Privacy policy", Icon = "Privacypolicy.png", TargetType = getUrlpage("Privacy policy"), args = new object[] { "Privacy policy", AppConfiguration.SiteAddress + "privacy-policy-cookie-restriction-mode/" } });
+            menulist.Add(new MasterPageItem() { ItemID = 7, Title = "About Us", Icon = "aboutus2.png", TargetType = getUrlpage("About Us"), args = new object[] { "About Us", AppConfiguration.SiteAddress + "about-us/" } });
+            menulist.Add(new MasterPageItem() { ItemID = 8, Title = "Contact Us", Icon = "contact_us.png", TargetType = getUrlpage("Contact Us"), args = new object[] { "Contact Us", AppConfiguration.SiteAddress + "contact/" } });
 
             // The list is assigned once. Items added to menulist later are not shown, because List
             // raises no change notifications.
@@ -576,7 +576,7 @@ namespace CalmeTo
         {
             await Navigation.PushModalAsync(new NavigationPage(
                         new ExternalLinkWebViewPage(@"Pay online via SSLCommerz",
-                         @"https://invoice.sslcommerz.com/invoice-form?refer=YOUR_INVOICE_REFERENCE")));
+                         AppConfiguration.InvoiceAddress + "invoice-form?refer=YOUR_INVOICE_REFERENCE")));
         }
     }
 }

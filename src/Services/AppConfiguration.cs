@@ -42,6 +42,16 @@ namespace CalmeTo.Services
         /// </summary>
         public static string PaymentApiAddress => Environment.GetEnvironmentVariable("CALMETO_PAYMENT") ?? "https://sandbox.sslcommerz.com/";
 
+        /// <summary>
+        /// The shop's web site, whose pages (delivery, terms, policies, about, contact) the menu opens.
+        /// </summary>
+        public static string SiteAddress => Environment.GetEnvironmentVariable("CALMETO_SITE") ?? "https://www.shop.example/";
+
+        /// <summary>
+        /// The payment gateway's invoice site, which the menu's Pay online opens.
+        /// </summary>
+        public static string InvoiceAddress => Environment.GetEnvironmentVariable("CALMETO_INVOICE") ?? "https://invoice.sslcommerz.com/";
+
         public const string DatabaseFilename = "CalmeTo.db3";
 
         /// <summary>

@@ -21,6 +21,15 @@ namespace CalmeTo.Views
             InitializeComponent();
             EmptyList.IsVisible = true;
         }
+
+        /// <summary>
+        /// The menu opens a category without subcategories here, with its name and id.
+        /// </summary>
+        public SearchPage(string name, string id) : this()
+        {
+            Title = name;
+        }
+
         protected override void OnAppearing()
         {
             base.OnAppearing();
