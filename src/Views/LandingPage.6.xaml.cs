@@ -126,8 +126,8 @@ namespace CalmeTo.Views
                 };
                 Grid.SetColumn(actualPriceLabel, 0);
                 // Shows the regular price struck through, beside the special price, only for items
-                // with a special price.
-                actualPriceLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasSpecialPrice"));
+                // with an active special price (HasSpecialPrice holds it, else "").
+                actualPriceLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasSpecialPrice", converter: (IValueConverter)FindResource("TextToBoolConverter")));
                 actualPriceLabel.Style = (Style)FindResource("MediumLabelStyle");
                 actualPriceLabel.SetBinding(Label.TextProperty, new Binding("price", stringFormat: "৳ {0:F2}"));
                 actualPriceLabel.TextDecorations = TextDecorations.Strikethrough;
@@ -140,7 +140,7 @@ namespace CalmeTo.Views
                     HorizontalOptions = LayoutOptions.Start
                 };
                 Grid.SetColumn(specialPriceLabel, 0);
-                specialPriceLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasSpecialPrice"));
+                specialPriceLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasSpecialPrice", converter: (IValueConverter)FindResource("TextToBoolConverter")));
                 specialPriceLabel.Style = (Style)FindResource("LargeLabelStyle");
                 specialPriceLabel.SetBinding(Label.TextProperty, new Binding("specialPrice", stringFormat: "৳ {0:F2}"));
                 specialPriceLabel.TextColor = Color.Red;

@@ -115,7 +115,7 @@ namespace CalmeTo.Views
             // The old price and the special price both switch on HasSpecialPrice and share column
             // 0 with priceLabel. Which price shows depends on HideItemPrice and HasSpecialPrice
             // being set so that these labels don't draw on top of each other.
-            oldPriceLabel.SetBinding(VisualElement.IsVisibleProperty, "HasSpecialPrice");
+            oldPriceLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasSpecialPrice", converter: (IValueConverter)FindResource("TextToBoolConverter")));
             // This label binds to the same "price" property as priceLabel and uses the same
             // format, so when a special price applies the regular price shows struck through.
             oldPriceLabel.SetBinding(Label.TextProperty, "price", stringFormat: "৳ {0:F2}");
@@ -131,7 +131,7 @@ namespace CalmeTo.Views
                 TextColor = Color.Red,
                 VerticalOptions = LayoutOptions.End
             };
-            specialPriceLabel.SetBinding(VisualElement.IsVisibleProperty, "HasSpecialPrice");
+            specialPriceLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasSpecialPrice", converter: (IValueConverter)FindResource("TextToBoolConverter")));
             specialPriceLabel.SetBinding(Label.TextProperty, "specialPrice", stringFormat: "৳ {0:F2}");
             Grid.SetColumn(specialPriceLabel, 0);
             priceGrid.Children.Add(specialPriceLabel);
