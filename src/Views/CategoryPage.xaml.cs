@@ -161,8 +161,11 @@ namespace CalmeTo.Views
         {
             try
             {
-                // A cleared selection makes this null, which is still passed on to ItemDetailPage.
+                // The selection is cleared at once, so the same product can be tapped again on
+                // return; the clearing itself (null) opens nothing.
                 var contact = e.CurrentSelection.FirstOrDefault() as Products;
+                if (contact == null) return;
+                ItemsCollectionView.SelectedItem = null;
 
                 ItemDetailPage oSlideMenuPage = new ItemDetailPage(e.CurrentSelection.FirstOrDefault() as Products);
                 await Navigation.PushAsync(oSlideMenuPage);

@@ -164,6 +164,9 @@ namespace CalmeTo.Views
             try
             {
                 var item = e.CurrentSelection.FirstOrDefault();
+                // Cleared at once, so the same product can be tapped again on return.
+                if (item == null) return;
+                ItemsCollectionView.SelectedItem = null;
                 ItemDetailPage mynextpage = new ItemDetailPage(e.CurrentSelection.FirstOrDefault() as Products);
                 await Navigation.PushAsync(mynextpage);
             }

@@ -158,6 +158,9 @@ namespace CalmeTo.Views
             try
             {
                 var cc = e.CurrentSelection.FirstOrDefault();
+                // Cleared at once, so the same product can be tapped again on return.
+                if (cc == null) return;
+                ItemsCollectionView.SelectedItem = null;
                 ItemDetailPage s = new ItemDetailPage(e.CurrentSelection.FirstOrDefault() as Products);
 
                 await Navigation.PushAsync(s);
