@@ -94,6 +94,7 @@ namespace CalmeTo.Views
                             }
                             else
                             {
+                                ItemsCollectionView.ItemsSource = productlist;
                                 activityin.IsVisible = false;
                                 activityin.IsRunning = false;
                                 EmptyList.IsVisible = true;
@@ -217,9 +218,11 @@ namespace CalmeTo.Views
         {
             try
             {
-                // This handler also fires when the selection is cleared. In that case item is null
-                // and ItemDetailPage receives null.
+                // The selection is cleared at once, so the same product can be tapped again on
+                // return; the clearing itself (null) opens nothing.
                 var item = e.CurrentSelection.FirstOrDefault();
+                if (item == null) return;
+                ItemsCollectionView.SelectedItem = null;
                 await Navigation.PushAsync(new ItemDetailPage(item as Models.Products));
             }
             catch (Exception ex)
