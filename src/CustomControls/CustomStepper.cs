@@ -124,6 +124,8 @@ namespace CalmeTo.CustomControls
                 string skustr = sku;
 
                 ProductCart productCart = await _apiCategory.GetItemBySkuAsync(skustr);
+                // While a special price is active it is the product's price below.
+                if (!string.IsNullOrEmpty(productCart.HasSpecialPrice)) productCart.price = Convert.ToDecimal(productCart.specialPrice);
 
                 string t_qty = "";
                 string t_value = "";
@@ -386,6 +388,8 @@ namespace CalmeTo.CustomControls
                 {
 
                     ProductCart productCart = await _apiCategory.GetItemBySkuAsync(skustr);
+                    // While a special price is active it is the product's price below.
+                    if (!string.IsNullOrEmpty(productCart.HasSpecialPrice)) productCart.price = Convert.ToDecimal(productCart.specialPrice);
 
                     string t_qty = "";
                     string t_value = "";
@@ -432,9 +436,8 @@ namespace CalmeTo.CustomControls
 
                         var stockqty = (await _apiCategory.GetItemStockAsync(skustr));
 
-                        // Text is compared with MaxSaleQty after the increment, so going over the
-                        // limit shows the snackbar but leaves Stepper and Text at the raised
-                        // value.
+                        // Text is compared with MaxSaleQty after the increment; going over the
+                        // limit shows the snackbar and steps Stepper and Text back.
                         if (Convert.ToDouble(Text) <= stockqty.MaxSaleQty)
                         {
                             MinusBtn.IsVisible = true;
@@ -533,7 +536,7 @@ namespace CalmeTo.CustomControls
                                         Done = true,
                                         CategoryIds = cat_id,
                                     };
-                                    _cartDatabase.SaveItemAsync(objcart);
+                                    await _cartDatabase.SaveItemAsync(objcart);
 
                                     if (Device.RuntimePlatform == "Android")
                                     {
@@ -548,9 +551,8 @@ namespace CalmeTo.CustomControls
                                         DependencyService.Get<ISnackbar>().ShowSnackbarShort(productCart.name + " Product add successfully.");
                                     }
                                 }
-                                // The badge shows this.qty, which on a first insert is still the
-                                // field's previous value and not the quantity just saved.
-                                DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, 1, string.Format("{0}", qty), Color.Red, Color.White);
+                                // The badge shows the cart's row count, the new row included.
+                                DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, 1, string.Format("{0}", (await _cartDatabase.GetItemsAsync()).Count), Color.Red, Color.White);
                             }
                             catch (Exception excart)
                             {
@@ -559,6 +561,7 @@ namespace CalmeTo.CustomControls
                         }
                         else
                         {
+                            Text = System.Convert.ToString(Stepper -= productCart.extension_attributes.stock_item.MinSaleQty);
                             DependencyService.Get<ISnackbar>().ShowSnackbar("The maximum you may purchase is " + stockqty.MaxSaleQty.ToString() + ".",
                                                 2000, "Cart", (obj) =>
                                                 {

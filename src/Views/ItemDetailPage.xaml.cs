@@ -50,7 +50,7 @@ namespace CalmeTo.Views
         public int newid;
         public string catsid;
 
-        protected async void OnAppearing()
+        protected override async void OnAppearing()
         {            
             base.OnAppearing();            
             GetTotalCart();            
@@ -62,12 +62,10 @@ namespace CalmeTo.Views
            
             if (allanpro.Count > 0)
             {
-                // For every cart row this adds the running index to qty. For 3 rows that is 1+2+3
-                // = 6, added on top of whatever qty already holds from earlier calls or button
-                // handlers.
+                // After the loop qty equals the number of cart rows; for 3 rows the badge shows 3.
                 for (int i = 1; i <= allanpro.Count; i++)
                 {
-                    qty = qty + i;
+                    qty = i;
                 }
 
                 if (!string.IsNullOrEmpty(qty.ToString()))
@@ -100,6 +98,8 @@ namespace CalmeTo.Views
                     // The price, tier and minimum sale quantity are fetched fresh from the API on
                     // every tap, so a price change on the server takes effect at the next tap.
                     var uacc = await _apiCategory.GetItemBySkuAsync(skustr);
+                    // While a special price is active it is the product's price below.
+                    if (!string.IsNullOrEmpty(uacc.HasSpecialPrice)) uacc.price = Convert.ToDecimal(uacc.specialPrice);
 
                     string tiervalue, tierqty;
                     tierqty = "";
@@ -146,10 +146,10 @@ namespace CalmeTo.Views
                             catsid = item2.CategoryIds;
                         }
 
-                        // Above one, the quantity drops by exactly one and the row is kept. At one
-                        // or below, the item's minimum sale quantity is taken off instead, and the
-                        // row may be removed.
-                        if (qty > 1)
+                        // Above the minimum sale quantity, the quantity drops by exactly one and the
+                        // row is kept. At the minimum or below, the minimum is taken off instead,
+                        // and the row may be removed.
+                        if (qty > Convert.ToDecimal(uacc.extension_attributes.stock_item.MinSaleQty))
                         {
                             decimal qt = (qty - 1);
                             // The label is updated before the database write, so it shows the new
@@ -279,6 +279,8 @@ namespace CalmeTo.Views
                 if (stockItem == true)
                 {
                     var uacc = await _apiCategory.GetItemBySkuAsync(skustr);
+                    // While a special price is active it is the product's price below.
+                    if (!string.IsNullOrEmpty(uacc.HasSpecialPrice)) uacc.price = Convert.ToDecimal(uacc.specialPrice);
 
                     string tiervalue, tierqty;
                     tierqty = "";
@@ -420,6 +422,7 @@ namespace CalmeTo.Views
                             CategoryIds = cat_id
                         };
                         _cartDatabase.SaveItemAsync(NewCatItem);
+                        StrQuantityCount.Text = NewCatItem.Quantity.ToString();
                         DependencyService.Get<IMessage>().LongAlert(uacc.name + " Product add successfully.");
                     }
                 }
