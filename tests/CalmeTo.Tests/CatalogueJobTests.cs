@@ -32,7 +32,7 @@ namespace CalmeTo.Tests
             Assert.Contains("ToolbarItem [ShoppingBag] Item 1 (1)", Until(phone, "tap plus.png", "(1)"));
             Assert.Contains("(SearchPage)", phone.Send("tap Search"));
             phone.Send("back");
-            Assert.Contains("Row [CateogryList] Miniket Rice 5kg | ৳ 450.00 | 1", Until(phone, "tap ShoppingBag", "Miniket"));
+            Assert.Contains("Row [CateogryList] Miniket Rice 5kg | 1001 | ৳ 450.00 | 1", Until(phone, "tap ShoppingBag", "Miniket"));
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace CalmeTo.Tests
             Until(phone, "tap Plusbtn", "Product add successfully.");
             Until(phone, "tap Plusbtn", "Product add successfully.");
             var cart = Until(phone, "tap ShoppingBag", "Soybean");
-            Assert.Contains("Row [CateogryList] Soybean Oil 1L | ৳ 350.00 | 2\n", cart);
+            Assert.Contains("Row [CateogryList] Soybean Oil 1L | 1003 | ৳ 350.00 | 2\n", cart);
             Assert.DoesNotContain("Butter Biscuits", cart);
         }
 
@@ -87,7 +87,7 @@ namespace CalmeTo.Tests
                 Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | " + i + " |", Until(phone, "tap plus.png", "Product add successfully."));
             var refused = Until(phone, "tap plus.png", "The maximum you may purchase is 5.");
             Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 5 |", refused);
-            Assert.Contains("Row [CateogryList] Miniket Rice 5kg | ৳ 2150.00 | 5\n", Until(phone, "tap Cart", "Miniket"));
+            Assert.Contains("Row [CateogryList] Miniket Rice 5kg | 1001 | ৳ 2150.00 | 5\n", Until(phone, "tap Cart", "Miniket"));
             phone.Send("back");
 
             Assert.Contains("SNACKBAR: Successfully added to your wish list.", Until(phone, "tap wishlist_1.png", "wish list."));
