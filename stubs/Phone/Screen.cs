@@ -202,6 +202,8 @@ namespace Phone
                         if (string.IsNullOrEmpty(text)) break;
                         if (rowTexts != null) { rowTexts.Add(text); texts.Add(text); }
                         else Line(Kind(label), name, text, label);
+                        foreach (var span in label.FormattedText?.Spans.Where(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? Enumerable.Empty<Span>())
+                            Target(() => { foreach (var tap in span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(label); }, span.Text);
                         break;
                     case InputView input:
                         var shown = string.IsNullOrEmpty(input.Text) ? (string.IsNullOrEmpty(input.Placeholder) ? "" : $"({input.Placeholder})")
