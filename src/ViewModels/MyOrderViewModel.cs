@@ -64,16 +64,14 @@ namespace CalmeTo.ViewModels
                         cusEmail = Application.Current.Properties["UserEmail"].ToString();
                     }
                     int page;
-                    // Both branches compute the same value, Items.Count / PageSize. After one full
-                    // page that is 10/10 = 1, the page DownloadDataAsync already fetched, so the
-                    // same orders can be added twice.
+                    // The page after the ones already shown (pages start at 1): 10 shown gives 2.
                     if (Items.Count > PageSize)
                     {
-                        page = (Items.Count / PageSize);
+                        page = (Items.Count / PageSize) + 1;
                     }
                     else
                     {
-                        page = (Items.Count / PageSize);
+                        page = (Items.Count / PageSize) + 1;
                     }
                     var items = await _dataServiceAPI.GetCustomersOrderAsync(cusEmail, page, PageSize);
                     // An empty page sets IsNotFound even if earlier pages were loaded.
@@ -118,9 +116,11 @@ namespace CalmeTo.ViewModels
                     }
 
                     IsBusy = false;
-                    return items;
+                    // The rows are added above; the collection appends what is returned.
+                    return new MyOrders[0];
                 },
-                OnCanLoadMore = () => Items.Count < PageSize
+                // Only a full last page can have more after it.
+                OnCanLoadMore = () => Items.Count % PageSize == 0
             };
 
             // Not awaited, so the IsBusy = false below runs before any orders arrive.

@@ -242,8 +242,11 @@ namespace CalmeTo.Views
                                         var items = await _cartDatabase.GetItemsAsync();
                                         if (items.Count > 0)
                                         {
+                                            totalItems = items.Count;
+                                            totalQty = 0;
                                             foreach (var item in items)
                                             {
+                                                totalQty += item.Quantity;
                                                 #region 
                                                 CartName = item.Name.ToString();
                                                 CartPrice = (item.Quantity.ToString() == "0.5"

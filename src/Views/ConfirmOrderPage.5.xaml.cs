@@ -330,7 +330,7 @@ namespace CalmeTo.Views
             {
                 CommandParameter = "https://larkspur-market.example/terms-and-conditions"
             };
-            termsTap.SetBinding(TapGestureRecognizer.CommandProperty, "TapCommand");
+            termsTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("TapCommand", source: this));
             termsLink.GestureRecognizers.Add(termsTap);
 
             var termsLabel = new Label

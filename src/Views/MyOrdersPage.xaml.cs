@@ -54,8 +54,9 @@ namespace CalmeTo.Views
                     // would stack a second copy.
                     await Navigation.PopModalAsync();
                     // Re-opening the page builds a fresh view model, so the list reloads and the
-                    // cancelled order shows its new status instead of the stale row.
-                    await Navigation.PushModalAsync(new NavigationPage(new MyOrdersPage()));
+                    // cancelled order shows its new status instead of the stale row. The popped page
+                    // has left the app, so the app's navigation opens it.
+                    await Application.Current.MainPage.Navigation.PushModalAsync(new NavigationPage(new MyOrdersPage()));
                 }
                 else
                 {

@@ -141,14 +141,19 @@ namespace CalmeTo.Views
                         System.Console.WriteLine("\r\n === Authorized run in Webview === \r\n");
                         RunMeWhenWebViewIsDoneNavigating();
                         e.Cancel = true;
+                        Navigation.PushModalAsync(new NavigationPage(new PaymentSuccessView("Payment Success")));
                     }
                     else if (e.Url.StartsWith("https://shop.example/SSLRedirectLink/Failed.php"))
                     {
                         System.Console.WriteLine("\r\n === Webview : Success === \r\n");
+                        e.Cancel = true;
+                        Navigation.PushModalAsync(new NavigationPage(new PaymentSuccessView("Payment Failed")));
                     }
                     else if (e.Url.StartsWith("https://shop.example/SSLRedirectLink/Cancel.php"))
                     {
                         System.Console.WriteLine("\r\n === Webview : Success === \r\n");
+                        e.Cancel = true;
+                        Navigation.PushModalAsync(new NavigationPage(new PaymentSuccessView("Payment Cancel")));
                     }
                 };
 

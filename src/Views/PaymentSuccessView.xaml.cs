@@ -26,6 +26,7 @@ namespace CalmeTo.Views
             }
             else if (message.ToString() == "Payment Failed")
             {
+                CancelOrderPayment();
                 btnVisaCard.IsVisible = false;
                 lblStatus.Text = "Payment failed.";
             }
