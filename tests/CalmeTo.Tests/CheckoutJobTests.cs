@@ -1,0 +1,162 @@
+using System.Linq;
+using CalmeTo.Services;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CalmeTo.Tests
+{
+    /// <summary>Issue 10: checkout, online payment and my orders, run through the phone against the shop stand-in.</summary>
+    public class CheckoutJobTests
+    {
+        /// <summary>E-mail login as the seed customer (saves the customer and the address), then home.</summary>
+        static void SignIn(PhoneSession phone)
+        {
+            phone.Send("menu");
+            phone.Send("tap Log in");
+            phone.Send("tap btnOtherLogin");
+            phone.Wait("Login to Welletor");
+            phone.Send("type Username rahim@example.com");
+            phone.Send("type Password Rahim1234");
+            phone.Send("tap BtnLoginSubmit");
+            phone.Wait("Popular Items");
+        }
+
+        /// <summary>Signed in, the rice (450) in the cart, on the confirm page with the method picked and the terms ticked.</summary>
+        static string ToConfirmOrder(PhoneSession phone, string method)
+        {
+            SignIn(phone);
+            phone.Send("tap plus.png");
+            phone.Send("tap ShoppingBag");
+            phone.Wait("Your Basket");
+            phone.Send("tap Place Order");
+            var confirm = phone.Wait("Payment Mode");
+            phone.Send("pick RbnPaymentMethod " + method);
+            phone.Send("check chkAgreed");
+            return confirm;
+        }
+
+        static JObject Order(ShopServer shop, string incrementId) =>
+            JArray.Parse(shop.Get("/_test/orders")).Cast<JObject>().Single(o => (string)o["increment_id"] == incrementId);
+
+        [Fact]
+        public void CashOnDeliveryPostsTheOrderTextsAndMailsTheShopperEmptiesTheCartAndGoesHome()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            var confirm = ToConfirmOrder(phone, "Cash On Delivery");
+            Assert.Contains("Label [Deliveryfee] ৳ 60", confirm);
+            Assert.Contains("Label [Totalfee] ৳ 510", confirm);
+            Assert.Contains("Label [AddressLabel] House 12, Road 5, Dhanmondi, Dhaka", confirm);
+            Assert.Contains("BROWSER https://larkspur-market.example/terms-and-conditions", phone.Send("tap Terms & Conditions"));
+
+            phone.Send("tap Place Order");
+            Assert.Contains("Label [OrderNumber] 000000001", phone.Wait("Continue Shopping"));
+            var order = Order(shop, "000000001");
+            Assert.Equal("cashondelivery", (string)order["payment"]["method"]);
+            Assert.Equal(510m, (decimal)order["grand_total"]);
+            Assert.Equal(60m, (decimal)order["shipping_amount"]);
+            Assert.Equal(1, (int)order["total_item_count"]);
+            Assert.Equal(1m, (decimal)order["total_qty_ordered"]);
+            Assert.Equal("1001", (string)order["items"].Single()["sku"]);
+            Assert.Equal("House 12, Road 5, Dhanmondi", (string)order["billing_address"]["street"].Single());
+            var sms = (JObject)JArray.Parse(shop.Get("/_test/sms")).Single();
+            Assert.Equal("8801711000000", (string)sms["msisdn"]);
+            Assert.Contains("OrderID is:000000001.", (string)sms["sms"]);
+            var mail = (JObject)JArray.Parse(shop.Get("/_test/mails")).Single();
+            Assert.Contains("rahim@example.com", mail["to"].Select(t => (string)t));
+            Assert.Contains("#000000001", (string)mail["body"]);
+
+            phone.Send("tap Continue Shopping");
+            phone.Wait("Popular Items");
+            phone.Send("tap ShoppingBag");
+            var cart = phone.Wait("Your Basket");
+            Assert.DoesNotContain("Row [CateogryList]", cart);
+            Assert.Contains("Label [Subtotal] ৳ 0", cart);
+        }
+
+        [Fact]
+        public void WithoutAMethodOrTheTermsOrSigningInNoOrderIsPlaced()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            phone.Send("tap plus.png");
+            phone.Send("tap ShoppingBag");
+            phone.Wait("Your Basket");
+            phone.Send("tap Place Order");
+            phone.Wait("Payment Mode");
+            Assert.Contains("ALERT: Alert | Please choose your payment method. | OK", phone.Send("tap Place Order"));
+            phone.Send("answer OK");
+            phone.Send("pick RbnPaymentMethod Cash On Delivery");
+            Assert.Contains("ALERT: Alert | Please read Terms & Conditions and check the box. | OK", phone.Send("tap Place Order"));
+            phone.Send("answer OK");
+            phone.Send("check chkAgreed");
+            phone.Send("tap Place Order");
+            Assert.Contains("(MobileLogin)", phone.Wait("Mobile Login"));
+            Assert.Equal("[]", shop.Get("/_test/orders"));
+        }
+
+        [Fact]
+        public void AnUnpaidOnlinePaymentShowsTheFailureAndCancelsTheOrder()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            ToConfirmOrder(phone, "SSLCommerz Payment Gateway");
+            phone.Send("tap Place Order");
+            Assert.Contains("Label [lblStatus] Payment failed.", phone.Wait("Payment Status"));
+            var order = Order(shop, "000000001");
+            Assert.Equal("Pay via SSLCommerz", (string)order["payment"]["method"]);
+            Assert.Equal("canceled", (string)order["status"]);
+        }
+
+        [Fact]
+        public void APaidOnlinePaymentIsRecordedAndBackOnTheGatewayPageCancelsTheOrderWhenConfirmed()
+        {
+            using var shop = new ShopServer();
+            shop.Post("/_test/payment/succeed-next");
+            using var phone = new PhoneSession(shop.Settings);
+            ToConfirmOrder(phone, "SSLCommerz Payment Gateway");
+            phone.Send("tap Place Order");
+            Assert.Contains("Label [lblStatus] Online payment successfully done.", phone.Wait("Payment Status"));
+            Assert.Equal("pending", (string)Order(shop, "000000001")["status"]);
+
+            Assert.Contains("(PaymentGateWayView)", phone.Send("back"));
+            Assert.Contains("ALERT: Alert! | Do you really want to cancel your order payments? | Yes, No", phone.Send("tap ImgBack"));
+            phone.Send("answer Yes");
+            Assert.Contains("Label [lblStatus] Your online payment has been cancel.", phone.Wait("has been cancel"));
+            Assert.Equal("canceled", (string)Order(shop, "000000001")["status"]);
+        }
+
+        [Fact]
+        public void MyOrdersListsNewestFirstLoadsTheNextPageOnScrollOpensADetailAndCancels()
+        {
+            using var shop = new ShopServer();
+            var api = new DataServiceAPI();
+            for (int i = 1; i <= 12; i++)
+                api.PostCustomersOrderAsync("{'entity': {'customer_email': 'rahim@example.com', 'grand_total': " + (100 + i)
+                    + ", 'items': [{'sku': '1005', 'name': 'Sugar 1kg', 'base_price': 130, 'qty_ordered': " + i + "}]}}").Wait();
+            using var phone = new PhoneSession(shop.Settings);
+            SignIn(phone);
+            phone.Send("menu");
+            phone.Send("tap Orders");
+            var rows = phone.Wait("OrderID").Split('\n').Where(l => l.StartsWith("Row [CateogryList]")).ToList();
+            Assert.Equal(10, rows.Count);
+            Assert.StartsWith("Row [CateogryList] OrderID: #000000012 | Status: pending", rows[0]);
+            rows = phone.Send("scroll CateogryList").Split('\n').Where(l => l.StartsWith("Row [CateogryList]")).ToList();
+            Assert.Equal(12, rows.Count);
+            Assert.Equal(12, rows.Distinct().Count());
+
+            phone.Send("tap OrderID: #000000002");
+            var detail = phone.Wait("Quantity");
+            Assert.Contains("Label [OrderID] 000000002", detail);
+            Assert.Contains("Label [] ৳ 102", detail);
+            Assert.Contains("Row [CateogryList] Sugar 1kg | ৳ 130.00 | Quantity: 2.00", detail);
+            phone.Send("tap ImgBack");
+
+            phone.Send("tap Cancel");
+            var list = phone.Wait("Status: canceled");
+            Assert.StartsWith("Row [CateogryList] OrderID: #000000012 | Status: canceled", list.Split('\n').First(l => l.StartsWith("Row [")));
+            Assert.Equal(9, list.Split('\n').Count(l => l == "Button [Cancel] Cancel"));
+            Assert.Equal("canceled", (string)Order(shop, "000000012")["status"]);
+        }
+    }
+}
