@@ -59,6 +59,7 @@ namespace Phone
             try
             {
                 app = LoadApplication();
+                Screen.Watch(app);
                 app.SendStart();
             }
             catch (Exception e) { Crash(e); }

@@ -33,7 +33,6 @@ namespace Phone
     static class Screen
     {
         static List<Page> shown = new List<Page>();
-        static Page lastMainPage;
 
         /// <summary>The page on top: the last modal page, else the app's MainPage.</summary>
         public static Page Root(Application app)
@@ -63,15 +62,16 @@ namespace Phone
             else AddShown((page as IPageContainer<Page>)?.CurrentPage, into);
         }
 
+        /// <summary>A new MainPage replaces the whole window, modal pages included, as it is set (a modal pushed after it stays).</summary>
+        public static void Watch(Application app) => app.PropertyChanging += (_, e) =>
+        {
+            if (e.PropertyName == nameof(Application.MainPage))
+                for (int n = app.MainPage.Navigation.ModalStack.Count; n > 0; n--) app.MainPage.Navigation.PopModalAsync(false);
+        };
+
         /// <summary>Sends Disappearing and Appearing as the shown pages changed; true if they did.</summary>
         public static bool Sync(Application app)
         {
-            if (app.MainPage != lastMainPage)
-            {
-                // A new MainPage replaces the whole window, modal pages included.
-                lastMainPage = app.MainPage;
-                for (int n = app.MainPage.Navigation.ModalStack.Count; n > 0; n--) app.MainPage.Navigation.PopModalAsync(false);
-            }
             var now = new List<Page>();
             AddShown(Root(app), now);
             bool changed = !now.SequenceEqual(shown);
