@@ -523,7 +523,7 @@ namespace CalmeTo
 
             finally
             {
-                if (Application.Current.Properties.ContainsKey("IsAuthenticate"))
+                if (logOut && Application.Current.Properties.ContainsKey("IsAuthenticate"))
                 {
                     Application.Current.Properties.Remove("IsAuthenticate");
                     Application.Current.Properties.Remove("UserName");

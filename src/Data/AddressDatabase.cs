@@ -60,7 +60,7 @@ namespace CalmeTo.Data
 
         public async Task<List<CustomerAddresss>> GetItemsByCustomerIDAsync(int CustomerID)
         {
-            return await Database.QueryAsync<CustomerAddresss>("SELECT * FROM [CustomerAddresss] WHERE ID =" +CustomerID.ToString() );
+            return await Database.QueryAsync<CustomerAddresss>("SELECT * FROM [CustomerAddresss] WHERE CustomerID =" +CustomerID.ToString() );
 
         }
 

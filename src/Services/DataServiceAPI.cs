@@ -278,13 +278,17 @@ namespace CalmeTo.Services
         #region Customers
 
         /// <summary>
-        /// The customer's token. Wrong credentials give a message body, which fails to read as a
-        /// token and throws.
+        /// The customer's token. Wrong credentials throw with the shop's message.
         /// </summary>
         public async Task<string> LoginAsync(string user, string password)
         {
             var login = JsonConvert.SerializeObject(new Login { username = user, password = password });
-            return JsonConvert.DeserializeObject<string>(await SendAsync(HttpMethod.Post, "V1/integration/customer/token", login).ConfigureAwait(false));
+            var answer = JToken.Parse(await SendAsync(HttpMethod.Post, "V1/integration/customer/token", login).ConfigureAwait(false));
+            if (answer.Type != JTokenType.String)
+            {
+                throw new Exception((string)answer["message"]);
+            }
+            return (string)answer;
         }
 
         /// <summary>

@@ -8,10 +8,10 @@ namespace CalmeTo.Services
         public const string AppName = "CalmeTo";
 
         public const string AndroidClientId = "YOUR_ANDROID_GOOGLE_CLIENT_ID";
-        public const string AndroidRedirectUrl = "com.googleusercontent.apps.YOUR_ANDROID_GOOGLE_CLIENT_ID:/oauth2redirect";
+        public const string AndroidRedirectUrl = "com.googleusercontent.apps.your-android-google-client-id:/oauth2redirect";
 
         public const string iOSClientId = "YOUR_IOS_GOOGLE_CLIENT_ID";
-        public const string iOSRedirectUrl = "com.googleusercontent.apps.YOUR_IOS_GOOGLE_CLIENT_ID:/oauth2redirect";
+        public const string iOSRedirectUrl = "com.googleusercontent.apps.your-ios-google-client-id:/oauth2redirect";
 
         public const string Scope = "email profile";
         public const string AuthorizeUrl = "https://accounts.google.com/o/oauth2/auth";

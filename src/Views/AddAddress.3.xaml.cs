@@ -415,8 +415,8 @@ namespace CalmeTo.Views
                                     {
                                         Application.Current.MainPage = new MainPage();
                                         mainPage.IsPresented = false;
-                                        Application.Current.Properties.Remove("ConfirmOrder");
-                                        await Navigation.PushModalAsync(new NavigationPage(new ConfirmOrderPage()));
+                                        Application.Current.Properties.Remove("from_page");
+                                        await Application.Current.MainPage.Navigation.PushModalAsync(new NavigationPage(new ConfirmOrderPage()));
                                         return;
                                        
                                     }
@@ -424,7 +424,7 @@ namespace CalmeTo.Views
                                     {
                                         Application.Current.MainPage = new MainPage();
                                         mainPage.IsPresented = true;
-                                        await Navigation.PushModalAsync(new NavigationPage(new ProfilePage()));
+                                        await Application.Current.MainPage.Navigation.PushModalAsync(new NavigationPage(new ProfilePage()));
                                         return;
                                     }
                                 }

@@ -75,7 +75,10 @@ namespace CalmeTo.Views
                             ["currentPassword"] = OldPassword.Text.Trim(),
                             ["newPassword"] = NewPassword.Text.Trim()
                         };
-                        await _apiCategory.PutCustomersPasswordAsync(contentCustomerPassword.ToString(), cusmoter_id);
+                        if (!await _apiCategory.PutCustomersPasswordAsync(contentCustomerPassword.ToString(), cusmoter_id))
+                        {
+                            await DisplayAlert("Alert", "Email or old password not correct.", "OK");
+                        }
                     }
                     else
                     {
