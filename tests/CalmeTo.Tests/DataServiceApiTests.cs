@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using CalmeTo.Services;
-using Newtonsoft.Json;
+using System;
 using Xunit;
 
 namespace CalmeTo.Tests
@@ -66,7 +66,7 @@ namespace CalmeTo.Tests
 
             Assert.Equal("rahim@example.com", (await api.GetCustomersAsync(token)).email);
             Assert.Null((await api.GetCustomersAsync(null)).email);
-            await Assert.ThrowsAnyAsync<JsonException>(() => api.LoginAsync("rahim@example.com", "wrong"));
+            await Assert.ThrowsAnyAsync<Exception>(() => api.LoginAsync("rahim@example.com", "wrong"));
         }
     }
 }

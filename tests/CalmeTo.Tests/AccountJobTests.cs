@@ -1,0 +1,231 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using CalmeTo.Data;
+using CalmeTo.Models;
+using CalmeTo.Services;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CalmeTo.Tests
+{
+    /// <summary>Issue 11: sign-in, profile, logout and address jobs through the phone.</summary>
+    public class AccountJobTests
+    {
+        static string OpenEmailLogin(PhoneSession phone)
+        {
+            phone.Send("menu");
+            phone.Send("tap LoginBtn");
+            phone.Send("tap btnOtherLogin");
+            return phone.Wait("Login to Basket");
+        }
+
+        static string SignInByEmail(PhoneSession phone, string password = "Rahim1234")
+        {
+            OpenEmailLogin(phone);
+            phone.Send("type Username rahim@example.com");
+            phone.Send("type Password " + password);
+            phone.Send("tap BtnLoginSubmit");
+            return phone.Send("menu");
+        }
+
+        static string SignInByMobile(ShopServer shop, PhoneSession phone)
+        {
+            phone.Send("menu");
+            phone.Send("tap LoginBtn");
+            phone.Send("type MobileNumber 01711222333");
+            phone.Send("tap BtnLoginSubmit");
+            phone.Wait("Verify");
+            phone.Send("type OTPCode " + Regex.Match(shop.Get("/_test/sms"), @"PIN is (\d+)").Groups[1].Value);
+            return phone.Send("tap BtnVerify");
+        }
+
+        [Fact]
+        public void MobileLoginSendsTheCodeBySmsAndOnlyThatCodeSignsTheNumberIn()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            phone.Send("menu");
+            phone.Send("tap LoginBtn");
+            phone.Send("type MobileNumber 0171122");
+            Assert.Contains("ALERT: Alert | Please enter your mobile number.", phone.Send("tap BtnLoginSubmit"));
+            phone.Send("answer Ok");
+            phone.Send("type MobileNumber 01711222333");
+            Assert.Contains("Sent to 8801711222333", phone.Send("tap BtnLoginSubmit"));
+            var sms = JArray.Parse(shop.Get("/_test/sms")).Single();
+            Assert.Equal("8801711222333", (string)sms["msisdn"]);
+
+            phone.Send("type OTPCode 0000");
+            Assert.Contains("ALERT: Alert | The code is not correct.", phone.Send("tap BtnVerify"));
+            phone.Send("answer Ok");
+            phone.Send("type OTPCode " + Regex.Match((string)sms["sms"], @"PIN is (\d{4})-").Groups[1].Value);
+            var drawer = phone.Send("tap BtnVerify");
+            foreach (var line in new[] { "Label [UserName] 8801711222333", "Button [OrdersBtn] Orders", "Button [ProfileBtn] Profiles", "Button [LogOutBtn] Logout" })
+                Assert.Contains(line, drawer);
+        }
+
+        [Fact]
+        public void EmailLoginRefusesAWrongPasswordThenSavesTheCustomersAddressAndShowsTheirName()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            OpenEmailLogin(phone);
+            phone.Send("type Username rahim@example.com");
+            phone.Send("type Password Wrong1234");
+            Assert.Contains("TOAST: Error:The account sign-in was incorrect", phone.Send("tap BtnLoginSubmit"));
+
+            phone.Send("type Password Rahim1234");
+            phone.Send("tap BtnLoginSubmit");
+            Assert.Contains("Label [UserName] Rahim", phone.Send("menu"));
+            phone.Send("tap ProfileBtn");
+            phone.Wait("Dhanmondi");
+            Assert.Single(Regex.Matches(phone.Send("tap btnAddressChange"), @"Row \[ItemsListView\] House 12, Road 5, Dhanmondi"));
+        }
+
+        [Fact]
+        public async Task AddressesAreFoundByTheirCustomer()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "calmeto-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+            var db = new AddressDatabase();
+            await Task.Delay(500);
+
+            await db.SaveItemAsync(new CustomerAddresss { CustomerID = 7, Street = "Road 1" });
+            await db.SaveItemAsync(new CustomerAddresss { CustomerID = 9, Street = "Road 2" });
+            Assert.Equal("Road 2", Assert.Single(await db.GetItemsByCustomerIDAsync(9)).Street);
+        }
+
+        [Fact]
+        public void GoogleSignInThroughTheStandInLeavesTheShopperSignedOut()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            OpenEmailLogin(phone);
+            var screen = phone.Send("tap btnGoogleForLoginTwo");
+            Assert.Contains("(OtherLogin)", screen);
+            Assert.DoesNotContain("CRASH", screen);
+
+            phone.Send("back");
+            phone.Send("back");
+            Assert.Contains("Button [LoginBtn] Log in", phone.Send("menu"));
+        }
+
+        [Fact]
+        public void ChangePasswordRefusesAWrongOldOneAndTheNextLoginTakesTheNewOne()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            OpenEmailLogin(phone);
+            foreach (var (old, said) in new[] { ("Wrong1234", "ALERT: Alert | Email or old password not correct."), ("Rahim1234", "(OtherLogin)") })
+            {
+                phone.Send("tap btnForgetPassword");
+                phone.Wait("Rescue Me");
+                phone.Send("type Email rahim@example.com");
+                phone.Send("type OldPassword " + old);
+                phone.Send("type NewPassword Karim5678");
+                Assert.Contains(said, phone.Send("tap BtnRescueSubmit"));
+                if (said.StartsWith("ALERT")) phone.Send("answer OK");
+            }
+
+            phone.Send("type Username rahim@example.com");
+            phone.Send("type Password Karim5678");
+            phone.Send("tap BtnLoginSubmit");
+            Assert.Contains("Label [UserName] Rahim", phone.Send("menu"));
+        }
+
+        [Fact]
+        public void ProfileShowsTheShopperAndLogoutSignsOutOnlyOnYes()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            SignInByEmail(phone);
+            phone.Send("tap ProfileBtn");
+            var profile = phone.Wait("Dhanmondi");
+            foreach (var line in new[] { "Label [] Rahim Uddin", "Label [] 01711000000", "Label [] rahim@example.com", "Label [] House 12, Road 5, Dhanmondi Dhaka" })
+                Assert.Contains(line, profile);
+            Assert.Contains("(MyOrdersPage)", phone.Send("tap btnOrder"));
+            phone.Send("back");
+
+            phone.Send("tap btnLOGOUT");
+            Assert.DoesNotContain("ALERT", phone.Send("answer No"));
+            phone.Send("tap ImgBack");
+            phone.Send("tap LogOutBtn");
+            phone.Send("answer No");
+            phone.Send("tap ProfileBtn");
+            phone.Send("tap btnAddressChange");
+            phone.Send("tap btnPlaceOrder");  // the cart is empty: a new MainPage shows the sign-in as stored
+            Assert.Contains("Button [LogOutBtn] Logout", phone.Send("menu"));
+
+            phone.Send("tap ProfileBtn");
+            phone.Send("tap btnLOGOUT");
+            phone.Send("answer Yes");
+            var drawer = phone.Send("menu");
+            Assert.Contains("Label [UserName] Guest", drawer);
+            Assert.Contains("Button [LoginBtn] Log in", drawer);
+        }
+
+        [Fact]
+        public async Task AddAddressRefusesBadFieldsThenSavesAtTheShopAndGoesBackToCheckoutOrToTheProfile()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            phone.Send("tap plus.png");
+            SignInByMobile(shop, phone);
+            phone.Send("tap ProfileBtn");
+            phone.Send("tap btnAddressChange");
+            phone.Send("tap btnPlaceOrder");
+            phone.Send("pick RbnPaymentMethod Cash On Delivery");
+            phone.Send("check chkAgreed");
+            Assert.Contains("(AddAddress)", phone.Send("tap Place Order"));
+            Assert.Contains("ALERT: Alert | Please filled up all field.", phone.Send("tap BtnSubmit"));
+            phone.Send("answer OK");
+            foreach (var command in new[] { "FirstName Karim", "LastName Ahmed", "Email karim.example.com", "Password Karim1234", "Address Road 3, Banani", "City Dhaka" })
+                phone.Send("type " + command);
+            phone.Send("pick GenderPicker Male");
+            Assert.Contains("ALERT: Alert | Email not valid.", phone.Send("tap BtnSubmit"));
+            phone.Send("answer OK");
+            phone.Send("type Email karim@example.com");
+            var checkout = phone.Send("tap BtnSubmit");
+            Assert.Contains("(ConfirmOrderPage)", checkout);
+            Assert.Contains("Label [AddressLabel] Road 3, Banani Dhaka, Dhaka", checkout);
+            var karim = Assert.Single(await new DataServiceAPI().GetCustomerByEmailAsync("karim@example.com"));
+            Assert.Equal("Road 3, Banani Dhaka", Assert.Single(karim.addresses).street.Single());
+
+            phone.Send("back");
+            phone.Send("menu");
+            phone.Send("tap ProfileBtn");
+            phone.Send("tap btnAddressChange");
+            phone.Send("tap btnChangeAddress");
+            foreach (var command in new[] { "FirstName Karim", "LastName Ahmed", "Password Karim1234", "Address Road 4, Uttara" })
+                phone.Send("type " + command);
+            phone.Send("pick GenderPicker Male");
+            Assert.Contains("(ProfilePage)", phone.Send("tap BtnSubmit"));
+        }
+
+        [Fact]
+        public async Task AddressListEditsAtTheShopAndPlacesTheOrder()
+        {
+            using var shop = new ShopServer();
+            using var phone = new PhoneSession(shop.Settings);
+            phone.Send("tap plus.png");
+            SignInByEmail(phone);
+            phone.Send("tap ProfileBtn");
+            phone.Wait("Dhanmondi");
+            phone.Send("tap btnAddressChange");
+            Assert.Contains("(EditAddress)", phone.Send("tap Edit"));
+            phone.Send("type Address House 7, Road 9, Gulshan");
+            Assert.Contains("Row [ItemsListView] House 7, Road 9, Gulshan", phone.Send("tap BtnSubmit"));
+            var rahim = Assert.Single(await new DataServiceAPI().GetCustomerByEmailAsync("rahim@example.com"));
+            Assert.Equal("House 7, Road 9, Gulshan", Assert.Single(rahim.addresses).street.Single());
+
+            Assert.Contains("(AddAddress)", phone.Send("tap btnChangeAddress"));
+            phone.Send("back");
+            var checkout = phone.Send("tap btnPlaceOrder");
+            Assert.Contains("(ConfirmOrderPage)", checkout);
+            Assert.Contains("Label [AddressLabel] House 7, Road 9, Gulshan, Dhaka", checkout);
+        }
+    }
+}
