@@ -1,5 +1,5 @@
 // Stand-in for the Xamarin.Auth package (not served here): a sign-in stand-in. The login presenter
-// never completes a sign-in: it ends every flow as cancelled, so the user stays "not signed in".
+// never completes a sign-in: it ends every flow with the error "not signed in".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,7 +54,7 @@ namespace Xamarin.Auth
 
         public event EventHandler<AuthenticatorErrorEventArgs> Error;
 
-        internal void OnCancelled() => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(null));
+        internal void OnNotSignedIn() => Error?.Invoke(this, new AuthenticatorErrorEventArgs { Message = "not signed in" });
     }
 
     public class AuthenticatorCompletedEventArgs : EventArgs
@@ -109,7 +109,7 @@ namespace Xamarin.Auth.Presenters
 {
     public class OAuthLoginPresenter
     {
-        /// <summary>The sign-in page of the stand-in: no account is ever given, the flow ends cancelled.</summary>
-        public void Login(OAuth2Authenticator authenticator) => authenticator.OnCancelled();
+        /// <summary>The sign-in page of the stand-in: no account is ever given, the flow ends "not signed in".</summary>
+        public void Login(OAuth2Authenticator authenticator) => authenticator.OnNotSignedIn();
     }
 }

@@ -106,7 +106,7 @@ namespace CalmeTo.Tests
             OpenEmailLogin(phone);
             var screen = phone.Send("tap btnGoogleForLoginTwo");
             Assert.Contains("(OtherLogin)", screen);
-            Assert.DoesNotContain("CRASH", screen);
+            Assert.Contains("SNACKBAR: Authentication error: not signed in", screen);
 
             phone.Send("back");
             phone.Send("back");
