@@ -34,12 +34,14 @@ namespace CalmeTo.Tests
             Assert.DoesNotContain("Butter Biscuits", cart);
 
             phone.Send("tap Plusbtn");
+            phone.Wait("৳ 900.00 | 2");
             phone.Send("tap Plusbtn");
             cart = phone.Wait("Totalfee] ৳ 1290");
             Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 1290.00 | 3\n", cart);  // the tier price
             Assert.Contains("Deliveryfee] ৳ 0", cart);                         // free from 1000
 
             phone.Send("tap Plusbtn");
+            phone.Wait("৳ 1720.00 | 4");
             phone.Send("tap Plusbtn");
             phone.Wait("৳ 2150.00 | 5");
             Assert.Contains("SNACKBAR: The maximum you may purchase is 5. [Exit]", phone.Send("tap Plusbtn"));
