@@ -124,6 +124,8 @@ namespace Phone
             readonly List<string> texts = new List<string>();  // every text shown so far, for a tap gesture's keys
             static readonly Assembly Forms = typeof(Element).Assembly;
             static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+            // A RecycleElement list makes a new cell at each TemplatedItems[i]: a row's cell is kept, as a phone keeps a shown row's.
+            static readonly ConditionalWeakTable<ListView, Dictionary<object, Cell>> ListCells = new ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
 
             /// <summary>Code-built views declare their controls as fields: the field name is the x:Name.</summary>
             public void NameFields(Page page)
@@ -167,10 +169,17 @@ namespace Phone
                 {
                     case ListView list:
                         if (list.Header is View header) Walk(header, rowTexts);
-                        var cells = list.TemplatedItems;
-                        for (int i = 0; i < cells.Count; i++)
+                        var cells = ListCells.GetValue(list, _ => new Dictionary<object, Cell>(ReferenceEqualityComparer.Instance));
+                        var rows = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                        foreach (var gone in cells.Keys.Except(rows, ReferenceEqualityComparer.Instance).ToList()) cells.Remove(gone);
+                        for (int i = 0; i < list.TemplatedItems.Count; i++)
                         {
-                            var cell = cells[i];
+                            var item = i < rows.Count ? rows[i] : null;
+                            if (item == null || !cells.TryGetValue(item, out var cell))
+                            {
+                                cell = list.TemplatedItems[i];
+                                if (item != null) cells[item] = cell;
+                            }
                             int index = i;
                             var cellTexts = cell is TextCell tc ? new List<string> { tc.Text, tc.Detail } : new List<string>();
                             Row(name, (cell as ViewCell)?.View, cellTexts, () => list.NotifyRowTapped(index, cell));
