@@ -133,6 +133,8 @@ namespace CalmeTo.Views
                 var skustr = tapgr.CommandParameter.ToString();
 
                 var uacc = await _apiCategory.GetItemBySkuAsync(skustr);
+                // While a special price is active it is the product's price below.
+                if (!string.IsNullOrEmpty(uacc.HasSpecialPrice)) uacc.price = Convert.ToDecimal(uacc.specialPrice);
 
                 string t_qty = "", t_value = "";
 
@@ -312,6 +314,8 @@ namespace CalmeTo.Views
                 var skustr = tapgr.CommandParameter.ToString();
 
                 var uacc = await _apiCategory.GetItemBySkuAsync(skustr);
+                // While a special price is active it is the product's price below.
+                if (!string.IsNullOrEmpty(uacc.HasSpecialPrice)) uacc.price = Convert.ToDecimal(uacc.specialPrice);
 
                 string t_qty = "", t_value = "";
 
@@ -402,9 +406,7 @@ namespace CalmeTo.Views
                             IsTaxClass = ((uacc.taxclassid != "0") || uacc.taxclassid != "") ? uacc.taxclassid.ToString() : "0",
                             Done = true
                         };
-                        // This save is not awaited, so the GetJSON and GetSubTotal calls below may
-                        // read the basket before the new quantity is stored.
-                        _cartDatabase.SaveItemAsync(cart);
+                        await _cartDatabase.SaveItemAsync(cart);
                     }
                     else{
                         DependencyService.Get<ISnackbar>().ShowSnackbar("The maximum you may purchase is " + maxqty.ToString() + ".",
@@ -434,7 +436,7 @@ namespace CalmeTo.Views
                         IsTaxClass = ((uacc.taxclassid != "0") || uacc.taxclassid != "") ? uacc.taxclassid.ToString() : "0",
                         Done = true
                     };
-                    _cartDatabase.SaveItemAsync(cart);
+                    await _cartDatabase.SaveItemAsync(cart);
                 }
 
                 GetJSON();
@@ -571,11 +573,11 @@ namespace CalmeTo.Views
                     if (Application.Current.Properties.ContainsKey("Discount_amount"))
                     {
 
-                        disamount = Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
+                        disamount = 0;
                         Discount.Text = "৳ " + 0.ToString();
-                        // With no coupon but a leftover discount, the total is taken from this
-                        // value, which leaves VAT out, and the stale discount is then removed.
-                        DiscountPrice = tprice + totalnew + 0 ;
+                        // With no coupon a leftover discount is not taken off: the total is the
+                        // subtotal, fee and VAT, and the stale discount is then removed.
+                        DiscountPrice = tprice + totalnew + taxprice;
                         Application.Current.Properties.Remove("Discount_amount");
                     }
                     else
