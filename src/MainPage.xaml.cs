@@ -372,9 +372,11 @@ namespace CalmeTo
         void OnMenuItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             var item = (MasterPageItem)e.SelectedItem;
+            // Cleared at once, so tapping the same entry again selects it again.
+            if (item == null) return;
+            navigationDrawerList.SelectedItem = null;
             Type page = item.TargetType;
-            // A new NavigationPage replaces the whole back stack on every selection. SelectedItem
-            // is never cleared, so tapping the same entry again raises no event.
+            // A new NavigationPage replaces the whole back stack on every selection.
             Detail = new NavigationPage((Page)Activator.CreateInstance(page,item.args));
             IsPresented = false;
 

@@ -436,9 +436,10 @@ namespace CalmeTo.CustomControls
 
                         var stockqty = (await _apiCategory.GetItemStockAsync(skustr));
 
-                        // Text is compared with MaxSaleQty after the increment; going over the
-                        // limit shows the snackbar and steps Stepper and Text back.
-                        if (Convert.ToDouble(Text) <= stockqty.MaxSaleQty)
+                        // The quantity the cart would hold (its row's quantity plus one sale step)
+                        // is compared with MaxSaleQty; going over the limit shows the snackbar and
+                        // steps Stepper and Text back.
+                        if (Convert.ToDouble(await GetDefaultValue()) + productCart.extension_attributes.stock_item.MinSaleQty <= stockqty.MaxSaleQty)
                         {
                             MinusBtn.IsVisible = true;
                             label.IsVisible = true;

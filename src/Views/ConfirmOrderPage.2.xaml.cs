@@ -532,11 +532,12 @@ namespace CalmeTo.Views
                                         }
 
 
-                                        //Remove Coupon Code
+                                        //Remove Coupon Code and its discount
                                         if (Application.Current.Properties.ContainsKey("CouponCode"))
                                         {
                                             Application.Current.Properties.Remove("CouponCode");
                                         }
+                                        Application.Current.Properties.Remove("Discount_amount");
 
 
                                         //Remove ChkAgreed  option and bool value
