@@ -32,8 +32,6 @@
 //     -> {"status": "SUCCESS", "sessionkey", "GatewayPageURL"} or {"status": "FAILED", "failedreason"}
 //   GET  GatewayPageURL -> 302 to fail_url?tran_id=&status=FAILED (unpaid), or, when a test made the
 //     next payment succeed, to success_url?tran_id=&status=VALID&val_id=&amount=&currency=
-//   GET  /sslcommerz/validator/api/validationserverAPI.php?val_id=&store_id=&store_passwd=&format=json
-//     -> {"status": "VALID", val_id, tran_id, amount, currency} or {"status": "INVALID_TRANSACTION"}
 //   GET  /sslcommerz/invoice-form?refer=   the invoice payment page for that reference (HTML)
 // Web site: GET /<cms page identifier> (shop.json "cmsPages"; / is "home") -> the page as HTML, else 404.
 //
@@ -133,7 +131,6 @@ app.MapPost("/sslcommerz/gwprocess/v4/api.php", async (HttpRequest r) =>
     return Json(shop.StartPayment(k => form[k].ToString(), r.Scheme + "://" + r.Host + "/sslcommerz/"));
 });
 app.MapGet("/sslcommerz/EasyCheckOut/{session}", (string session) => shop.Pay(session) is string url ? Results.Redirect(url) : Results.NotFound());
-app.MapGet("/sslcommerz/validator/api/validationserverAPI.php", (HttpRequest r) => Json(shop.ValidatePayment(k => r.Query[k].ToString())));
 app.MapGet("/sslcommerz/invoice-form", (string refer) => Results.Content("<html><body><h1>Invoice " + System.Net.WebUtility.HtmlEncode(refer) + "</h1></body></html>", "text/html"));
 app.MapGet("/{**page}", (string page) => shop.Page(page) is string html ? Results.Content(html, "text/html") : Results.NotFound());
 

@@ -93,7 +93,7 @@ namespace Shop
 
         /// <summary>
         /// A Magento search: searchCriteria filter groups (all must hold, any filter of a group;
-        /// eq, neq, like, in, nin, gt, gteq, lt, lteq; a field is a property, a custom attribute,
+        /// eq or like; a field is a property, a custom attribute,
         /// or category_id through the category links), sort orders, currentPage and pageSize
         /// (snake_case names too). Answers items and total_count.
         /// </summary>
@@ -151,13 +151,6 @@ namespace Shop
             switch (condition)
             {
                 case "like": return Regex.IsMatch(actual, "^" + Regex.Escape(wanted).Replace("%", ".*").Replace("_", ".") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                case "in": return wanted.Split(',').Any(w => w.Trim().Equals(actual, StringComparison.OrdinalIgnoreCase));
-                case "nin": return !Compare(actual, wanted, "in");
-                case "neq": return !Compare(actual, wanted, "eq");
-                case "gt": return ValueOrder.Compare(actual, wanted) > 0;
-                case "gteq": return ValueOrder.Compare(actual, wanted) >= 0;
-                case "lt": return ValueOrder.Compare(actual, wanted) < 0;
-                case "lteq": return ValueOrder.Compare(actual, wanted) <= 0;
                 default: return actual.Equals(wanted, StringComparison.OrdinalIgnoreCase);
             }
         }
@@ -449,20 +442,6 @@ namespace Shop
                 var url = (string)payment[paid ? "success_url" : "fail_url"];
                 return url + (url.Contains('?') ? "&" : "?") + "tran_id=" + Uri.EscapeDataString((string)payment["tran_id"]) + "&status=" + payment["status"]
                     + (paid ? "&val_id=" + payment["val_id"] + "&amount=" + payment["amount"] + "&currency=" + payment["currency"] : "");
-            }
-        }
-
-        /// <summary>
-        /// The validation call: a paid session's val_id with the store's credentials is VALID.
-        /// </summary>
-        public Reply ValidatePayment(Func<string, string> query)
-        {
-            lock (gate)
-            {
-                var payment = Find("payments", "val_id", query("val_id"));
-                if (payment == null || query("store_id") != (string)data["payment"]["store_id"] || query("store_passwd") != (string)data["payment"]["store_passwd"])
-                    return Ok(new JObject { ["status"] = "INVALID_TRANSACTION" });
-                return Ok(new JObject { ["status"] = "VALID", ["val_id"] = payment["val_id"], ["tran_id"] = payment["tran_id"], ["amount"] = payment["amount"], ["currency"] = payment["currency"] });
             }
         }
 
