@@ -9,9 +9,6 @@ namespace FFImageLoading.Forms
         public static readonly BindableProperty ErrorPlaceholderProperty =
             BindableProperty.Create(nameof(ErrorPlaceholder), typeof(ImageSource), typeof(CachedImage));
 
-        public static readonly BindableProperty LoadingPlaceholderProperty =
-            BindableProperty.Create(nameof(LoadingPlaceholder), typeof(ImageSource), typeof(CachedImage));
-
         public static readonly BindableProperty DownsampleToViewSizeProperty =
             BindableProperty.Create(nameof(DownsampleToViewSize), typeof(bool), typeof(CachedImage), false);
 
@@ -21,14 +18,6 @@ namespace FFImageLoading.Forms
         {
             get => (ImageSource)GetValue(ErrorPlaceholderProperty);
             set => SetValue(ErrorPlaceholderProperty, value);
-        }
-
-        /// <summary>Shown while Source loads.</summary>
-        [TypeConverter(typeof(ImageSourceConverter))]
-        public ImageSource LoadingPlaceholder
-        {
-            get => (ImageSource)GetValue(LoadingPlaceholderProperty);
-            set => SetValue(LoadingPlaceholderProperty, value);
         }
 
         /// <summary>Decode the image at the view's size rather than its own.</summary>
