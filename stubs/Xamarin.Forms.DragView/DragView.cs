@@ -1,5 +1,5 @@
 // Stands in for Xamarin.Forms.DragView, which no registry here serves.
-// Behaves as a Frame showing ViewContent whose height, a share of its parent's, a pan in DragDirection opens and the other way shuts.
+// Behaves as a Frame showing ViewContent at StartBounds, a share of its parent's height; no pan reaches it here, so it never opens or shuts.
 using System;
 
 namespace Xamarin.Forms.DragView
@@ -11,8 +11,8 @@ namespace Xamarin.Forms.DragView
     }
 
     /// <summary>
-    /// Opens from StartBounds between MinBounds and MaxBounds; on release it snaps open or shut once
-    /// moved more than StopGapBounds, else back. Pans shorter than SwipeThreshold do not move it.
+    /// Stands at StartBounds, kept between MinBounds and MaxBounds; DragDirection, StopGapBounds and
+    /// SwipeThreshold are the pan's settings, which the stand-in keeps but no pan uses.
     /// </summary>
     public class DragView : Frame
     {
@@ -40,16 +40,12 @@ namespace Xamarin.Forms.DragView
             BindableProperty.Create(nameof(SwipeThreshold), typeof(double), typeof(DragView), 0d);
 
         private double _bounds;
-        private double _panStart;
 
         public DragView()
         {
             Padding = 0;
             HasShadow = false;
             IsClippedToBounds = true;
-            var pan = new PanGestureRecognizer();
-            pan.PanUpdated += OnPanUpdated;
-            GestureRecognizers.Add(pan);
         }
 
         public View ViewContent
@@ -111,32 +107,6 @@ namespace Xamarin.Forms.DragView
             if (ParentHeight > 0)
             {
                 HeightRequest = _bounds * ParentHeight;
-            }
-        }
-
-        private void OnPanUpdated(object sender, PanUpdatedEventArgs e)
-        {
-            if (ParentHeight <= 0)
-            {
-                return;
-            }
-            switch (e.StatusType)
-            {
-                case GestureStatus.Started:
-                    _panStart = _bounds;
-                    break;
-                case GestureStatus.Running:
-                    if (Math.Abs(e.TotalY) >= SwipeThreshold)
-                    {
-                        double opened = DragDirection == DragDirectionType.Up ? -e.TotalY : e.TotalY;
-                        SetBounds(_panStart + opened / ParentHeight);
-                    }
-                    break;
-                case GestureStatus.Completed:
-                case GestureStatus.Canceled:
-                    double moved = _bounds - _panStart;
-                    SetBounds(moved > StopGapBounds ? MaxBounds : moved < -StopGapBounds ? MinBounds : _panStart);
-                    break;
             }
         }
     }
