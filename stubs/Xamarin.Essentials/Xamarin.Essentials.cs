@@ -2,11 +2,9 @@
 // every call). What the user would see on the device goes through Platform.Show, one line each;
 // preferences are kept across restarts in a file under the app's data folder (LocalApplicationData).
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using StandIns;
 
 namespace Xamarin.Essentials
 {
@@ -18,39 +16,13 @@ namespace Xamarin.Essentials
 
     public static class Preferences
     {
-        private static readonly object Gate = new object();
+        private static readonly KeyValueFile Values = new KeyValueFile("Xamarin.Essentials.Preferences.txt");
 
-        private static string FilePath =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Xamarin.Essentials.Preferences.txt");
+        public static bool Get(string key, bool defaultValue) => bool.TryParse(Values.Read(key), out var value) ? value : defaultValue;
 
-        public static bool Get(string key, bool defaultValue) => bool.TryParse(Read(key), out var value) ? value : defaultValue;
+        public static void Set(string key, bool value) => Values.Write(key, value.ToString());
 
-        public static void Set(string key, bool value) => Write(key, value.ToString());
-
-        public static void Set(string key, string value) => Write(key, value);
-
-        // One "key=value" line per preference, both escaped, so any text survives the file.
-        private static Dictionary<string, string> Load() =>
-            !File.Exists(FilePath) ? new Dictionary<string, string>() :
-            File.ReadAllLines(FilePath).Select(line => line.Split('='))
-                .ToDictionary(p => Uri.UnescapeDataString(p[0]), p => Uri.UnescapeDataString(p[1]));
-
-        private static string Read(string key)
-        {
-            lock (Gate)
-                return Load().TryGetValue(key, out var value) ? value : null;
-        }
-
-        private static void Write(string key, string value)
-        {
-            lock (Gate)
-            {
-                var values = Load();
-                values[key] = value ?? "";
-                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-                File.WriteAllLines(FilePath, values.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value)));
-            }
-        }
+        public static void Set(string key, string value) => Values.Write(key, value);
     }
 
     public static class Vibration
