@@ -64,6 +64,21 @@ namespace PanCardView
         /// <summary>Raised when the shown item or the items change; the child controls follow it.</summary>
         internal event EventHandler CurrentChanged;
 
+        /// <summary>Moves a control's handler from the cards view it followed to its new parent, when that is one; returns the one it follows now.</summary>
+        internal static CardsView Follow(CardsView followed, Element parent, EventHandler onCurrentChanged)
+        {
+            if (followed != null)
+            {
+                followed.CurrentChanged -= onCurrentChanged;
+            }
+            var cards = parent as CardsView;
+            if (cards != null)
+            {
+                cards.CurrentChanged += onCurrentChanged;
+            }
+            return cards;
+        }
+
         /// <summary>Moves by step items, going round at either end.</summary>
         internal void Move(int step)
         {
@@ -204,14 +219,9 @@ namespace PanCardView.Controls
         protected override void OnParentSet()
         {
             base.OnParentSet();
+            _cards = CardsView.Follow(_cards, Parent, OnCurrentChanged);
             if (_cards != null)
             {
-                _cards.CurrentChanged -= OnCurrentChanged;
-            }
-            _cards = Parent as CardsView;
-            if (_cards != null)
-            {
-                _cards.CurrentChanged += OnCurrentChanged;
                 OnCurrentChanged(_cards, EventArgs.Empty);
             }
         }
@@ -263,15 +273,7 @@ namespace PanCardView.Controls
         protected override void OnParentSet()
         {
             base.OnParentSet();
-            if (_cards != null)
-            {
-                _cards.CurrentChanged -= OnCurrentChanged;
-            }
-            _cards = Parent as CardsView;
-            if (_cards != null)
-            {
-                _cards.CurrentChanged += OnCurrentChanged;
-            }
+            _cards = CardsView.Follow(_cards, Parent, OnCurrentChanged);
         }
 
         private void OnCurrentChanged(object sender, EventArgs e) => _fader.Show(this, ToFadeDuration);
