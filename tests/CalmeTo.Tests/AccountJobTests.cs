@@ -14,23 +14,6 @@ namespace CalmeTo.Tests
     /// <summary>Issue 11: sign-in, profile, logout and address jobs through the phone.</summary>
     public class AccountJobTests
     {
-        static string OpenEmailLogin(PhoneSession phone)
-        {
-            phone.Send("menu");
-            phone.Send("tap LoginBtn");
-            phone.Send("tap btnOtherLogin");
-            return phone.Wait("Login to Basket");
-        }
-
-        static string SignInByEmail(PhoneSession phone, string password = "Rahim1234")
-        {
-            OpenEmailLogin(phone);
-            phone.Send("type Username rahim@example.com");
-            phone.Send("type Password " + password);
-            phone.Send("tap BtnLoginSubmit");
-            return phone.Send("menu");
-        }
-
         static string SignInByMobile(ShopServer shop, PhoneSession phone)
         {
             phone.Send("menu");
@@ -71,7 +54,7 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            OpenEmailLogin(phone);
+            phone.OpenEmailLogin();
             phone.Send("type Username rahim@example.com");
             phone.Send("type Password Wrong1234");
             Assert.Contains("TOAST: Error:The account sign-in was incorrect", phone.Send("tap BtnLoginSubmit"));
@@ -103,7 +86,7 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            OpenEmailLogin(phone);
+            phone.OpenEmailLogin();
             var screen = phone.Send("tap btnGoogleForLoginTwo");
             Assert.Contains("(OtherLogin)", screen);
             Assert.Contains("SNACKBAR: Authentication error: not signed in", screen);
@@ -118,7 +101,7 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            OpenEmailLogin(phone);
+            phone.OpenEmailLogin();
             foreach (var (old, said) in new[] { ("Wrong1234", "ALERT: Alert | Email or old password not correct."), ("Rahim1234", "(OtherLogin)") })
             {
                 phone.Send("tap btnForgetPassword");
@@ -141,7 +124,8 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            SignInByEmail(phone);
+            phone.SignInByEmail();
+            phone.Send("menu");
             phone.Send("tap ProfileBtn");
             var profile = phone.Wait("Dhanmondi");
             foreach (var line in new[] { "Label [] Rahim Uddin", "Label [] 01711000000", "Label [] rahim@example.com", "Label [] House 12, Road 5, Dhanmondi Dhaka" })
@@ -211,7 +195,8 @@ namespace CalmeTo.Tests
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
             phone.Send("tap plus.png");
-            SignInByEmail(phone);
+            phone.SignInByEmail();
+            phone.Send("menu");
             phone.Send("tap ProfileBtn");
             phone.Wait("Dhanmondi");
             phone.Send("tap btnAddressChange");

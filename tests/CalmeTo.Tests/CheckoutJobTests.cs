@@ -8,23 +8,10 @@ namespace CalmeTo.Tests
     /// <summary>Issue 10: checkout, online payment and my orders, run through the phone against the shop stand-in.</summary>
     public class CheckoutJobTests
     {
-        /// <summary>E-mail login as the seed customer (saves the customer and the address), then home.</summary>
-        static void SignIn(PhoneSession phone)
-        {
-            phone.Send("menu");
-            phone.Send("tap Log in");
-            phone.Send("tap btnOtherLogin");
-            phone.Wait("Login to Welletor");
-            phone.Send("type Username rahim@example.com");
-            phone.Send("type Password Rahim1234");
-            phone.Send("tap BtnLoginSubmit");
-            phone.Wait("Popular Items");
-        }
-
         /// <summary>Signed in, the rice (450) in the cart, on the confirm page with the method picked and the terms ticked.</summary>
         static string ToConfirmOrder(PhoneSession phone, string method)
         {
-            SignIn(phone);
+            phone.SignInByEmail();
             phone.Send("tap plus.png");
             phone.Send("tap ShoppingBag");
             phone.Wait("Your Basket");
@@ -135,7 +122,7 @@ namespace CalmeTo.Tests
                 api.PostCustomersOrderAsync("{'entity': {'customer_email': 'rahim@example.com', 'grand_total': " + (100 + i)
                     + ", 'items': [{'sku': '1005', 'name': 'Sugar 1kg', 'base_price': 130, 'qty_ordered': " + i + "}]}}").Wait();
             using var phone = new PhoneSession(shop.Settings);
-            SignIn(phone);
+            phone.SignInByEmail();
             phone.Send("menu");
             phone.Send("tap Orders");
             var rows = phone.Wait("OrderID").Split('\n').Where(l => l.StartsWith("Row [CateogryList]")).ToList();

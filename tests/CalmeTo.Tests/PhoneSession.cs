@@ -85,5 +85,24 @@ namespace CalmeTo.Tests
             process.Dispose();
             Directory.Delete(dataFolder, true);
         }
+
+        /// <summary>Opens the e-mail login from the drawer.</summary>
+        public void OpenEmailLogin()
+        {
+            Send("menu");
+            Send("tap LoginBtn");
+            Send("tap btnOtherLogin");
+            Wait("Login to Basket");
+        }
+
+        /// <summary>E-mail login as the seed customer (saves the customer and the address), then home.</summary>
+        public void SignInByEmail()
+        {
+            OpenEmailLogin();
+            Send("type Username rahim@example.com");
+            Send("type Password Rahim1234");
+            Send("tap BtnLoginSubmit");
+            Wait("Popular Items");
+        }
     }
 }
