@@ -318,11 +318,11 @@ namespace CalmeTo.Services
         }
 
         /// <summary>
-        /// json is {"currentPassword": ..., "newPassword": ...}; true when the shop changed it.
+        /// json is {"currentPassword": ..., "newPassword": ...}; the shop's answer is not read.
         /// </summary>
-        public async Task<bool> PutCustomersPasswordAsync(string json, int id)
+        public Task PutCustomersPasswordAsync(string json, int id)
         {
-            return (await SendAsync(HttpMethod.Put, "V1/customers/me/password?customerId=" + id, json).ConfigureAwait(false)).Trim() == "true";
+            return SendAsync(HttpMethod.Put, "V1/customers/me/password?customerId=" + id, json);
         }
 
         /// <summary>

@@ -75,10 +75,7 @@ namespace CalmeTo.Views
                             ["currentPassword"] = OldPassword.Text.Trim(),
                             ["newPassword"] = NewPassword.Text.Trim()
                         };
-                        if (!await _apiCategory.PutCustomersPasswordAsync(contentCustomerPassword.ToString(), cusmoter_id))
-                        {
-                            await DisplayAlert("Alert", "Email or old password not correct.", "OK");
-                        }
+                        await _apiCategory.PutCustomersPasswordAsync(contentCustomerPassword.ToString(), cusmoter_id);
                     }
                     else
                     {

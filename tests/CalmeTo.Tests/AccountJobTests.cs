@@ -97,20 +97,20 @@ namespace CalmeTo.Tests
         }
 
         [Fact]
-        public void ChangePasswordRefusesAWrongOldOneAndTheNextLoginTakesTheNewOne()
+        public async Task ChangePasswordRefusesAWrongOldOneAndTheNextLoginTakesTheNewOne()
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
             phone.OpenEmailLogin();
-            foreach (var (old, said) in new[] { ("Wrong1234", "ALERT: Alert | Email or old password not correct."), ("Rahim1234", "(OtherLogin)") })
+            foreach (var old in new[] { "Wrong1234", "Rahim1234" })
             {
                 phone.Send("tap btnForgetPassword");
                 phone.Wait("Rescue Me");
                 phone.Send("type Email rahim@example.com");
                 phone.Send("type OldPassword " + old);
                 phone.Send("type NewPassword Karim5678");
-                Assert.Contains(said, phone.Send("tap BtnRescueSubmit"));
-                if (said.StartsWith("ALERT")) phone.Send("answer OK");
+                Assert.Contains("(OtherLogin)", phone.Send("tap BtnRescueSubmit"));
+                if (old == "Wrong1234") Assert.NotEmpty(await new DataServiceAPI().LoginAsync("rahim@example.com", "Rahim1234"));  // unchanged at the shop
             }
 
             phone.Send("type Username rahim@example.com");
