@@ -19,6 +19,9 @@ namespace Phone
 {
     static class Services
     {
+        // MessagingCenter holds its subscribers weakly: this one lives as long as the phone, so alerts keep showing after a GC.
+        static readonly object subscriber = new object();
+
         public static void Register()
         {
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
@@ -30,7 +33,6 @@ namespace Phone
             DependencyService.RegisterSingleton<IGoogleAuthService>(new GoogleSignIn());
             Splat.Locator.CurrentMutable.Register(() => new CookieStore(), typeof(IPlatformCookieStore));
 
-            var subscriber = new object();
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (_, a) => Program.Ui.Enqueue(() => Program.Alerts.Add(a)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (_, a) => Program.Ui.Enqueue(() => Program.Alerts.Add(a)));
         }
