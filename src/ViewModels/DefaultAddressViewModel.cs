@@ -14,16 +14,14 @@ namespace CalmeTo.ViewModels
 
         public ObservableCollection<CustomerAddresss> Items { get; } = new ObservableCollection<CustomerAddresss>();
 
-        public DefaultAddressViewModel()
-        {
-            LoadItems();
-        }
-
-        async void LoadItems()
+        /// <summary>Loads the stored addresses anew (the page calls it as it appears, so an edit shows).</summary>
+        public async void LoadItems()
         {
             try
             {
-                foreach (var item in await _addressDatabase.GetItemsAsync())
+                var items = await _addressDatabase.GetItemsAsync();
+                Items.Clear();
+                foreach (var item in items)
                 {
                     Items.Add(item);
                 }

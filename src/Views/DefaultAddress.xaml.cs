@@ -28,6 +28,7 @@ namespace CalmeTo.Views
         {
             base.OnAppearing(); Preferences.Set("PageType", "1");
             Preferences.Set("PageFrom", "child");
+            ((DefaultAddressViewModel)BindingContext).LoadItems();
             // If several login rows exist, the last one enumerated wins; with none, localloginid
             // keeps its previous value (zero on first appearance).
             var PageLogin = await loginDatabase.GetItemsAsync();
