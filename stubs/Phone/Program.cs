@@ -193,7 +193,7 @@ namespace Phone
             said.Add("unknown target: " + text);
         }
 
-        /// <summary>The hardware back button: closes a dialog or the drawer, else the top page's OnBackButtonPressed (then pop); with nothing to go back to the app closes.</summary>
+        /// <summary>The hardware back button: closes a dialog or the drawer, else the top page's OnBackButtonPressed (then pop); with nothing to go back to the app closes, after asking where App.PromptToConfirmExit says so (the head project's part).</summary>
         static void Back()
         {
             if (Alerts.Count > 0)
@@ -206,7 +206,15 @@ namespace Phone
             }
             var drawer = Screen.Path(Screen.Root(app)).OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented);
             if (drawer != null) drawer.IsPresented = false;
-            else if (!Screen.Root(app).SendBackButtonPressed()) Quit("APP CLOSED");
+            else if (!Screen.Root(app).SendBackButtonPressed()) AskExit();
+        }
+
+        static async void AskExit()
+        {
+            if (!((CalmeTo.App)app).PromptToConfirmExit) Quit("APP CLOSED");
+            var ask = new AlertArguments("", "Exit the app?", "Yes", "No");
+            Alerts.Add(ask);
+            if (await ask.Result.Task) Quit("APP CLOSED");
         }
 
         /// <summary>Runs the UI loop until it is idle and the shown pages are stable, then looks at the screen.</summary>

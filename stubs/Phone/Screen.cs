@@ -124,7 +124,7 @@ namespace Phone
             readonly List<string> texts = new List<string>();  // every text shown so far, for a tap gesture's keys
             static readonly Assembly Forms = typeof(Element).Assembly;
             static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
-            // A RecycleElement list makes a new cell at each TemplatedItems[i]: a row's cell is kept, as a phone keeps a shown row's.
+            // A RecycleElement list makes a new cell at each TemplatedItems[i]: a row's cell is kept.
             static readonly ConditionalWeakTable<ListView, Dictionary<object, Cell>> ListCells = new ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
 
             /// <summary>Code-built views declare their controls as fields: the field name is the x:Name.</summary>

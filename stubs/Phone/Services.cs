@@ -19,7 +19,7 @@ namespace Phone
 {
     static class Services
     {
-        // MessagingCenter holds its subscribers weakly: this one lives as long as the phone, so alerts keep showing after a GC.
+        // MessagingCenter holds subscribers weakly: this one lives as long as the phone.
         static readonly object subscriber = new object();
 
         public static void Register()
