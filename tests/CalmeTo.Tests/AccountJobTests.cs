@@ -22,7 +22,7 @@ namespace CalmeTo.Tests
             phone.Send("tap BtnLoginSubmit");
             phone.Wait("Verify");
             phone.Send("type OTPCode " + Regex.Match(shop.Get("/_test/sms"), @"PIN is (\d+)").Groups[1].Value);
-            return phone.Send("tap BtnVerify");
+            return phone.Until("tap BtnVerify", "Label [UserName] 8801711222333");
         }
 
         [Fact]
@@ -36,7 +36,7 @@ namespace CalmeTo.Tests
             Assert.Contains("ALERT: Alert | Please enter your mobile number.", phone.Send("tap BtnLoginSubmit"));
             phone.Send("answer Ok");
             phone.Send("type MobileNumber 01711222333");
-            Assert.Contains("Sent to 8801711222333", phone.Send("tap BtnLoginSubmit"));
+            phone.Until("tap BtnLoginSubmit", "Sent to 8801711222333");
             var sms = JArray.Parse(shop.Get("/_test/sms")).Single();
             Assert.Equal("8801711222333", (string)sms["msisdn"]);
 
@@ -44,7 +44,7 @@ namespace CalmeTo.Tests
             Assert.Contains("ALERT: Alert | The code is not correct.", phone.Send("tap BtnVerify"));
             phone.Send("answer Ok");
             phone.Send("type OTPCode " + Regex.Match((string)sms["sms"], @"PIN is (\d{4})-").Groups[1].Value);
-            var drawer = phone.Send("tap BtnVerify");
+            var drawer = phone.Until("tap BtnVerify", "Label [UserName] 8801711222333");
             foreach (var line in new[] { "Label [UserName] 8801711222333", "Button [OrdersBtn] Orders", "Button [ProfileBtn] Profiles", "Button [LogOutBtn] Logout" })
                 Assert.Contains(line, drawer);
         }
@@ -57,14 +57,14 @@ namespace CalmeTo.Tests
             phone.OpenEmailLogin();
             phone.Send("type Username rahim@example.com");
             phone.Send("type Password Wrong1234");
-            Assert.Contains("TOAST: Error:The account sign-in was incorrect", phone.Send("tap BtnLoginSubmit"));
+            Assert.Contains("TOAST: Error:The account sign-in was incorrect", phone.Until("tap BtnLoginSubmit", "sign-in was incorrect"));
 
             phone.Send("type Password Rahim1234");
-            phone.Send("tap BtnLoginSubmit");
-            Assert.Contains("Label [UserName] Rahim", phone.Send("menu"));
+            phone.Until("tap BtnLoginSubmit", "Popular Items");
+            phone.Until("menu", "Label [UserName] Rahim");
             phone.Send("tap ProfileBtn");
             phone.Wait("Dhanmondi");
-            Assert.Single(Regex.Matches(phone.Send("tap btnAddressChange"), @"Row \[ItemsListView\] House 12, Road 5, Dhanmondi"));
+            Assert.Single(Regex.Matches(phone.Until("tap btnAddressChange", "Row [ItemsListView] House 12"), @"Row \[ItemsListView\] House 12, Road 5, Dhanmondi"));
         }
 
         [Fact]
@@ -109,14 +109,14 @@ namespace CalmeTo.Tests
                 phone.Send("type Email rahim@example.com");
                 phone.Send("type OldPassword " + old);
                 phone.Send("type NewPassword Karim5678");
-                Assert.Contains("(OtherLogin)", phone.Send("tap BtnRescueSubmit"));
+                phone.Until("tap BtnRescueSubmit", "(OtherLogin)");
                 if (old == "Wrong1234") Assert.NotEmpty(await new DataServiceAPI().LoginAsync("rahim@example.com", "Rahim1234"));  // unchanged at the shop
             }
 
             phone.Send("type Username rahim@example.com");
             phone.Send("type Password Karim5678");
-            phone.Send("tap BtnLoginSubmit");
-            Assert.Contains("Label [UserName] Rahim", phone.Send("menu"));
+            phone.Until("tap BtnLoginSubmit", "Popular Items");
+            phone.Until("menu", "Label [UserName] Rahim");
         }
 
         [Fact]
@@ -133,20 +133,20 @@ namespace CalmeTo.Tests
             Assert.Contains("(MyOrdersPage)", phone.Send("tap btnOrder"));
             phone.Send("back");
 
-            phone.Send("tap btnLOGOUT");
+            phone.Until("tap btnLOGOUT", "ALERT:");
             Assert.DoesNotContain("ALERT", phone.Send("answer No"));
             phone.Send("tap ImgBack");
-            phone.Send("tap LogOutBtn");
+            phone.Until("tap LogOutBtn", "ALERT:");
             phone.Send("answer No");
             phone.Send("tap ProfileBtn");
             phone.Send("tap btnAddressChange");
-            phone.Send("tap btnPlaceOrder");  // the cart is empty: a new MainPage shows the sign-in as stored
+            phone.Until("tap btnPlaceOrder", "Popular Items");  // the cart is empty: a new MainPage shows the sign-in as stored
             Assert.Contains("Button [LogOutBtn] Logout", phone.Send("menu"));
 
             phone.Send("tap ProfileBtn");
-            phone.Send("tap btnLOGOUT");
-            phone.Send("answer Yes");
-            var drawer = phone.Send("menu");
+            phone.Until("tap btnLOGOUT", "ALERT:");
+            phone.Until("answer Yes", "Popular Items");
+            var drawer = phone.Until("menu", "Label [UserName] Guest");
             Assert.Contains("Label [UserName] Guest", drawer);
             Assert.Contains("Button [LoginBtn] Log in", drawer);
         }
@@ -156,14 +156,14 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            phone.Send("tap plus.png");
+            phone.Until("tap plus.png", "Product add successfully.");
             SignInByMobile(shop, phone);
             phone.Send("tap ProfileBtn");
             phone.Send("tap btnAddressChange");
-            phone.Send("tap btnPlaceOrder");
+            phone.Until("tap btnPlaceOrder", "Payment Mode");
             phone.Send("pick RbnPaymentMethod Cash On Delivery");
             phone.Send("check chkAgreed");
-            Assert.Contains("(AddAddress)", phone.Send("tap Place Order"));
+            phone.Until("tap Place Order", "(AddAddress)");
             Assert.Contains("ALERT: Alert | Please filled up all field.", phone.Send("tap BtnSubmit"));
             phone.Send("answer OK");
             foreach (var command in new[] { "FirstName Karim", "LastName Ahmed", "Email karim.example.com", "Password Karim1234", "Address Road 3, Banani", "City Dhaka" })
@@ -172,9 +172,7 @@ namespace CalmeTo.Tests
             Assert.Contains("ALERT: Alert | Email not valid.", phone.Send("tap BtnSubmit"));
             phone.Send("answer OK");
             phone.Send("type Email karim@example.com");
-            var checkout = phone.Send("tap BtnSubmit");
-            Assert.Contains("(ConfirmOrderPage)", checkout);
-            Assert.Contains("Label [AddressLabel] Road 3, Banani Dhaka, Dhaka", checkout);
+            Assert.Contains("(ConfirmOrderPage)", phone.Until("tap BtnSubmit", "Label [AddressLabel] Road 3, Banani Dhaka, Dhaka"));
             var karim = Assert.Single(await new DataServiceAPI().GetCustomerByEmailAsync("karim@example.com"));
             Assert.Equal("Road 3, Banani Dhaka", Assert.Single(karim.addresses).street.Single());
 
@@ -186,7 +184,7 @@ namespace CalmeTo.Tests
             foreach (var command in new[] { "FirstName Karim", "LastName Ahmed", "Password Karim1234", "Address Road 4, Uttara" })
                 phone.Send("type " + command);
             phone.Send("pick GenderPicker Male");
-            Assert.Contains("(ProfilePage)", phone.Send("tap BtnSubmit"));
+            phone.Until("tap BtnSubmit", "(ProfilePage)");
         }
 
         [Fact]
@@ -194,23 +192,21 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            phone.Send("tap plus.png");
+            phone.Until("tap plus.png", "Product add successfully.");
             phone.SignInByEmail();
             phone.Send("menu");
             phone.Send("tap ProfileBtn");
             phone.Wait("Dhanmondi");
-            phone.Send("tap btnAddressChange");
+            phone.Until("tap btnAddressChange", "Row [ItemsListView] House 12");
             Assert.Contains("(EditAddress)", phone.Send("tap Edit"));
             phone.Send("type Address House 7, Road 9, Gulshan");
-            Assert.Contains("Row [ItemsListView] House 7, Road 9, Gulshan", phone.Send("tap BtnSubmit"));
+            phone.Until("tap BtnSubmit", "Row [ItemsListView] House 7, Road 9, Gulshan");
             var rahim = Assert.Single(await new DataServiceAPI().GetCustomerByEmailAsync("rahim@example.com"));
             Assert.Equal("House 7, Road 9, Gulshan", Assert.Single(rahim.addresses).street.Single());
 
             Assert.Contains("(AddAddress)", phone.Send("tap btnChangeAddress"));
             phone.Send("back");
-            var checkout = phone.Send("tap btnPlaceOrder");
-            Assert.Contains("(ConfirmOrderPage)", checkout);
-            Assert.Contains("Label [AddressLabel] House 7, Road 9, Gulshan, Dhaka", checkout);
+            Assert.Contains("(ConfirmOrderPage)", phone.Until("tap btnPlaceOrder", "Label [AddressLabel] House 7, Road 9, Gulshan, Dhaka"));
         }
     }
 }

@@ -10,9 +10,9 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            Assert.Contains("== Popular (LandingPage)", phone.Screen);
-            Assert.Contains("Miniket Rice 5kg", phone.Screen);
-            Assert.DoesNotContain("ALERT:", phone.Screen);
+            var home = phone.Wait("Miniket Rice 5kg");
+            Assert.Contains("== Popular (LandingPage)", home);
+            Assert.DoesNotContain("ALERT:", home);
 
             var menu = phone.Send("menu");
             foreach (var entry in new[] { "Home", "Wish List", "Grocery", "Snacks", "Beverage", "Delivery Location", "Terms & Conditions", "Contact Us" })

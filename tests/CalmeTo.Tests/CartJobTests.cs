@@ -9,12 +9,13 @@ namespace CalmeTo.Tests
         // class "2", min sale qty 2) from its product page, in the order asked; the cart opens.
         static string FillCart(PhoneSession phone, bool riceFirst)
         {
-            if (riceFirst) phone.Send("tap plus.png");
+            if (riceFirst) phone.Until("tap plus.png", "Product add successfully.");
             phone.Send("tap Butter Biscuits 200g");
-            phone.Send("tap Plusbtn");
+            phone.Until("tap Plusbtn", "Product add successfully.");
             phone.Send("back");
-            if (!riceFirst) phone.Send("tap plus.png");
-            phone.Send("tap ShoppingBag");
+            if (!riceFirst) phone.Until("tap plus.png", "Product add successfully.");
+            phone.Until("tap ShoppingBag", "Butter Biscuits 200g | 2001 | ৳ 120.00 | 2");
+            phone.Wait("Miniket Rice 5kg | 1001 | ৳ 450.00 | 1");
             return phone.Wait("Totalfee] ৳ 636.00");
         }
 
@@ -29,22 +30,17 @@ namespace CalmeTo.Tests
             foreach (var total in new[] { "Subtotal] ৳ 570", "Vat] ৳ 6.00", "Deliveryfee] ৳ 60", "Discount] ৳ 0", "Totalfee] ৳ 636.00" })
                 Assert.Contains(total, cart);
 
-            phone.Send("tap Minusbtn");  // the biscuits' row: 2 - 2 is below the minimum
-            cart = phone.Wait("Totalfee] ৳ 510");
-            Assert.DoesNotContain("Butter Biscuits", cart);
+            phone.Until("tap Minusbtn", "Totalfee] ৳ 510");  // the biscuits' row: 2 - 2 is below the minimum
+            Assert.DoesNotContain("Butter Biscuits", phone.WaitGone("Butter Biscuits"));
 
-            phone.Send("tap Plusbtn");
-            phone.Wait("৳ 900.00 | 2");
-            phone.Send("tap Plusbtn");
-            cart = phone.Wait("Totalfee] ৳ 1290");
-            Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 1290.00 | 3\n", cart);  // the tier price
-            Assert.Contains("Deliveryfee] ৳ 0", cart);                         // free from 1000
+            phone.Until("tap Plusbtn", "৳ 900.00 | 2");
+            phone.Wait("Totalfee] ৳ 960");
+            phone.Until("tap Plusbtn", "Miniket Rice 5kg | 1001 | ৳ 1290.00 | 3");  // the tier price
+            Assert.Contains("Deliveryfee] ৳ 0", phone.Wait("Totalfee] ৳ 1290"));  // free from 1000
 
-            phone.Send("tap Plusbtn");
-            phone.Wait("৳ 1720.00 | 4");
-            phone.Send("tap Plusbtn");
-            phone.Wait("৳ 2150.00 | 5");
-            Assert.Contains("SNACKBAR: The maximum you may purchase is 5. [Exit]", phone.Send("tap Plusbtn"));
+            phone.Until("tap Plusbtn", "৳ 1720.00 | 4");
+            phone.Until("tap Plusbtn", "৳ 2150.00 | 5");
+            phone.Until("tap Plusbtn", "SNACKBAR: The maximum you may purchase is 5. [Exit]");
             Assert.Contains("== Wish List (WishList)", phone.Send("tap Exit"));
         }
 
@@ -60,16 +56,14 @@ namespace CalmeTo.Tests
             phone.Send("back");
 
             phone.Send("tap Butter Biscuits 200g");
-            phone.Send("tap Plusbtn");
-            phone.Send("tap ShoppingBag");
-            phone.Wait("Subtotal] ৳ 120");
+            phone.Until("tap Plusbtn", "Product add successfully.");
+            phone.Until("tap ShoppingBag", "Subtotal] ৳ 120");
             phone.Send("tap Place Order");
             Assert.Contains("ALERT: Alert | You have to order more than TK.300 to proceed checkout. | OK", phone.Wait("ALERT:"));
             phone.Send("answer OK");
 
-            phone.Send("tap Plusbtn");
-            phone.Send("tap Plusbtn");
-            phone.Wait("Subtotal] ৳ 360");
+            phone.Until("tap Plusbtn", "Subtotal] ৳ 240");
+            phone.Until("tap Plusbtn", "Subtotal] ৳ 360");
             phone.Send("tap Place Order");
             Assert.Contains("== Confirm Order (ConfirmOrderPage)", phone.Wait("== Confirm Order"));
         }
@@ -79,9 +73,8 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            phone.Send("tap plus.png");
-            phone.Send("tap ShoppingBag");
-            phone.Wait("Totalfee] ৳ 510");
+            phone.Until("tap plus.png", "Product add successfully.");
+            phone.Until("tap ShoppingBag", "Totalfee] ৳ 510");
             phone.Send("tap Have a Discount Code?");
             phone.Send("type CouponCode GROCAPP");  // GROCAPP_MOB: 50 off from 500
             phone.Send("tap Apply");
@@ -123,9 +116,8 @@ namespace CalmeTo.Tests
             }
 
             // cart_fixed 1000 from 5 items
-            phone.Send("tap Plusbtn");
-            phone.Send("tap Plusbtn");
-            phone.Wait("Totalfee] ৳ 1416.00");
+            phone.Until("tap Plusbtn", "Totalfee] ৳ 1026.00");
+            phone.Until("tap Plusbtn", "Totalfee] ৳ 1416.00");
             phone.Send("type CouponCode QTY5");
             phone.Send("tap Apply");
             Assert.Contains("Discount] ৳ 1000", phone.Wait("Totalfee] ৳ 416.00"));

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading;
 using CalmeTo.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -8,15 +10,21 @@ namespace CalmeTo.Tests
     /// <summary>Issue 10: checkout, online payment and my orders, run through the phone against the shop stand-in.</summary>
     public class CheckoutJobTests
     {
-        /// <summary>Signed in, the rice (450) in the cart, on the confirm page with the method picked and the terms ticked.</summary>
-        static string ToConfirmOrder(PhoneSession phone, string method)
+        /// <summary>Signed in, the rice (450) in the cart with the coupon if one is given, on the confirm page (address and totals shown) with the method picked and the terms ticked.</summary>
+        static string ToConfirmOrder(PhoneSession phone, string method, string coupon = null)
         {
             phone.SignInByEmail();
-            phone.Send("tap plus.png");
-            phone.Send("tap ShoppingBag");
-            phone.Wait("Your Basket");
-            phone.Send("tap Place Order");
-            var confirm = phone.Wait("Payment Mode");
+            phone.Until("tap plus.png", "Product add successfully.");
+            phone.Until("tap ShoppingBag", "Totalfee] ৳ 510");
+            if (coupon != null)
+            {
+                phone.Send("tap Have a Discount Code?");
+                phone.Send("type CouponCode " + coupon);
+                phone.Until("tap Apply", "Button [btnCouponsRemove] Remove");
+            }
+            phone.Until("tap Place Order", "Payment Mode");
+            phone.Wait("Label [AddressLabel] House 12");
+            var confirm = phone.Wait("Label [Deliveryfee] ৳ 60");
             phone.Send("pick RbnPaymentMethod " + method);
             phone.Send("check chkAgreed");
             return confirm;
@@ -25,14 +33,22 @@ namespace CalmeTo.Tests
         static JObject Order(ShopServer shop, string incrementId) =>
             JArray.Parse(shop.Get("/_test/orders")).Cast<JObject>().Single(o => (string)o["increment_id"] == incrementId);
 
+        /// <summary>The order's status once canceled (the app's cancel call may still be on its way), else after 30 s.</summary>
+        static string CanceledStatus(ShopServer shop, string incrementId)
+        {
+            string status;
+            for (var end = DateTime.UtcNow.AddSeconds(30); (status = (string)Order(shop, incrementId)["status"]) != "canceled" && DateTime.UtcNow < end;) Thread.Sleep(100);
+            return status;
+        }
+
         [Fact]
-        public void CashOnDeliveryPostsTheOrderTextsAndMailsTheShopperEmptiesTheCartAndGoesHome()
+        public void CashOnDeliveryPostsTheOrderWithItsCouponTextsAndMailsTheShopperEmptiesTheCartAndGoesHome()
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            var confirm = ToConfirmOrder(phone, "Cash On Delivery");
-            Assert.Contains("Label [Deliveryfee] ৳ 60", confirm);
-            Assert.Contains("Label [Totalfee] ৳ 510", confirm);
+            var confirm = ToConfirmOrder(phone, "Cash On Delivery", "SAVE10");  // 10% of 510
+            Assert.Contains("Label [Discount] ৳ 51", confirm);
+            Assert.Contains("Label [Totalfee] ৳ 459", confirm);
             Assert.Contains("Label [AddressLabel] House 12, Road 5, Dhanmondi, Dhaka", confirm);
             Assert.Contains("BROWSER https://larkspur-market.example/terms-and-conditions", phone.Send("tap Terms & Conditions"));
 
@@ -40,7 +56,7 @@ namespace CalmeTo.Tests
             Assert.Contains("Label [OrderNumber] 000000001", phone.Wait("Continue Shopping"));
             var order = Order(shop, "000000001");
             Assert.Equal("cashondelivery", (string)order["payment"]["method"]);
-            Assert.Equal(510m, (decimal)order["grand_total"]);
+            Assert.Equal(459m, (decimal)order["grand_total"]);
             Assert.Equal(60m, (decimal)order["shipping_amount"]);
             Assert.Equal(1, (int)order["total_item_count"]);
             Assert.Equal(1m, (decimal)order["total_qty_ordered"]);
@@ -55,10 +71,9 @@ namespace CalmeTo.Tests
 
             phone.Send("tap Continue Shopping");
             phone.Wait("Popular Items");
-            phone.Send("tap ShoppingBag");
-            var cart = phone.Wait("Your Basket");
+            var cart = phone.Until("tap ShoppingBag", "Label [Subtotal] ৳ 0");
             Assert.DoesNotContain("Row [CateogryList]", cart);
-            Assert.Contains("Label [Subtotal] ৳ 0", cart);
+            Assert.Contains("Label [Totalfee] ৳ 0", cart);  // the order's discount is gone with it
         }
 
         [Fact]
@@ -66,11 +81,9 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            phone.Send("tap plus.png");
-            phone.Send("tap ShoppingBag");
-            phone.Wait("Your Basket");
-            phone.Send("tap Place Order");
-            phone.Wait("Payment Mode");
+            phone.Until("tap plus.png", "Product add successfully.");
+            phone.Until("tap ShoppingBag", "Totalfee] ৳ 510");
+            phone.Until("tap Place Order", "Payment Mode");
             Assert.Contains("ALERT: Alert | Please choose your payment method. | OK", phone.Send("tap Place Order"));
             phone.Send("answer OK");
             phone.Send("pick RbnPaymentMethod Cash On Delivery");
@@ -92,7 +105,7 @@ namespace CalmeTo.Tests
             Assert.Contains("Label [lblStatus] Payment failed.", phone.Wait("Payment Status"));
             var order = Order(shop, "000000001");
             Assert.Equal("Pay via SSLCommerz", (string)order["payment"]["method"]);
-            Assert.Equal("canceled", (string)order["status"]);
+            Assert.Equal("canceled", CanceledStatus(shop, "000000001"));
         }
 
         [Fact]
@@ -110,7 +123,7 @@ namespace CalmeTo.Tests
             Assert.Contains("ALERT: Alert! | Do you really want to cancel your order payments? | Yes, No", phone.Send("tap ImgBack"));
             phone.Send("answer Yes");
             Assert.Contains("Label [lblStatus] Your online payment has been cancel.", phone.Wait("has been cancel"));
-            Assert.Equal("canceled", (string)Order(shop, "000000001")["status"]);
+            Assert.Equal("canceled", CanceledStatus(shop, "000000001"));
         }
 
         [Fact]
@@ -128,7 +141,8 @@ namespace CalmeTo.Tests
             var rows = phone.Wait("OrderID").Split('\n').Where(l => l.StartsWith("Row [CateogryList]")).ToList();
             Assert.Equal(10, rows.Count);
             Assert.StartsWith("Row [CateogryList] OrderID: #000000012 | Status: pending", rows[0]);
-            rows = phone.Send("scroll CateogryList").Split('\n').Where(l => l.StartsWith("Row [CateogryList]")).ToList();
+            phone.Send("scroll CateogryList");
+            rows = phone.Wait("OrderID: #000000001 |").Split('\n').Where(l => l.StartsWith("Row [CateogryList]")).ToList();
             Assert.Equal(12, rows.Count);
             Assert.Equal(12, rows.Distinct().Count());
 

@@ -19,16 +19,15 @@ namespace CalmeTo.Tests
             phone.Wait("Password");
             phone.Send("type Username rahim@example.com");
             phone.Send("type Password Rahim1234");
-            phone.Send("tap Login to Basket");
-            phone.Send("menu");
-            var signedIn = phone.Wait("Label [UserName] Rahim");
+            phone.Until("tap Login to Basket", "Popular Items");
+            var signedIn = phone.Until("menu", "Label [UserName] Rahim");
             Assert.Contains("Label [UserName] Rahim\nButton [OrdersBtn] Orders\nButton [ProfileBtn] Profiles\n", signedIn);
             Assert.Contains("Button [LogOutBtn] Logout", signedIn);
             Assert.DoesNotContain("Log in", signedIn);
         }
 
         [Fact]
-        public void HomeWishListAndEachCategoryOpenTheirPagesACategoryWithoutChildrenTheSearch()
+        public void HomeWishListAndEachCategoryOpenTheirPagesACategoryWithoutChildrenTheSearchAndBackAtTheirRootAsksBeforeClosing()
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
@@ -37,11 +36,18 @@ namespace CalmeTo.Tests
             phone.Send("menu");
             Assert.Contains("== Popular (LandingPage)", phone.Send("tap Home"));
             phone.Send("menu");
-            var grocery = phone.Send("tap Grocery");
-            Assert.Contains("== Grocery (CategoryPage)", grocery);
-            Assert.Contains("Row [AllCatlist] Rice & Lentils", grocery);
-            phone.Send("menu");
             Assert.Contains("== Fresh Produce (SearchPage)\nSearchBar [SearchBarText]", phone.Send("tap Fresh Produce"));
+            phone.Send("menu");
+            Assert.Contains("== Grocery (CategoryPage)", phone.Send("tap Grocery"));
+            phone.Wait("Row [AllCatlist] Rice & Lentils");
+            phone.Until("tap Rice & Lentils", "(SubCategoryPage)");
+            phone.Send("menu");
+            Assert.Contains("== Grocery (CategoryPage)", phone.Send("tap Grocery"));  // the entry selected last opens again
+
+            Assert.Contains("ALERT:  | Exit the app? | Yes, No", phone.Send("back"));
+            Assert.Contains("== Popular (LandingPage)", phone.Send("answer No"));
+            phone.Send("back");
+            Assert.Equal("APP CLOSED\n", phone.Send("answer Yes"));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
+using Xunit;
 
 namespace CalmeTo.Tests
 {
@@ -52,6 +53,22 @@ namespace CalmeTo.Tests
 
         /// <summary>Waits (up to 30 s) until the text is on the screen; the screen is returned either way.</summary>
         public string Wait(string text) => Send("wait " + text);
+
+        /// <summary>Sends the command and, unless its screen shows the text yet, waits for it (it must come).</summary>
+        public string Until(string command, string text)
+        {
+            var screen = Send(command);
+            screen = screen.Contains(text) ? screen : Wait(text);
+            Assert.DoesNotContain("not shown: ", screen);
+            return screen;
+        }
+
+        /// <summary>Shows the screen again until the text is gone from it (30 s at most); the screen is returned either way.</summary>
+        public string WaitGone(string text)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(30); Screen.Contains(text) && DateTime.UtcNow < end;) Send("show");
+            return Screen;
+        }
 
         // A screen ends with an empty line; the phone ending ends it too.
         string ReadScreen()
