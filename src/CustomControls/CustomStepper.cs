@@ -90,10 +90,6 @@ namespace CalmeTo.CustomControls
             Orientation = StackOrientation.Horizontal;
             PlusBtn.Clicked += PlusBtn_Clicked;
             MinusBtn.Clicked += MinusBtn_Clicked;
-            // GetDefaultValue returns a Task, so Text receives the task's type name rather than a
-            // stored quantity; the label is hidden until the plus button is used.
-            Text = GetDefaultValue().ToString();
-
             Stepperlabel = new Label { FontSize = 15, VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.Center, WidthRequest = 20, IsVisible = false };
             // The hidden labels bind back to this control so Stepper, Text and sku can be set from
             // XAML and still show up in the layout tree.
@@ -422,6 +418,9 @@ namespace CalmeTo.CustomControls
                         cat_id = cat_id.Remove(cat_id.Length - 2);
                     }
 
+                    // The stepper starts from the cart's stored quantity for the sku, which may have
+                    // changed on another page; the label is hidden until the plus button is used.
+                    Stepper = Convert.ToDouble(await GetDefaultValue());
                     // _Maxmum defaults to zero, so the stepper rises only when a positive maximum
                     // has been set.
                     if (Stepper < _Maxmum)

@@ -74,10 +74,10 @@ namespace CalmeTo.ViewModels
                         page = (Items.Count / PageSize) + 1;
                     }
                     var items = await _dataServiceAPI.GetCustomersOrderAsync(cusEmail, page, PageSize);
-                    // An empty page sets IsNotFound even if earlier pages were loaded.
+                    // An empty page sets IsNotFound only when no order is listed.
                     if (items.Count == 0)
                     {
-                        IsNotFound = true;
+                        IsNotFound = Items.Count == 0;
                     }
                     else
                     {

@@ -104,7 +104,7 @@ namespace CalmeTo.Views
             List<Cart> cartLst = new List<Cart>();
             cartLst = await _cartDatabase.GetItemsAsync();
 
-            // With an empty cart no badge is set, so any badge already showing stays unchanged.
+            // With an empty cart the badge is cleared.
             if (cartLst.Count > 0)
             {
                 qty = 0;
@@ -124,6 +124,10 @@ namespace CalmeTo.Views
                     var titem = ToolbarItems.ElementAt(1);
                     DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, titem, string.Format("{0}", qty.ToString()), Color.Red, Color.White);
                 }
+            }
+            else
+            {
+                DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems.ElementAt(1), "", Color.Red, Color.White);
             }
         }
 

@@ -76,6 +76,10 @@ namespace CalmeTo.Views
                     DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems.ElementAt(1), string.Format("{0}", qty.ToString()), Color.Red, Color.White);                    
                 }
             }
+            else
+            {
+                DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems.ElementAt(1), "", Color.Red, Color.White);
+            }
         }
 
         private void Search_Clicked(object sender, EventArgs e)

@@ -152,10 +152,13 @@ namespace CalmeTo.Views
                 if (!string.IsNullOrEmpty(qty.ToString()))
                 {
                     // The badge goes on the second toolbar item, so the page needs at least two
-                    // toolbar items or ElementAt throws. With an empty cart no badge is set and
-                    // any earlier badge is left as is.
+                    // toolbar items or ElementAt throws. An empty cart clears the badge below.
                     DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems.ElementAt(1), string.Format("{0}", qty), Color.Red, Color.White);
                 }
+            }
+            else
+            {
+                DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems.ElementAt(1), "", Color.Red, Color.White);
             }
         }
 

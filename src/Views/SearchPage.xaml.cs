@@ -62,7 +62,7 @@ namespace CalmeTo.Views
             try
             {
                 // Below three characters nothing is queried and the "No result found" footer is
-                // shown. The list already bound to the collection is left as it is.
+                // shown. The list bound to the collection is emptied, as for an empty result.
                 if (e.NewTextValue.Length >= 3)
                 {
                     Console.WriteLine("///--- Search text with number: " + IsDigitsOnly(e.NewTextValue).ToString());
@@ -119,6 +119,7 @@ namespace CalmeTo.Views
                 }
                 else
                 {
+                    ItemsCollectionView.ItemsSource = new List<Models.Products>();
                     activityin.IsVisible = false;
                     activityin.IsRunning = false;
                     EmptyList.IsVisible = true;

@@ -108,7 +108,7 @@ namespace CalmeTo.Views
         private async void GetTotalCart()
         {
             var resultSet = await _cartDatabase.GetItemsAsync();
-            // The badge is only set when the cart has at least one row.
+            // The badge is set when the cart has at least one row, and cleared when it has none.
             if (resultSet.Count > 0)
             {
                 qty = 0;
@@ -126,6 +126,10 @@ namespace CalmeTo.Views
                     // toolbar items or ElementAt throws.
                     DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems.ElementAt(1), string.Format("{0}", qty), Color.Red, Color.White);
                 }
+            }
+            else
+            {
+                DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems.ElementAt(1), "", Color.Red, Color.White);
             }
 
         }

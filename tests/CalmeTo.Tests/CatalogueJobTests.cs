@@ -25,6 +25,9 @@ namespace CalmeTo.Tests
             Assert.Contains("(SearchPage)", phone.Send("tap Search"));
             phone.Send("back");
             Assert.Contains("Row [CateogryList] Miniket Rice 5kg | 1001 | ৳ 450.00 | 1", phone.Until("tap ShoppingBag", "Miniket"));
+            phone.Until("tap Minusbtn", "Subtotal] ৳ 0");
+            phone.Send("back");
+            Assert.DoesNotContain("Item 1 (1)", phone.WaitGone("Item 1 (1)"));  // an empty cart clears the badge
         }
 
         [Fact]
@@ -78,15 +81,18 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            // Four from the product page; the list's plus then counts what the cart holds.
+            // Four from the product page; the list's stepper then starts from what the cart holds.
             phone.Until("tap Miniket Rice 5kg", "(ItemDetailPage)");
             for (int i = 1; i <= 4; i++)
                 phone.Until("tap Plusbtn", "Product add successfully.");
             phone.Send("back");
-            Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 1 |", phone.Until("tap plus.png", "Product add successfully."));
+            Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 5 |", phone.Until("tap plus.png", "Product add successfully."));
             var refused = phone.Until("tap plus.png", "The maximum you may purchase is 5.");
-            Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 1 |", refused);
+            Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 5 |", refused);
             Assert.Contains("Row [CateogryList] Miniket Rice 5kg | 1001 | ৳ 2150.00 | 5\n", phone.Until("tap Cart", "Miniket"));
+            phone.Send("back");
+            Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 4 |", phone.Until("tap minus.png", "Item deleted successfully."));
+            phone.Until("tap ShoppingBag", "Row [CateogryList] Miniket Rice 5kg | 1001 | ৳ 1720.00 | 4\n");
             phone.Send("back");
 
             Assert.Contains("SNACKBAR: Successfully added to your wish list.", phone.Until("tap wishlist_1.png", "wish list."));
@@ -94,6 +100,7 @@ namespace CalmeTo.Tests
 
             // On the product page too the maximum is refused; the snackbar's action opens the wish list.
             phone.Until("tap Miniket Rice 5kg", "(ItemDetailPage)");
+            phone.Until("tap Plusbtn", "Product add successfully.");
             phone.Until("tap Plusbtn", "The maximum you may purchase is 5.");
             phone.Until("tap Exit", "Row [CateogryList] Miniket Rice 5kg | ৳ 450");
         }
@@ -130,6 +137,7 @@ namespace CalmeTo.Tests
             Assert.Equal(1, Rows(byName, "ItemsCollectionView"));
             var bySku = phone.Until("type SearchBarText 200", "2004");
             Assert.Equal(4, Rows(bySku, "ItemsCollectionView"));
+            Assert.Equal(0, Rows(phone.Until("type SearchBarText 20", "No result found"), "ItemsCollectionView"));  // shortened
             var none = phone.Until("type SearchBarText xyzq", "No result found");
             Assert.Equal(0, Rows(none, "ItemsCollectionView"));
 

@@ -131,7 +131,7 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             var api = new DataServiceAPI();
-            for (int i = 1; i <= 12; i++)
+            for (int i = 1; i <= 20; i++)
                 api.PostCustomersOrderAsync("{'entity': {'customer_email': 'rahim@example.com', 'grand_total': " + (100 + i)
                     + ", 'items': [{'sku': '1005', 'name': 'Sugar 1kg', 'base_price': 130, 'qty_ordered': " + i + "}]}}").Wait();
             using var phone = new PhoneSession(shop.Settings);
@@ -140,11 +140,13 @@ namespace CalmeTo.Tests
             phone.Send("tap Orders");
             var rows = phone.Wait("OrderID").Split('\n').Where(l => l.StartsWith("Row [CateogryList]")).ToList();
             Assert.Equal(10, rows.Count);
-            Assert.StartsWith("Row [CateogryList] OrderID: #000000012 | Status: pending", rows[0]);
+            Assert.StartsWith("Row [CateogryList] OrderID: #000000020 | Status: pending", rows[0]);
             phone.Send("scroll CateogryList");
             rows = phone.Wait("OrderID: #000000001 |").Split('\n').Where(l => l.StartsWith("Row [CateogryList]")).ToList();
-            Assert.Equal(12, rows.Count);
-            Assert.Equal(12, rows.Distinct().Count());
+            Assert.Equal(20, rows.Count);
+            Assert.Equal(20, rows.Distinct().Count());
+            phone.Send("scroll CateogryList");  // a third page, empty
+            Assert.DoesNotContain("No data found!", phone.WaitGone("Loading..."));
 
             phone.Send("tap OrderID: #000000002");
             var detail = phone.Wait("Quantity");
@@ -155,9 +157,9 @@ namespace CalmeTo.Tests
 
             phone.Send("tap Cancel");
             var list = phone.Wait("Status: canceled");
-            Assert.StartsWith("Row [CateogryList] OrderID: #000000012 | Status: canceled", list.Split('\n').First(l => l.StartsWith("Row [")));
+            Assert.StartsWith("Row [CateogryList] OrderID: #000000020 | Status: canceled", list.Split('\n').First(l => l.StartsWith("Row [")));
             Assert.Equal(9, list.Split('\n').Count(l => l == "Button [Cancel] Cancel"));
-            Assert.Equal("canceled", (string)Order(shop, "000000012")["status"]);
+            Assert.Equal("canceled", (string)Order(shop, "000000020")["status"]);
         }
     }
 }
