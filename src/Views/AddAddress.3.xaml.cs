@@ -189,6 +189,13 @@ namespace CalmeTo.Views
                                                 {
                                                     new JObject
                                                     {
+                                                        ["region"] = new JObject
+                                                        {
+                                                            ["region_code"] = AsText(region_code),
+                                                            ["region"] = AsText(region),
+                                                            ["region_id"] = JToken.FromObject(region_id)
+                                                        },
+                                                        ["region_id"] = JToken.FromObject(region_id),
                                                         ["country_id"] = AsText(country_id),
                                                         ["street"] = new JArray { AsText(street) },
                                                         ["telephone"] = AsText(phone),

@@ -551,6 +551,9 @@ namespace CalmeTo.Views
                                         {
                                             Application.Current.Properties.Remove("SelectedPaymentMethod");
                                         }
+
+                                        //Remove the page a guest was sent to sign in from
+                                        Application.Current.Properties.Remove("from_page");
                                         #endregion
                                         ////Now EMpty Cart table
                                         #region Empty Cart Database

@@ -34,6 +34,8 @@ namespace CalmeTo.Views
             base.OnAppearing();
             // "PageType" is set to "1" every time this page is shown.
             Preferences.Set("PageType", "1");
+            // The stored address is loaded again, so an edit shows on return.
+            ((CustomersProfileViewModel)BindingContext).GrabAddress();
         }
         #region Change Address
         async void btnChangeAddress_Clicked(object sender, EventArgs e)

@@ -178,10 +178,17 @@ namespace CalmeTo.Tests
 
             phone.Send("back");
             phone.Send("menu");
+            phone.Until("tap LogOutBtn", "ALERT:");
+            phone.Until("answer Yes", "Popular Items");
+            phone.OpenEmailLogin();  // the new customer signs in by e-mail
+            phone.Send("type Username karim@example.com");
+            phone.Send("type Password Karim1234");
+            phone.Until("tap BtnLoginSubmit", "Popular Items");
+            phone.Until("menu", "Label [UserName] Karim");
             phone.Send("tap ProfileBtn");
             phone.Send("tap btnAddressChange");
             phone.Send("tap btnChangeAddress");
-            foreach (var command in new[] { "FirstName Karim", "LastName Ahmed", "Password Karim1234", "Address Road 4, Uttara" })
+            foreach (var command in new[] { "FirstName Karim", "LastName Ahmed", "MobileNumber 01711222333", "Password Karim1234", "Address Road 4, Uttara" })
                 phone.Send("type " + command);
             phone.Send("pick GenderPicker Male");
             phone.Until("tap BtnSubmit", "(ProfilePage)");
@@ -201,6 +208,8 @@ namespace CalmeTo.Tests
             Assert.Contains("(EditAddress)", phone.Send("tap Edit"));
             phone.Send("type Address House 7, Road 9, Gulshan");
             phone.Until("tap BtnSubmit", "Row [ItemsListView] House 7, Road 9, Gulshan");
+            phone.Until("back", "Label [] House 7, Road 9, Gulshan Dhaka");  // the profile shows the edit
+            phone.Until("tap btnAddressChange", "Row [ItemsListView] House 7");
             var rahim = Assert.Single(await new DataServiceAPI().GetCustomerByEmailAsync("rahim@example.com"));
             Assert.Equal("House 7, Road 9, Gulshan", Assert.Single(rahim.addresses).street.Single());
 
