@@ -420,7 +420,8 @@ namespace CalmeTo.CustomControls
 
                     // The stepper starts from the cart's stored quantity for the sku, which may have
                     // changed on another page; the label is hidden until the plus button is used.
-                    Stepper = Convert.ToDouble(await GetDefaultValue());
+                    double cartqty = Convert.ToDouble(await GetDefaultValue());
+                    Stepper = cartqty;
                     // _Maxmum defaults to zero, so the stepper rises only when a positive maximum
                     // has been set.
                     if (Stepper < _Maxmum)
@@ -438,7 +439,7 @@ namespace CalmeTo.CustomControls
                         // The quantity the cart would hold (its row's quantity plus one sale step)
                         // is compared with MaxSaleQty; going over the limit shows the snackbar and
                         // steps Stepper and Text back.
-                        if (Convert.ToDouble(await GetDefaultValue()) + productCart.extension_attributes.stock_item.MinSaleQty <= stockqty.MaxSaleQty)
+                        if (cartqty + productCart.extension_attributes.stock_item.MinSaleQty <= stockqty.MaxSaleQty)
                         {
                             MinusBtn.IsVisible = true;
                             label.IsVisible = true;
