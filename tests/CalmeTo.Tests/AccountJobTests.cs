@@ -113,9 +113,7 @@ namespace CalmeTo.Tests
                 if (old == "Wrong1234") Assert.NotEmpty(await new DataServiceAPI().LoginAsync("rahim@example.com", "Rahim1234"));  // unchanged at the shop
             }
 
-            phone.Send("type Username rahim@example.com");
-            phone.Send("type Password Karim5678");
-            phone.Until("tap BtnLoginSubmit", "Popular Items");
+            phone.LogInByEmail("rahim@example.com", "Karim5678");
             phone.Until("menu", "Label [UserName] Rahim");
         }
 
@@ -181,17 +179,9 @@ namespace CalmeTo.Tests
             phone.Until("tap LogOutBtn", "ALERT:");
             phone.Until("answer Yes", "Popular Items");
             phone.OpenEmailLogin();  // the new customer signs in by e-mail
-            phone.Send("type Username karim@example.com");
-            phone.Send("type Password Karim1234");
-            phone.Until("tap BtnLoginSubmit", "Popular Items");
+            phone.LogInByEmail("karim@example.com", "Karim1234");
             phone.Until("menu", "Label [UserName] Karim");
-            phone.Send("tap ProfileBtn");
-            phone.Send("tap btnAddressChange");
-            phone.Send("tap btnChangeAddress");
-            foreach (var command in new[] { "FirstName Karim", "LastName Ahmed", "MobileNumber 01711222333", "Password Karim1234", "Address Road 4, Uttara" })
-                phone.Send("type " + command);
-            phone.Send("pick GenderPicker Male");
-            phone.Until("tap BtnSubmit", "(ProfilePage)");
+            phone.AddAddressFromProfile("FirstName Karim", "LastName Ahmed", "MobileNumber 01711222333", "Password Karim1234", "Address Road 4, Uttara");
         }
 
         [Fact]

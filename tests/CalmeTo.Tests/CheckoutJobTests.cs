@@ -95,21 +95,13 @@ namespace CalmeTo.Tests
             Assert.Equal("[]", shop.Get("/_test/orders"));
 
             phone.Until("tap btnOtherLogin", "Login to Basket");
-            phone.Send("type Username rahim@example.com");
-            phone.Send("type Password Rahim1234");
-            phone.Until("tap BtnLoginSubmit", "Popular Items");
+            phone.LogInByEmail("rahim@example.com", "Rahim1234");
             phone.Until("tap ShoppingBag", "Totalfee] ৳ 510");
             phone.Until("tap Place Order", "Label [AddressLabel] House 12");
             phone.Until("tap Place Order", "Continue Shopping");
             phone.Until("tap Continue Shopping", "Popular Items");
             phone.Send("menu");
-            phone.Send("tap ProfileBtn");
-            phone.Send("tap btnAddressChange");
-            phone.Send("tap btnChangeAddress");
-            foreach (var command in new[] { "FirstName Rahim", "LastName Uddin", "MobileNumber 01711000000", "Password Rahim1234", "Address House 1, Road 1" })
-                phone.Send("type " + command);
-            phone.Send("pick GenderPicker Male");
-            phone.Until("tap BtnSubmit", "(ProfilePage)");
+            phone.AddAddressFromProfile("FirstName Rahim", "LastName Uddin", "MobileNumber 01711000000", "Password Rahim1234", "Address House 1, Road 1");
         }
 
         [Fact]

@@ -116,10 +116,27 @@ namespace CalmeTo.Tests
         public void SignInByEmail()
         {
             OpenEmailLogin();
-            Send("type Username rahim@example.com");
-            Send("type Password Rahim1234");
-            Send("tap BtnLoginSubmit");
-            Wait("Popular Items");
+            LogInByEmail("rahim@example.com", "Rahim1234");
+        }
+
+        /// <summary>On the open e-mail login: types the e-mail and password and submits them; home shows.</summary>
+        public void LogInByEmail(string email, string password)
+        {
+            Send("type Username " + email);
+            Send("type Password " + password);
+            Until("tap BtnLoginSubmit", "Popular Items");
+        }
+
+        /// <summary>From the open drawer: Profiles, CHANGE, Add Address, the fields typed ("FirstName Karim" ...), Male, Submit; the profile shows.</summary>
+        public void AddAddressFromProfile(params string[] fields)
+        {
+            Send("tap ProfileBtn");
+            Send("tap btnAddressChange");
+            Send("tap btnChangeAddress");
+            foreach (var field in fields)
+                Send("type " + field);
+            Send("pick GenderPicker Male");
+            Until("tap BtnSubmit", "(ProfilePage)");
         }
     }
 }
