@@ -140,6 +140,8 @@ namespace CalmeTo.CustomControls
                     }
                 }
 
+                // The stepper starts from the cart's stored quantity for the sku, as the plus does.
+                Stepper = Convert.ToDouble(await GetDefaultValue());
                 // The stepper only moves while above _Minimum; the cart update below still runs on
                 // the current Text even when the stepper did not move.
                 if (Stepper > _Minimum)

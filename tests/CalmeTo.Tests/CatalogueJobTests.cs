@@ -81,9 +81,17 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
-            // Four from the product page; the list's stepper then starts from what the cart holds.
+            // The list's stepper starts its minus and its plus from what the cart holds, changed on the product page.
+            Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 1 |", phone.Until("tap plus.png", "Product add successfully."));
             phone.Until("tap Miniket Rice 5kg", "(ItemDetailPage)");
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; i <= 2; i++)
+                phone.Until("tap Plusbtn", "Product add successfully.");
+            phone.Send("back");
+            Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 2 |", phone.Until("tap minus.png", "Item deleted successfully."));
+            phone.Until("tap ShoppingBag", "Row [CateogryList] Miniket Rice 5kg | 1001 | ৳ 900.00 | 2\n");
+            phone.Send("back");
+            phone.Until("tap Miniket Rice 5kg", "(ItemDetailPage)");
+            for (int i = 1; i <= 2; i++)
                 phone.Until("tap Plusbtn", "Product add successfully.");
             phone.Send("back");
             Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 5 |", phone.Until("tap plus.png", "Product add successfully."));
