@@ -463,8 +463,7 @@ namespace CalmeTo.CustomControls
                                     decimal tier_qty = t_qty != "" ? System.Convert.ToDecimal(t_qty) : 0;
                                     decimal tier_value = t_value != "" ? System.Convert.ToDecimal(t_value) : 0;
                                     // The new quantity is the stored cart quantity plus one sale
-                                    // step, not the stepper value. The two can differ if the cart
-                                    // was changed elsewhere.
+                                    // step, not the stepper value.
                                     decimal nqty = this.qty + Convert.ToDecimal(productCart.extension_attributes.stock_item.MinSaleQty);
 
                                     if (tier_qty != 0)
