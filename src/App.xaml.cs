@@ -69,10 +69,10 @@ namespace CalmeTo
                 }
                 else if (MainPage is MasterDetailPage masterdetailpage)
                 {
-                    // MainPage is replaced before the count is read, but the count comes from the
-                    // old master-detail page held in masterdetailpage.
-                    MainPage = new MainPage();
-                    IsMain = masterdetailpage.Navigation.NavigationStack.Count <= 1;
+                    // The detail's navigation page holds the pages the user moves through. A count
+                    // of 1 or less means it is at its root.
+                    var detailpage = masterdetailpage.Detail;
+                    IsMain = detailpage.Navigation.NavigationStack.Count <= 1;
                 }
                 else if (MainPage is TabbedPage tabbedpage)
                 {

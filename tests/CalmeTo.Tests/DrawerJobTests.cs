@@ -45,7 +45,7 @@ namespace CalmeTo.Tests
             Assert.Contains("== Grocery (CategoryPage)", phone.Send("tap Grocery"));  // the entry selected last opens again
 
             Assert.Contains("ALERT:  | Exit the app? | Yes, No", phone.Send("back"));
-            Assert.Contains("== Popular (LandingPage)", phone.Send("answer No"));
+            Assert.Contains("== Grocery (CategoryPage)", phone.Send("answer No"));  // reading the prompt keeps the page shown
             phone.Send("back");
             Assert.Equal("APP CLOSED\n", phone.Send("answer Yes"));
         }
