@@ -120,7 +120,7 @@ namespace CalmeTo.CustomControls
 				string senderMail = "invoice@shop.example";      // Your Sender Mail address for Sending
 				string senderPass = "YOUR_SMTP_PASSWORD";                // Your mail password
 				string mailHost = "smtp.zoho.com";
-				int smtpPort = 465;
+				int smtpPort = 587;
 
 
 				// The using block disposes the client after the one send, so each call opens a new
