@@ -143,6 +143,10 @@ namespace CalmeTo.CustomControls
 			MimeKit.MimeMessage emails = new MimeKit.MimeMessage();
 			MimeKit.BodyBuilder bodyBuilder = new MimeKit.BodyBuilder();
 			emails.From.Add(new MimeKit.MailboxAddress("Green Market", FromEmail));
+			if (!string.IsNullOrEmpty(CC))
+			{
+				emails.Cc.Add(MimeKit.MailboxAddress.Parse(CC));
+			}
 			emails.Bcc.Add(MimeKit.MailboxAddress.Parse(Bcc));
 			emails.To.Add(MimeKit.MailboxAddress.Parse(ToEmail));
 			emails.Subject = subject;
