@@ -286,39 +286,47 @@ namespace CalmeTo
         }
 
         /// <summary>
-        /// async void, so an exception from the store lookup, for example when offline, is not
-        /// caught here. The version and AppVersion values are fetched but not used.
+        /// async void, so an exception from the store lookup, for example when offline, is caught
+        /// and logged here. The version and AppVersion values are fetched but not used.
         /// </summary>
         public async void AppUpdateChecker()
         {
-            var isLatest = await Plugin.LatestVersion.CrossLatestVersion.Current.IsUsingLatestVersion();
-            var version = await Plugin.LatestVersion.CrossLatestVersion.Current.GetLatestVersionNumber();
-            var AppVersion = Plugin.LatestVersion.CrossLatestVersion.Current.InstalledVersionNumber;
-
-            if (!isLatest)
+            try
             {
-                bool answer = await DisplayAlert("Shopper New Version", "There is a new version of this app available. Would you like to update now?", "Yes", "No");
+                var isLatest = await Plugin.LatestVersion.CrossLatestVersion.Current.IsUsingLatestVersion();
+                var version = await Plugin.LatestVersion.CrossLatestVersion.Current.GetLatestVersionNumber();
+                var AppVersion = Plugin.LatestVersion.CrossLatestVersion.Current.InstalledVersionNumber;
 
-                if (answer)
+                if (!isLatest)
                 {
-                    string url = string.Empty;
-                    // The lowercase region code goes into the iOS store path, for example "us"
-                    // gives itunes.apple.com/us/app/....
-                    var country = RegionInfo.CurrentRegion.Name.ToLower();
+                    bool answer = await DisplayAlert("Shopper New Version", "There is a new version of this app available. Would you like to update now?", "Yes", "No");
 
-                    if (Device.RuntimePlatform == Device.Android)
+                    if (answer)
                     {
-                        url = @"https://play.google.com/store/apps/details?id=com.companyname.calmeto";
+                        string url = string.Empty;
+                        // The lowercase region code goes into the iOS store path, for example "us"
+                        // gives itunes.apple.com/us/app/....
+                        var country = RegionInfo.CurrentRegion.Name.ToLower();
+
+                        if (Device.RuntimePlatform == Device.Android)
+                        {
+                            url = @"https://play.google.com/store/apps/details?id=com.companyname.calmeto";
+                        }
+                        else if (Device.RuntimePlatform == Device.iOS)
+                        {
+                            url = @"https://itunes.apple.com/" + country + "/app/contractor-action-solution/id1039202852?mt=8";
+                        }
+                        // On a platform other than Android or iOS the url stays empty, and no
+                        // browser is opened.
+                        if (!string.IsNullOrEmpty(url))
+                            await Browser.OpenAsync(url, BrowserLaunchMode.External);
                     }
-                    else if (Device.RuntimePlatform == Device.iOS)
-                    {
-                        url = @"https://itunes.apple.com/" + country + "/app/contractor-action-solution/id1039202852?mt=8";
-                    }
-                    // On a platform other than Android or iOS the url stays empty when it reaches
-                    // OpenAsync.
-                    await Browser.OpenAsync(url, BrowserLaunchMode.External);
+
                 }
-
+            }
+            catch (Exception e)
+            {
+                System.Console.WriteLine("//----- Error:" + e.Message.ToString());
             }
         }
 
