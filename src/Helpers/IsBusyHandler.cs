@@ -23,7 +23,7 @@ namespace CalmeTo.Helpers
 				}
 				catch (Exception)
 				{
-					return;
+					throw;
 				}
 				finally
 				{
@@ -46,7 +46,7 @@ namespace CalmeTo.Helpers
 			}
 			catch (Exception)
 			{
-				return;
+				throw;
 			}
 			finally
 			{
