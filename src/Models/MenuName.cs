@@ -17,11 +17,11 @@ namespace CalmeTo.Models
         [JsonProperty("is_active")]
         public string is_active { get; set; }
         /// <summary>
-        /// Here children_data is a single object, while MenuItemList reads the same key as a list
-        /// of MenuName.
+        /// The shop sends children_data as a list (empty for a leaf), as MenuItemList reads the
+        /// same key.
         /// </summary>
         [JsonProperty("children_data")]
-        public Children_data children_Data { get; set; }
+        public List<Children_data> children_Data { get; set; }
 
     }
     public class Children_data
