@@ -65,10 +65,10 @@ namespace CalmeTo.Services
             {
                 var client = new HttpClient();
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(AppConfiguration.AccessName, AppConfiguration.AccessToken);
-                // Expects the body to be a bare JSON array of products. GetStringAsync throws on a
-                // non-success status.
+                // The body is the object wrapping the items list, as GetItemAsync reads it.
+                // GetStringAsync throws on a non-success status.
                 var results = await client.GetStringAsync(AppConfiguration.BaseApiAddress + "V1/products?searchCriteria[page_size]=10");
-                item = JsonConvert.DeserializeObject<List<Products>>(results);
+                item = JsonConvert.DeserializeObject<ProductList>(results).items;
             }
             else
             {
@@ -84,8 +84,8 @@ namespace CalmeTo.Services
             {
                 var client = new HttpClient();
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(AppConfiguration.AccessName, AppConfiguration.AccessToken);
-                var results = await client.GetStringAsync(AppConfiguration.BaseApiAddress + "V1/products?searchCriteria[page_size]=10");
-                item = JsonConvert.DeserializeObject<List<Products>>(results);
+                var results = await client.GetStringAsync(AppConfiguration.BaseApiAddress + "V1/products?searchCriteria[page_size]=" + pageSize + "&searchCriteria[currentPage]=" + pageIndex);
+                item = JsonConvert.DeserializeObject<ProductList>(results).items;
             }
             else
             {
