@@ -27,12 +27,13 @@ namespace CalmeTo.Views
             InitializeComponent();
         }
         /// <summary>
-        /// async void: exceptions here are not observable by a caller and reach the synchronization
-        /// context.
+        /// async void: a failed request (the network dropping, the server resetting) is caught here
+        /// and shown as a toast, as GetCategoryJSON does.
         /// </summary>
         public async void GetJSON()
         {
-          
+            try
+            {
                 bool isNetwork = NetworkCheck.IsInternet();
                 if (isNetwork == true)
                 {
@@ -59,8 +60,11 @@ namespace CalmeTo.Views
                 {
                 await DisplayAlert("JSONParsing", "No network is available.", "Ok");
             }
-            
-            
+            }
+            catch (Exception)
+            {
+                DependencyService.Get<CalmeTo.CustomControls.IMessage>().LongAlert("We have been encountered api related problem. Please try again.");
+            }
         }
         async void OnItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
@@ -70,14 +74,14 @@ namespace CalmeTo.Views
         {
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
 
             Address student1 = new Address { telephone = "01700000000" };
-            // Blocks the UI thread until the request completes; Task.Run keeps the awaited
-            // continuations off the UI context, so the wait cannot deadlock on it.
-            tempdata = Task.Run(async () => { return await GetCategoryJSON(); }).Result;
+            // Awaited, so the page stays responsive while the customer search runs; GetCategoryJSON
+            // catches its own failures.
+            tempdata = await GetCategoryJSON();
 
 
             if (tempdata != null)
