@@ -24,9 +24,10 @@ namespace CalmeTo.ViewModels
 
         private bool isRefreshing;
         /// <summary>
-        /// This is sent as searchCriteria[page_size], so the first bind asks for 200 products.
+        /// This is sent as searchCriteria[page_size], so the first bind asks for one page (10)
+        /// and each load more for 10 more, up to 50.
         /// </summary>
-        private int itemCount = 200;
+        private int itemCount = PageSize;
         bool _isBusy;
 
 
@@ -83,6 +84,11 @@ namespace CalmeTo.ViewModels
 
 
         /// <summary>
+        /// The list asks for more when its last item shows (the page binds RemainingItemsThreshold).
+        /// </summary>
+        public int ItemTreshold { get; } = 1;
+
+        /// <summary>
         /// Each read of these properties returns a new Command instance.
         /// </summary>
         public ICommand LoadMoreDataCommand => new Xamarin.Forms.Command(GetNextPageOfData);
@@ -91,7 +97,7 @@ namespace CalmeTo.ViewModels
 
         /// <summary>
         /// BindViewModel is not awaited, so Products is only set once its request completes, after
-        /// the constructor has returned and IsBusy is false again.
+        /// the constructor has returned and IsBusy is false again; it shows its own failure.
         /// </summary>
         public ScrollViewModel()
         {
@@ -116,27 +122,41 @@ namespace CalmeTo.ViewModels
 
         public async Task BindViewModel()
         {
-            var data = await GetItemAsync(itemCount);
+            try
+            {
+                var data = await GetItemAsync(itemCount);
 
 
-            Products = new ObservableCollection<Products>(data);
-
+                Products = new ObservableCollection<Products>(data);
+            }
+            catch (Exception e)
+            {
+                Xamarin.Forms.DependencyService.Get<IMessage>().LongAlert("Error: " + e.Message);
+            }
         }
 
         /// <summary>
-        /// async void, so callers cannot wait for the request. itemCount grows by PageSize only
-        /// while it is under 50.
+        /// async void, so callers cannot wait for the request; a failed one shows as a toast.
+        /// itemCount grows by PageSize only while it is under 50, then that many products replace
+        /// Products.
         /// </summary>
         async void GetNextPageOfData()
         {
-            if (itemCount > 0)
-            {
-                await GetItemAsync(itemCount);
-            }
-
             if (itemCount < 50)
             {
                 itemCount += PageSize;
+            }
+
+            try
+            {
+                if (itemCount > 0)
+                {
+                    Products = new ObservableCollection<Products>(await GetItemAsync(itemCount));
+                }
+            }
+            catch (Exception e)
+            {
+                Xamarin.Forms.DependencyService.Get<IMessage>().LongAlert("Error: " + e.Message);
             }
         }
 

@@ -92,7 +92,10 @@ namespace CalmeTo.Tests
             Assert.Contains("==  (ItemsPage)", phone.Send("open ItemsPage"));
             phone.Send("back");
             phone.Send("open ScrollViewPage");
-            Assert.Contains("Row [collectionView] Miniket Rice 5kg | Tk 450.00", phone.Wait("Miniket"));
+            var firstPage = phone.Wait("Miniket");
+            Assert.Contains("Row [collectionView] Miniket Rice 5kg | Tk 450.00", firstPage);
+            Assert.DoesNotContain("Green Tea", firstPage);  // a page of ten; its end loads ten more
+            Assert.Contains("Row [collectionView] Green Tea 100 Bags | Tk 260.00", phone.Until("scroll collectionView", "Green Tea 100 Bags"));
             phone.Send("back");
             Assert.Contains("== Test Collection (TestCollectionView)", phone.Send("open TestCollectionView"));
             Assert.Contains("Row [ItemsCollectionView] Miniket Rice 5kg | 1001", phone.Wait("Miniket"));
