@@ -93,8 +93,8 @@ namespace CalmeTo.ViewModels
         }
 
         /// <summary>
-        /// Loads one category. Paging state lives in App.Current.Properties under "current_page",
-        /// so every instance shares one counter.
+        /// Loads one category. Paging state lives in App.Current.Properties under "current_page"
+        /// and "Product_total_count" followed by the category id, so each category keeps its own.
         /// </summary>
         public ProductsViewModel(string id)
         {
@@ -136,6 +136,7 @@ namespace CalmeTo.ViewModels
                 ItemTreshold = 1;
                 Products.Clear();
                 var tt = await _dataServiceAPI.GetCategoryItemAsync_Newedition(parentID.ToString(), 1, PageSize);
+                App.Current.Properties["Product_total_count" + parentID] = App.Current.Properties["Product_total_count"];
                 foreach (var item in tt)
                     Products.Add(item);
 
@@ -145,14 +146,14 @@ namespace CalmeTo.ViewModels
                     IsNotFound = true;
                 }
 
-                if (App.Current.Properties.ContainsKey("current_page"))
+                if (App.Current.Properties.ContainsKey("current_page" + parentID))
                 {
-                    App.Current.Properties.Remove("current_page");
-                    App.Current.Properties["current_page"] = 1;
+                    App.Current.Properties.Remove("current_page" + parentID);
+                    App.Current.Properties["current_page" + parentID] = 1;
                 }
                 else
                 {
-                    App.Current.Properties["current_page"] = 1;
+                    App.Current.Properties["current_page" + parentID] = 1;
                 }
             }
 
@@ -181,15 +182,15 @@ namespace CalmeTo.ViewModels
             {
                 var total_count = 0;
                 var currentupdatedpage = 1;
-                // "Product_total_count" is not written in this class. When it is missing,
-                // total_count stays 0, Total_Page is 1, and no further page is requested.
-                if (App.Current.Properties.ContainsKey("Product_total_count"))
+                // This category's "Product_total_count" is written by its first load. When it is
+                // missing, total_count stays 0, Total_Page is 1, and no further page is requested.
+                if (App.Current.Properties.ContainsKey("Product_total_count" + parentID))
                 {
-                    total_count = Convert.ToInt32(App.Current.Properties["Product_total_count"].ToString());
+                    total_count = Convert.ToInt32(App.Current.Properties["Product_total_count" + parentID].ToString());
                 }
-                if (App.Current.Properties.ContainsKey("current_page"))
+                if (App.Current.Properties.ContainsKey("current_page" + parentID))
                 {
-                    currentupdatedpage = Convert.ToInt32(App.Current.Properties["current_page"].ToString());
+                    currentupdatedpage = Convert.ToInt32(App.Current.Properties["current_page" + parentID].ToString());
                 }
 
                 // The integer division happens before the cast. For example, 25 items give 25 / 10
@@ -200,19 +201,19 @@ namespace CalmeTo.ViewModels
 
                 if (currentupdatedpage <= Total_Page)
                 {
-                    // The new page number is stored before the request. If the request throws, the
-                    // counter has still moved on and that page is not asked for again.
-                    if (App.Current.Properties.ContainsKey("current_page"))
+                    // The new page number is stored once the request has answered. If it throws, the
+                    // counter stays, and that page is asked for again.
+                    var tt = await _dataServiceAPI.GetCategoryItemAsync_Newedition(parentID.ToString(), currentupdatedpage, PageSize);
+                    if (App.Current.Properties.ContainsKey("current_page" + parentID))
                     {
-                        App.Current.Properties.Remove("current_page");
-                        App.Current.Properties["current_page"] = currentupdatedpage;
+                        App.Current.Properties.Remove("current_page" + parentID);
+                        App.Current.Properties["current_page" + parentID] = currentupdatedpage;
                     }
                     else
                     {
-                        App.Current.Properties["current_page"] = currentupdatedpage;
+                        App.Current.Properties["current_page" + parentID] = currentupdatedpage;
                     }
 
-                    var tt = await _dataServiceAPI.GetCategoryItemAsync_Newedition(parentID.ToString(), currentupdatedpage, PageSize);
                     foreach (var item in tt)
                         Products.Add(item);
 
