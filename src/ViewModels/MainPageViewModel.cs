@@ -192,12 +192,13 @@ namespace CalmeTo.ViewModels
                 // page after the first is ever fetched.
                 decimal totalPage = Math.Ceiling((decimal)(total_count / PageSize) + 1);
 
-                // The counter is advanced and stored before the request, so a failed request still
-                // counts that page as loaded.
+                // The counter is advanced here but stored only once the request has answered, so a
+                // failed request leaves that page to be asked for again.
                 CurrentPage = CurrentPage + 1;
 
                 if (CurrentPage <= totalPage)
                 {
+                    var result = await _dataServiceAPI.GetCategoryItemAsync_Newedition("1974", CurrentPage, PageSize);
                     if (Application.Current.Properties.ContainsKey("current_page"))
                     {
                         Application.Current.Properties.Remove("current_page");
@@ -207,7 +208,6 @@ namespace CalmeTo.ViewModels
                     {
                         Application.Current.Properties["current_page"] = CurrentPage;
                     }
-                    var result = await _dataServiceAPI.GetCategoryItemAsync_Newedition("1974", CurrentPage, PageSize);
 
                     foreach (var item in result)
                         Products.Add(item);
