@@ -201,7 +201,7 @@ namespace CalmeTo.Views
                     Text = "Out of stock",
                     TextColor = Color.Red
                 };
-                outOfStockLabel.SetBinding(VisualElement.IsVisibleProperty, "HasItemInStock");
+                outOfStockLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasItemInStock", converter: FindConverter("TextToBoolConverterIsNotStock")));
                 Grid.SetColumn(outOfStockLabel, 2);
                 priceGrid.Children.Add(outOfStockLabel);
 
