@@ -17,9 +17,10 @@ namespace CalmeTo.Views {
         /// </summary>
         private async void CollectionViewListSelectionChanged(object sender, SelectionChangedEventArgs e) {
             // If the selection is cleared or holds something other than ChildrenData, Id and name
-            // both become null and the page is still pushed with them.
+            // both become null and nothing opens.
             string Id = (e.CurrentSelection.FirstOrDefault() as ChildrenData)?.id.ToString();
             string name = (e.CurrentSelection.FirstOrDefault() as ChildrenData)?.name.ToString();
+            if (Id == null) return;
             await Navigation.PushAsync(new SubCategoryPage(name, Id));
         }
 
