@@ -23,7 +23,8 @@ namespace CalmeTo.ViewModels
         MasterPageItem _menuSelectedItem;
         /// <summary>
         /// Setting the selection replaces the detail page with a new instance of the item's
-        /// TargetType and closes the menu. The setter assumes MainPage is a MasterDetailPage.
+        /// TargetType, built from its args (a category's name and id), and closes the menu. The
+        /// setter assumes MainPage is a MasterDetailPage.
         /// </summary>
         public MasterPageItem MenuSelectedItem
         {
@@ -31,7 +32,7 @@ namespace CalmeTo.ViewModels
             set
             {
                 _menuSelectedItem = value;
-                (Application.Current.MainPage as MasterDetailPage).Detail = new NavigationPage((Page)Activator.CreateInstance(_menuSelectedItem.TargetType));
+                (Application.Current.MainPage as MasterDetailPage).Detail = new NavigationPage((Page)Activator.CreateInstance(_menuSelectedItem.TargetType, _menuSelectedItem.args));
                 (Application.Current.MainPage as MasterDetailPage).IsPresented = false;
             }
         }
