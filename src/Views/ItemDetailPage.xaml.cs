@@ -110,8 +110,8 @@ namespace CalmeTo.Views
                     tiervalue = "";
                     if (uacc.tier_prices.Count > 0)
                     {
-                        // Each pass overwrites tierqty and tiervalue, so only the last tier_prices
-                        // entry decides the bulk threshold and price below.
+                        // Each pass overwrites tierqty and tiervalue; the price below is the lowest
+                        // value among the tiers whose threshold the new quantity meets.
                         for (int tr = 0; tr < uacc.tier_prices.Count; tr++)
                         {
                             tierqty = uacc.tier_prices[tr].qty.ToString() != "" ? uacc.tier_prices[tr].qty.ToString() : "";
@@ -166,9 +166,9 @@ namespace CalmeTo.Views
                             // to uacc.price.
                             if (tier_qty != 0)
                             {
-                                if (qt >= tier_qty)
+                                if (uacc.tier_prices.Any(t => qt >= t.qty))
                                 {
-                                    price = tier_value;
+                                    price = uacc.tier_prices.Where(t => qt >= t.qty).Min(t => t.value);
                                 }
                                 else
                                 {
@@ -206,9 +206,9 @@ namespace CalmeTo.Views
                             // subtracts MinSaleQty.
                             if (tier_qty != 0)
                             {
-                                if (qty >= tier_qty)
+                                if (uacc.tier_prices.Any(t => qty >= t.qty))
                                 {
-                                    price = tier_value;
+                                    price = uacc.tier_prices.Where(t => qty >= t.qty).Min(t => t.value);
                                 }
                                 else
                                 {
@@ -355,9 +355,9 @@ namespace CalmeTo.Views
                             // switches the unit price to the tier value.
                             if (tier_qty != 0)
                             {
-                                if (qt >= tier_qty)
+                                if (uacc.tier_prices.Any(t => qt >= t.qty))
                                 {
-                                    price = tier_value;
+                                    price = uacc.tier_prices.Where(t => qt >= t.qty).Min(t => t.value);
                                 }
                                 else
                                 {
