@@ -79,6 +79,8 @@ namespace CalmeTo.Views
                     });
                 }
                 CateogryList.ItemsSource = Wishlist; //Shows list of data in ListView
+                DataList.IsVisible = true;
+                EmptyList.IsVisible = false;
             }
             else
             {

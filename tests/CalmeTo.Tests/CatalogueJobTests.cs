@@ -133,6 +133,12 @@ namespace CalmeTo.Tests
             Assert.DoesNotContain("Miniket", left);
             Assert.Contains("Sugar 1kg", left);
             Assert.Contains("You haven't added anything to wish list.", phone.Until("tap Delete.png", "You haven't"));
+
+            // Shown empty once, the same wish list shows a product added while it was covered.
+            phone.Send("open SearchPage");
+            phone.Until("type SearchBarText Sugar", "Sugar 1kg");
+            phone.Until("tap wishlist_1.png", "wish list.");
+            Assert.DoesNotContain("You haven't", phone.Until("back", "Row [CateogryList] Sugar 1kg"));
         }
 
         [Fact]
