@@ -54,8 +54,9 @@ namespace CalmeTo.Views
         }
 
         /// <summary>
-        /// Fires on every keystroke, and earlier requests are neither cancelled nor ordered. A
-        /// slower reply to an older query can therefore replace the results of a newer one.
+        /// Fires on every keystroke, and earlier requests are not cancelled. A reply that comes
+        /// when the search bar no longer holds its text is dropped, so it cannot replace the
+        /// results of a newer query.
         /// </summary>
         async void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -81,6 +82,7 @@ namespace CalmeTo.Views
                             // Requests page 1 with 20 items, so at most the first 20 matches are
                             // shown and no further pages are loaded.
                             var itemsearch = await _dataServiceAPI.GetSearchItemAsync(e.NewTextValue, 1, 20, hasskusearch);
+                            if (SearchBarText.Text != e.NewTextValue) return;
                             if (itemsearch != null && itemsearch.Any())
                             {
                                 if (itemsearch.Count > 0)
