@@ -13,21 +13,21 @@ namespace CalmeTo.CustomControls
         Label regularPrice, specialPrice, OffregularPrice, todate, fromdate;
         /// <summary>
         /// All the bindable properties default to an empty string and bind one way from source to
-        /// this control.
+        /// this control. A change of either date picks the visible price labels again.
         /// </summary>
         public static readonly BindableProperty FromDateProperty =
             BindableProperty.Create(propertyName: "FromDate",
                 returnType: typeof(string),
                 declaringType: typeof(CustomPriceLabel),
                 defaultValue: string.Empty,
-                defaultBindingMode: BindingMode.OneWay);
+                defaultBindingMode: BindingMode.OneWay,
+                propertyChanged: (bindable, oldValue, newValue) => ((CustomPriceLabel)bindable).GetSpecialPrice());
 
         public string FromDate
         {
-            // GetValue is read through ToString, so the getter returns a string even though the
-            // value is stored as an object. The empty default keeps it non-null unless null is
-            // assigned.
-            get => GetValue(FromDateProperty).ToString();
+            // GetValue is cast to string, so a null bound or assigned is returned as null rather
+            // than thrown on.
+            get => (string)GetValue(FromDateProperty);
             set => SetValue(FromDateProperty, value);
         }
 
@@ -36,11 +36,12 @@ namespace CalmeTo.CustomControls
                 returnType: typeof(string),
                 declaringType: typeof(CustomPriceLabel),
                 defaultValue: string.Empty,
-                defaultBindingMode: BindingMode.OneWay);
+                defaultBindingMode: BindingMode.OneWay,
+                propertyChanged: (bindable, oldValue, newValue) => ((CustomPriceLabel)bindable).GetSpecialPrice());
 
         public string ToDate
         {
-            get => GetValue(ToDateProperty).ToString();
+            get => (string)GetValue(ToDateProperty);
             set => SetValue(ToDateProperty, value);
         }
 
@@ -54,7 +55,7 @@ namespace CalmeTo.CustomControls
 
         public string regular
         {
-            get => GetValue(regularProperty).ToString();
+            get => (string)GetValue(regularProperty);
             set => SetValue(regularProperty, value);
         }
         public static readonly BindableProperty specialProperty =
@@ -66,7 +67,7 @@ namespace CalmeTo.CustomControls
 
         public string special
         {
-            get => GetValue(specialProperty).ToString();
+            get => (string)GetValue(specialProperty);
             set => SetValue(specialProperty, value);
         }
         public static readonly BindableProperty skuProperty =
@@ -78,7 +79,7 @@ namespace CalmeTo.CustomControls
 
         public string sku
         {
-            get => GetValue(skuProperty).ToString();
+            get => (string)GetValue(skuProperty);
             set => SetValue(skuProperty, value);
         }
 
@@ -165,8 +166,8 @@ namespace CalmeTo.CustomControls
         /// <summary>
         /// Picks which price labels are visible from the sale window. A sale shows only if both
         /// dates are non-empty and the current local time lies between them, with both ends
-        /// included. If the dates are set but the window is past or not yet open, visibility is
-        /// left as it was.
+        /// included. If the dates are set but the window is past or not yet open, only the plain
+        /// regular price is shown.
         /// </summary>
         void GetSpecialPrice()
         {
@@ -191,6 +192,12 @@ namespace CalmeTo.CustomControls
                     regularPrice.IsVisible = false;
                     OffregularPrice.IsVisible = true;
                     specialPrice.IsVisible = true;
+                }
+                else
+                {
+                    OffregularPrice.IsVisible = false;
+                    specialPrice.IsVisible = false;
+                    regularPrice.IsVisible = true;
                 }
 
             }
