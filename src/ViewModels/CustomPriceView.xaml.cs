@@ -13,13 +13,13 @@ namespace CalmeTo.ViewModels
 
         public string FromDate
         {
-            get { return GetValue(FromDateProperty).ToString(); }
+            get { return (string)GetValue(FromDateProperty); }
             set { SetValue(FromDateProperty, value); }
         }
 
         public string ToDate
         {
-            get { return GetValue(ToDateProperty).ToString(); }
+            get { return (string)GetValue(ToDateProperty); }
             set { SetValue(ToDateProperty, value); }
         }
 
@@ -27,50 +27,56 @@ namespace CalmeTo.ViewModels
 
         public string regular
         {
-            get { return GetValue(regularProperty).ToString(); }
+            get { return (string)GetValue(regularProperty); }
             set { SetValue(regularProperty, value); }
         }
 
         public static readonly BindableProperty specialProperty = BindableProperty.Create(nameof(special), typeof(string), typeof(CustomPriceView), string.Empty);
         public string special
         {
-            get { return GetValue(specialProperty).ToString(); }
+            get { return (string)GetValue(specialProperty); }
             set { SetValue(specialProperty, value); }
         }
         public CustomPriceView()
         {
             InitializeComponent();
 
-            // Dates are read once here, so later changes to FromDate or ToDate do not switch which
-            // price stack is shown.
-            var culture = new CultureInfo("en-US");
-            var toDate = ToDate;
-            var fromDate = FromDate;
-            // An offer needs both dates; if either is empty, only the regular price is shown.
-            if (!String.IsNullOrEmpty(toDate) && !String.IsNullOrEmpty(fromDate))
+            // FromDate and ToDate are set after the constructor runs (from markup or a binding), so
+            // the price stack is picked again each time either of them changes.
+            PropertyChanged += (sender, e) =>
             {
-                // Dates are parsed in en-US form, so "03/04/2024" is March 4. Text that cannot be
-                // parsed throws FormatException.
-                var StartDate = Convert.ToDateTime(fromDate.ToString(), culture);
-                var EndDate = Convert.ToDateTime(toDate.ToString(), culture);
-                // Both ends are inclusive and compared with local time, so a date with no time
-                // part starts at midnight.
-                if (StartDate <= DateTime.Now && EndDate >= DateTime.Now)
+                if (e.PropertyName != nameof(FromDate) && e.PropertyName != nameof(ToDate)) return;
+                var culture = new CultureInfo("en-US");
+                var toDate = ToDate;
+                var fromDate = FromDate;
+                // An offer needs both dates; if either is empty, only the regular price is shown.
+                if (!String.IsNullOrEmpty(toDate) && !String.IsNullOrEmpty(fromDate))
                 {
-                    StackTwo.IsVisible = true;
+                    // Dates are parsed in en-US form, so "03/04/2024" is March 4. Text that cannot be
+                    // parsed throws FormatException.
+                    var StartDate = Convert.ToDateTime(fromDate.ToString(), culture);
+                    var EndDate = Convert.ToDateTime(toDate.ToString(), culture);
+                    // Both ends are inclusive and compared with local time, so a date with no time
+                    // part starts at midnight.
+                    if (StartDate <= DateTime.Now && EndDate >= DateTime.Now)
+                    {
+                        StackOne.IsVisible = false;
+                        StackTwo.IsVisible = true;
+                    }
+                    else
+                    {
+                        StackOne.IsVisible = true;
+                        StackTwo.IsVisible = false;
+                    }
                 }
                 else
                 {
                     StackOne.IsVisible = true;
-                }
-            }
-            else
-            {
-                StackOne.IsVisible = true;
-                // StackTwo holds the struck-through regular price beside the red special price.
-                StackTwo.IsVisible = false;
+                    // StackTwo holds the struck-through regular price beside the red special price.
+                    StackTwo.IsVisible = false;
 
-            }
+                }
+            };
         }
     }
 }
