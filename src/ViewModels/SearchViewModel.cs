@@ -83,15 +83,16 @@ namespace CalmeTo.ViewModels
             // of PageSize items is fetched.
             if (!string.IsNullOrWhiteSpace(_filter))
             {
-                var datafetch = await _dataServiceAPI.GetSearchItemAsync(_filter, 1, PageSize, false);
-                // Results are appended to the existing list, so earlier searches stay in it. The
-                // setter is not called, so no change notification is raised.
-                ProductsList.AddRange(datafetch);
+                var filter = _filter;
+                var datafetch = await _dataServiceAPI.GetSearchItemAsync(filter, 1, PageSize, false);
+                // Results replace the list through its setter, which raises the change, unless the
+                // filter changed while they were fetched.
+                if (filter == _filter) ProductsList = datafetch;
             }
             else
             {
                 var datafetch = await _dataServiceAPI.GetSearchItemAsync("UN", 1, PageSize, false);
-                ProductsList.AddRange(datafetch);
+                if (string.IsNullOrWhiteSpace(_filter)) ProductsList = datafetch;
 
             }
 

@@ -162,6 +162,16 @@ namespace CalmeTo.Tests
             Assert.DoesNotContain("Plusbtn", product);
             phone.Send("back");
             Assert.Contains("(ItemDetailPage)", phone.Until("tap Sugar 1kg", "(ItemDetailPage)"));
+
+            // The search view model (no page binds it yet): a changed filter's results replace the last ones, with a change raised.
+            var search = new ViewModels.SearchViewModel { Filter = "Sugar" };
+            for (int i = 0; i < 100 && search.ProductsList.Count == 0; i++) System.Threading.Thread.Sleep(100);
+            bool changed = false;
+            search.PropertyChanged += (_, e) => changed |= e.PropertyName == "ProductsList";
+            search.Filter = "Salt";
+            for (int i = 0; i < 100 && !search.ProductsList.Exists(p => p.name == "Iodized Salt 1kg"); i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(new[] { "Iodized Salt 1kg" }, search.ProductsList.ConvertAll(p => p.name));
+            Assert.True(changed);
         }
     }
 }
