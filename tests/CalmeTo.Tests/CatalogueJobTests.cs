@@ -133,6 +133,12 @@ namespace CalmeTo.Tests
             Assert.DoesNotContain("Miniket", left);
             Assert.Contains("Sugar 1kg", left);
             Assert.Contains("You haven't added anything to wish list.", phone.Until("tap Delete.png", "You haven't"));
+
+            // Shown empty once, the same wish list shows a product added while it was covered.
+            phone.Send("open SearchPage");
+            phone.Until("type SearchBarText Sugar", "Sugar 1kg");
+            phone.Until("tap wishlist_1.png", "wish list.");
+            Assert.DoesNotContain("You haven't", phone.Until("back", "Row [CateogryList] Sugar 1kg"));
         }
 
         [Fact]
@@ -156,6 +162,16 @@ namespace CalmeTo.Tests
             Assert.DoesNotContain("Plusbtn", product);
             phone.Send("back");
             Assert.Contains("(ItemDetailPage)", phone.Until("tap Sugar 1kg", "(ItemDetailPage)"));
+
+            // The search view model (no page binds it yet): a changed filter's results replace the last ones, with a change raised.
+            var search = new ViewModels.SearchViewModel { Filter = "Sugar" };
+            for (int i = 0; i < 100 && search.ProductsList.Count == 0; i++) System.Threading.Thread.Sleep(100);
+            bool changed = false;
+            search.PropertyChanged += (_, e) => changed |= e.PropertyName == "ProductsList";
+            search.Filter = "Salt";
+            for (int i = 0; i < 100 && !search.ProductsList.Exists(p => p.name == "Iodized Salt 1kg"); i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(new[] { "Iodized Salt 1kg" }, search.ProductsList.ConvertAll(p => p.name));
+            Assert.True(changed);
         }
     }
 }
