@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Mail;
 using Newtonsoft.Json.Linq;
+using CalmeTo.CustomControls;
 using CalmeTo.Models;
 using CalmeTo.Services;
 using Xamarin.Essentials;
@@ -47,21 +48,20 @@ namespace CalmeTo.Views
         {
             try
             {
-                if (!string.IsNullOrWhiteSpace(OldPassword.Text) && !string.IsNullOrWhiteSpace(NewPassword.Text))
+                if (!string.IsNullOrWhiteSpace(Email.Text) && !string.IsNullOrWhiteSpace(OldPassword.Text) && !string.IsNullOrWhiteSpace(NewPassword.Text))
                 {
 
                     // Trim is applied for the check only; the lookup below uses the untrimmed
-                    // text. Email.Text being null throws here and lands in the catch.
+                    // text.
                     bool IsValidEmailIs = IsValidEmail(Email.Text.ToString().Trim());
                     if (IsValidEmailIs == true)
                     {
-                        // The button is disabled here and never re-enabled in this method, so a
-                        // second tap can't send a duplicate request.
+                        // The button is disabled here and re-enabled only when nothing was sent,
+                        // so a second tap can't send a duplicate request.
                         BtnRescueSubmit.IsEnabled = false;
                         BtnRescueSubmit.Text = "Saving";
                         List<Customers> customerdata = await _apiCategory.GetCustomerByEmailAsync(Email.Text);
-                        // With zero matches cusmoter_id keeps its earlier value, starting at 0,
-                        // and the PUT below still goes out with that id.
+                        // With zero matches no password change is sent; the shopper is told so.
                         if (customerdata.Count > 0)
                         {
                             // With several matches the last row's id wins.
@@ -69,6 +69,13 @@ namespace CalmeTo.Views
                             {
                                 cusmoter_id = row.id;
                             }
+                        }
+                        else
+                        {
+                            BtnRescueSubmit.IsEnabled = true;
+                            BtnRescueSubmit.Text = "Rescue Me";
+                            await DisplayAlert("Alert", "No account has this email.", "OK");
+                            return;
                         }
                         JObject contentCustomerPassword = new JObject
                         {
@@ -80,21 +87,26 @@ namespace CalmeTo.Views
                     else
                     {
                         await DisplayAlert("Alert", "Email not valid.", "OK");
+                        return;
                     }
                 }
                 else
                 {
                     await DisplayAlert("Alert", "Please filled up all field.", "OK");
+                    return;
                 }
-                // Runs on every path that doesn't throw, including after either alert, so the
-                // modal closes and login opens even when nothing was sent.
+                // Runs once the change is sent, so the modal closes; after an alert the page stays
+                // for a correction.
                 await Navigation.PopModalAsync();
                 await Navigation.PushAsync(new MobileLogin());
 
             }
             catch (Exception eX)
             {
+                BtnRescueSubmit.IsEnabled = true;
+                BtnRescueSubmit.Text = "Rescue Me";
                 Console.WriteLine("//------------ Error ---: " + eX.Message.ToString());
+                DependencyService.Get<IMessage>().LongAlert("Somethings wrong happened.");
             }
 
         }

@@ -106,9 +106,12 @@ namespace CalmeTo.Tests
             {
                 phone.Send("tap btnForgetPassword");
                 phone.Wait("Rescue Me");
-                phone.Send("type Email rahim@example.com");
+                phone.Send("type Email " + (old == "Wrong1234" ? "nobody@example.com" : "rahim@"));
                 phone.Send("type OldPassword " + old);
                 phone.Send("type NewPassword Karim5678");
+                phone.Until("tap BtnRescueSubmit", old == "Wrong1234" ? "ALERT: Alert | No account has this email." : "ALERT: Alert | Email not valid.");
+                phone.Send("answer OK");  // the page stays for a correction
+                phone.Send("type Email rahim@example.com");
                 phone.Until("tap BtnRescueSubmit", "(OtherLogin)");
                 if (old == "Wrong1234") Assert.NotEmpty(await new DataServiceAPI().LoginAsync("rahim@example.com", "Rahim1234"));  // unchanged at the shop
             }
