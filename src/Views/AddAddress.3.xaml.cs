@@ -27,7 +27,8 @@ namespace CalmeTo.Views
                     !String.IsNullOrWhiteSpace(Address.Text) &&
                     !String.IsNullOrWhiteSpace(City.Text) &&
                     !String.IsNullOrWhiteSpace(MobileNumber.Text) &&
-                    !String.IsNullOrWhiteSpace(Email.Text))
+                    !String.IsNullOrWhiteSpace(Email.Text) &&
+                    GenderPicker.SelectedItem != null)
                 {
                     if (IsValidEmail(Email.Text.ToString().Trim()))
                     {
@@ -117,7 +118,7 @@ namespace CalmeTo.Views
 
 
 
-                                    var pass = CalmeTo.Helpers.PasswordHashGenerate.MD5Hash(Password.Text.Trim().ToString());
+                                    var pass = CalmeTo.Helpers.PasswordHashGenerate.Hash(Password.Text.Trim().ToString());
                                     String data = "";
                                     PostCustomerData postdata = new PostCustomerData();
                                     if (cusmoter_id != 0)
@@ -375,7 +376,7 @@ namespace CalmeTo.Views
                                             {
                                                 address_id = add.address_id;
                                                 cusmoter_id = add.customer_id;
-                                                region = add.region.ToString();
+                                                region = add.region.region;
                                                 region_id = add.region_id;
                                                 country_id = add.country_id;
                                                 street = add.street[0].ToString();
@@ -393,7 +394,8 @@ namespace CalmeTo.Views
                                                 Email = customer.email,
                                                 Street = street,
                                                 City = city,
-                                                Password = Password.Text,
+                                                // The password stays at the shop only, as with an e-mail sign-in's address.
+                                                Password = null,
                                                 Gender = GenderPicker.SelectedItem.ToString(),
                                                 Address_id = address_id,
                                                 Country_id = country_id,
@@ -408,11 +410,18 @@ namespace CalmeTo.Views
                                             //Insert Customer inDataBase
                                             await _addressDatabase.SaveItemAsync(obj);
                                         }
-                                        else { DependencyService.Get<IMessage>().LongAlert("Somethings wrong happened. Please try again later."); }
+                                        else
+                                        {
+                                            DependencyService.Get<IMessage>().LongAlert("Somethings wrong happened. Please try again later.");
+                                            BtnSubmit.IsEnabled = true;
+                                            BtnSubmit.Text = "Submit";
+                                            return;
+                                        }
                                     }
                                     catch (Exception ew)
                                     {
                                         System.Console.WriteLine("//------------ Error ---: " + ew.Message.ToString());
+                                        throw;
                                     }
 
 

@@ -109,12 +109,13 @@ namespace CalmeTo.Views
         }
         private async void ImgBack_Clicked(object sender, EventArgs e)
         {
-            // Coming from order confirmation, a CartPage is inserted beneath this page so that
-            // closing it leads to the cart.
+            // Coming from order confirmation, a CartPage is inserted beneath this page in its
+            // navigation stack, so that closing it leads to the cart, and from_page is dropped.
             if (_frompage == "ConfirmOrder")
             {
                 Navigation.InsertPageBefore(new CartPage(), this);
-                await Navigation.PopModalAsync();
+                Xamarin.Forms.Application.Current.Properties.Remove("from_page");
+                await Navigation.PopAsync();
             }
             else
             {

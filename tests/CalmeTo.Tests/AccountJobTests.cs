@@ -165,10 +165,15 @@ namespace CalmeTo.Tests
             phone.Send("pick RbnPaymentMethod Cash On Delivery");
             phone.Send("check chkAgreed");
             phone.Until("tap Place Order", "(AddAddress)");
+            phone.Until("tap ImgBack", "(CartPage)");  // closing it leads to the cart
+            phone.Send("back");
+            phone.Until("tap Place Order", "(AddAddress)");
             Assert.Contains("ALERT: Alert | Please filled up all field.", phone.Send("tap BtnSubmit"));
             phone.Send("answer OK");
             foreach (var command in new[] { "FirstName Karim", "LastName Ahmed", "Email karim.example.com", "Password Karim1234", "Address Road 3, Banani", "City Dhaka" })
                 phone.Send("type " + command);
+            Assert.Contains("ALERT: Alert | Please filled up all field.", phone.Send("tap BtnSubmit"));  // no gender yet
+            phone.Send("answer OK");
             phone.Send("pick GenderPicker Male");
             Assert.Contains("ALERT: Alert | Email not valid.", phone.Send("tap BtnSubmit"));
             phone.Send("answer OK");
@@ -176,7 +181,15 @@ namespace CalmeTo.Tests
             Assert.Contains("(ConfirmOrderPage)", phone.Until("tap BtnSubmit", "Label [AddressLabel] Road 3, Banani Dhaka, Dhaka"));
             var karim = Assert.Single(await new DataServiceAPI().GetCustomerByEmailAsync("karim@example.com"));
             Assert.Equal("Road 3, Banani Dhaka", Assert.Single(karim.addresses).street.Single());
-
+            phone.Until("tap Place Order", "Continue Shopping");
+            Assert.Equal("CTG", (string)JArray.Parse(shop.Get("/_test/orders")).Single()["billing_address"]["region"]);  // the region's name
+            phone.Until("tap Continue Shopping", "Popular Items");
+            phone.Send("menu");
+            phone.Send("tap ProfileBtn");
+            phone.Send("tap btnAddressChange");
+            Assert.Contains("Entry [Password] (Password)", phone.Until("tap Edit", "(EditAddress)"));  // the password is not kept on the phone
+            phone.Send("back");
+            phone.Send("back");
             phone.Send("back");
             phone.Send("menu");
             phone.Until("tap LogOutBtn", "ALERT:");
