@@ -73,8 +73,8 @@ namespace CalmeTo.ViewModels
                 }
                 else
                 {
-                    // This branch expects UserEmail and MobileNumber to be stored; if either is
-                    // missing the indexer throws, and the exception is lost inside Task.Run.
+                    // This branch expects UserEmail to be stored; if it is missing the indexer
+                    // throws, and the exception is lost inside Task.Run.
                     userName = Application.Current.Properties["UserEmail"].ToString();
                 }
               
@@ -86,7 +86,8 @@ namespace CalmeTo.ViewModels
                 }
                 Email = Application.Current.Properties["UserEmail"].ToString();
                 CustomerName = userName;
-                PhoneNumber = Application.Current.Properties["MobileNumber"].ToString();
+                // No mobile number is stored on this branch.
+                PhoneNumber = "";
             }
         }
         public event PropertyChangedEventHandler PropertyChanged;

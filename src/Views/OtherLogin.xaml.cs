@@ -298,8 +298,13 @@ namespace CalmeTo.Views
                     await store.SaveAsync(account = e.Account, GmailConfiguration.AppName);
 
                     // Both branches store the same four keys and open MainPage only when Email is
-                    // non-empty. With an empty email the overlay stays visible, because only these
-                    // branches and the catch hide it.
+                    // non-empty. With an empty email the overlay is hidden and the shopper told.
+                    if (string.IsNullOrEmpty(Email))
+                    {
+                        aiLayout.IsVisible = false;
+                        ai.IsRunning = false;
+                        DependencyService.Get<IMessage>().LongAlert("Error : the Google account gave no email.");
+                    }
                     if (Application.Current.Properties.ContainsKey("IsAuthenticate"))
                     {
 
