@@ -318,11 +318,15 @@ namespace CalmeTo.Services
         }
 
         /// <summary>
-        /// json is {"currentPassword": ..., "newPassword": ...}; the shop's answer is not read.
+        /// json is {"currentPassword": ..., "newPassword": ...}. A refusal throws with the shop's message.
         /// </summary>
-        public Task PutCustomersPasswordAsync(string json, int id)
+        public async Task PutCustomersPasswordAsync(string json, int id)
         {
-            return SendAsync(HttpMethod.Put, "V1/customers/me/password?customerId=" + id, json);
+            var answer = JToken.Parse(await SendAsync(HttpMethod.Put, "V1/customers/me/password?customerId=" + id, json).ConfigureAwait(false));
+            if (answer.Type != JTokenType.Boolean)
+            {
+                throw new Exception((string)answer["message"]);
+            }
         }
 
         /// <summary>

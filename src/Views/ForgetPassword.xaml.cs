@@ -106,7 +106,7 @@ namespace CalmeTo.Views
                 BtnRescueSubmit.IsEnabled = true;
                 BtnRescueSubmit.Text = "Rescue Me";
                 Console.WriteLine("//------------ Error ---: " + eX.Message.ToString());
-                DependencyService.Get<IMessage>().LongAlert("Somethings wrong happened.");
+                DependencyService.Get<IMessage>().LongAlert("Error:" + eX.Message);
             }
 
         }

@@ -102,19 +102,21 @@ namespace CalmeTo.Tests
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
             phone.OpenEmailLogin();
-            foreach (var old in new[] { "Wrong1234", "Rahim1234" })
-            {
-                phone.Send("tap btnForgetPassword");
-                phone.Wait("Rescue Me");
-                phone.Send("type Email " + (old == "Wrong1234" ? "nobody@example.com" : "rahim@"));
-                phone.Send("type OldPassword " + old);
-                phone.Send("type NewPassword Karim5678");
-                phone.Until("tap BtnRescueSubmit", old == "Wrong1234" ? "ALERT: Alert | No account has this email." : "ALERT: Alert | Email not valid.");
-                phone.Send("answer OK");  // the page stays for a correction
-                phone.Send("type Email rahim@example.com");
-                phone.Until("tap BtnRescueSubmit", "(OtherLogin)");
-                if (old == "Wrong1234") Assert.NotEmpty(await new DataServiceAPI().LoginAsync("rahim@example.com", "Rahim1234"));  // unchanged at the shop
-            }
+            phone.Send("tap btnForgetPassword");
+            phone.Wait("Rescue Me");
+            phone.Send("type Email nobody@example.com");
+            phone.Send("type OldPassword Wrong1234");
+            phone.Send("type NewPassword Karim5678");
+            phone.Until("tap BtnRescueSubmit", "ALERT: Alert | No account has this email.");
+            phone.Send("answer OK");  // the page stays for a correction
+            phone.Send("type Email rahim@");
+            phone.Until("tap BtnRescueSubmit", "ALERT: Alert | Email not valid.");
+            phone.Send("answer OK");
+            phone.Send("type Email rahim@example.com");
+            phone.Until("tap BtnRescueSubmit", "TOAST: Error:The password doesn't match this account.");  // the page stays
+            Assert.NotEmpty(await new DataServiceAPI().LoginAsync("rahim@example.com", "Rahim1234"));  // unchanged at the shop
+            phone.Send("type OldPassword Rahim1234");
+            phone.Until("tap BtnRescueSubmit", "(OtherLogin)");
 
             phone.LogInByEmail("rahim@example.com", "Karim5678");
             phone.Until("menu", "Label [UserName] Rahim");
