@@ -1,4 +1,5 @@
 using Microsoft.AppCenter.Crashes;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -310,7 +311,7 @@ namespace CalmeTo.Views
                                                                  "'free_shipping': 0,"+
                                                                  "'is_virtual': 0," +
                                                                  "'item_id': " + CartItemId + "," +
-                                                                 "'name': '" + item.Name.ToString() + "'," +
+                                                                 "'name': " + JsonConvert.ToString(item.Name.ToString(), '\'') + "," +
                                                                  "'original_price': " + CartPrice + "," +
                                                                  "'price': " + CartPrice + "," +
                                                                  "'price_incl_tax': " + CartPrice + "," +
@@ -319,7 +320,7 @@ namespace CalmeTo.Views
                                                                  "'qty_ordered': " + item.Quantity + "," +
                                                                  "'row_total': " + CartPrice + "," +
                                                                  "'row_total_incl_tax': " + CartPrice + "," +
-                                                                 "'sku': '" + item.Sku.ToString() + "'," +
+                                                                 "'sku': " + JsonConvert.ToString(item.Sku.ToString(), '\'') + "," +
                                                                  "'store_id': " + store_id + "," +
                                                                  "'tax_amount': " + taxPrice + "," +
                                                                  "'tax_invoiced': " + taxPrice + "," +
@@ -385,11 +386,11 @@ namespace CalmeTo.Views
                                             "'base_subtotal': " + subprice + "," +
                                             "'base_tax_amount': " + TotalTaxAmount + "," +
                                             "'base_tax_invoiced': " + TotalTaxAmount + "," +
-                                            "'customer_email': '" + email.ToString() + "'," +
-                                            "'customer_firstname': '" + firstname.ToString() + "'," +
+                                            "'customer_email': " + JsonConvert.ToString(email.ToString(), '\'') + "," +
+                                            "'customer_firstname': " + JsonConvert.ToString(firstname.ToString(), '\'') + "," +
                                             "'customer_group_id': " + group_id + "," +
                                             "'customer_is_guest': 0," +
-                                            "'customer_lastname': '" + lastname.ToString() + "'," +
+                                            "'customer_lastname': " + JsonConvert.ToString(lastname.ToString(), '\'') + "," +
                                             "'customer_note_notify': 0," +
                                             "'discount_amount': " + disamount + "," +
                                             "'email_sent': 1," +
@@ -415,35 +416,35 @@ namespace CalmeTo.Views
                                             "'items': [" + cartAPIstr + "]," +
                                             "'billing_address': {" +
                                             "'address_type': 'billing'," +
-                                            "'city': '" + city.ToString() + "'," +
+                                            "'city': " + JsonConvert.ToString(city.ToString(), '\'') + "," +
                                             "'country_id': 'BD'," +
-                                            "'email': '" + email.ToString() + "'," +
-                                            "'firstname': '" + firstname.ToString() + "'," +
-                                            "'lastname': '" + lastname.ToString() + "'," +
-                                            "'postcode': '" + postcode.ToString() + "'," +
-                                            "'region': '" + region.ToString() + "'," +
-                                            "'region_code': '" + region_code.ToString() + "'," +
+                                            "'email': " + JsonConvert.ToString(email.ToString(), '\'') + "," +
+                                            "'firstname': " + JsonConvert.ToString(firstname.ToString(), '\'') + "," +
+                                            "'lastname': " + JsonConvert.ToString(lastname.ToString(), '\'') + "," +
+                                            "'postcode': " + JsonConvert.ToString(postcode.ToString(), '\'') + "," +
+                                            "'region': " + JsonConvert.ToString(region.ToString(), '\'') + "," +
+                                            "'region_code': " + JsonConvert.ToString(region_code.ToString(), '\'') + "," +
                                             "'region_id': " + region_id + "," +
-                                            "'street': ['" + street.ToString() + "']," +
-                                            "'telephone': '" + phone.ToString() + "'},"+
+                                            "'street': [" + JsonConvert.ToString(street.ToString(), '\'') + "]," +
+                                            "'telephone': " + JsonConvert.ToString(phone.ToString(), '\'') + "},"+
                                             "'payment': {" +
-                                            "'method': '" + paymentMethod + "'}," +
+                                            "'method': " + JsonConvert.ToString(paymentMethod, '\'') + "}," +
                                             "'extension_attributes': {" +
                                             "'shipping_assignments': [{" +
                                             "'shipping': {" +
                                             "'address': {" +
                                             "'address_type': 'shipping'," +
-                                            "'city': '" + city.ToString() + "'," +
+                                            "'city': " + JsonConvert.ToString(city.ToString(), '\'') + "," +
                                             "'country_id': 'BD'," +
-                                            "'email': '" + email.ToString() + "'," +
-                                            "'firstname': '" + firstname.ToString() + "'," +
-                                            "'lastname': '" + lastname.ToString() + "'," +
-                                            "'postcode': '" + postcode.ToString() + "'," +
-                                            "'region': '" + region.ToString() + "'," +
-                                            "'region_code': '" + region_code.ToString() + "'," +
+                                            "'email': " + JsonConvert.ToString(email.ToString(), '\'') + "," +
+                                            "'firstname': " + JsonConvert.ToString(firstname.ToString(), '\'') + "," +
+                                            "'lastname': " + JsonConvert.ToString(lastname.ToString(), '\'') + "," +
+                                            "'postcode': " + JsonConvert.ToString(postcode.ToString(), '\'') + "," +
+                                            "'region': " + JsonConvert.ToString(region.ToString(), '\'') + "," +
+                                            "'region_code': " + JsonConvert.ToString(region_code.ToString(), '\'') + "," +
                                             "'region_id': " + region_id + "," +
-                                            "'street': ['" + street.ToString() + "']," +
-                                            "'telephone': '" + phone.ToString() + "'}," +
+                                            "'street': [" + JsonConvert.ToString(street.ToString(), '\'') + "]," +
+                                            "'telephone': " + JsonConvert.ToString(phone.ToString(), '\'') + "}," +
                                             "'method': 'freeshipping_freeshipping'          "+
                                             "}"+
                                             "}]," +

@@ -108,12 +108,15 @@ namespace CalmeTo.Tests
         public void AnUnpaidOnlinePaymentShowsTheFailureAndCancelsTheOrder()
         {
             using var shop = new ShopServer();
+            new DataServiceAPI().PutCustomersAsync("{'customer': {'addresses': [{'street': [\"House 12, Kazi's Lane\"], 'city': 'Dhaka', 'postcode': '1205', 'telephone': '01711000000', "
+                + "'firstname': 'Rahim', 'lastname': 'Uddin', 'region': {'region_code': 'BD-13', 'region': 'Dhaka', 'region_id': 577}, 'region_id': 577, 'default_shipping': true, 'default_billing': true}]}}", 1).Wait();
             using var phone = new PhoneSession(shop.Settings);
             ToConfirmOrder(phone, "SSLCommerz Payment Gateway");
             phone.Send("tap Place Order");
             Assert.Contains("Label [lblStatus] Payment failed.", phone.Wait("Payment Status"));
             var order = Order(shop, "000000001");
             Assert.Equal("Pay via SSLCommerz", (string)order["payment"]["method"]);
+            Assert.Equal("House 12, Kazi's Lane", (string)order["billing_address"]["street"].Single());
             Assert.Equal("canceled", CanceledStatus(shop, "000000001"));
         }
 
