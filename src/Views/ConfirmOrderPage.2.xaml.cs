@@ -256,6 +256,7 @@ namespace CalmeTo.Views
                                                 CartItemId = item.Item_ID.ToString();
                                                 CartQty = item.Quantity.ToString();
                                                 CartSku = item.Sku.ToString();
+                                                price_incl_tax = item.CartPrice;
                                                 #endregion
                                                 #region TaxClass Management
 

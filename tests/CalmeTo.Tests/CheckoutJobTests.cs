@@ -61,6 +61,7 @@ namespace CalmeTo.Tests
             Assert.Equal(1, (int)order["total_item_count"]);
             Assert.Equal(1m, (decimal)order["total_qty_ordered"]);
             Assert.Equal("1001", (string)order["items"].Single()["sku"]);
+            Assert.Equal(450m, (decimal)order["items"].Single()["base_row_total_incl_tax"]);  // untaxed: its price
             Assert.Equal("House 12, Road 5, Dhanmondi", (string)order["billing_address"]["street"].Single());
             var sms = (JObject)JArray.Parse(shop.Get("/_test/sms")).Single();
             Assert.Equal("8801711000000", (string)sms["msisdn"]);
