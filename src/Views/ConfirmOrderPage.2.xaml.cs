@@ -482,15 +482,24 @@ namespace CalmeTo.Views
                                         string parameters = "api_token=" + api_token + "&sid=" + sID + "&sms=" + message +
                                                             "&msisdn=" + to + "&csms_id=12345678";
 
-                                        HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url + parameters);
-                                        request.AutomaticDecompression = DecompressionMethods.GZip;
-                                        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                                        // The order is placed by now: a failed SMS is logged, as a failed mail is, and
+                                        // the cart is still emptied and the confirmation shown.
+                                        try
                                         {
-                                            using (Stream stream = response.GetResponseStream())
-                                            using (StreamReader reader = new StreamReader(stream))
+                                            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url + parameters);
+                                            request.AutomaticDecompression = DecompressionMethods.GZip;
+                                            using (HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync())
                                             {
-                                                string responseText = reader.ReadToEnd();
+                                                using (Stream stream = response.GetResponseStream())
+                                                using (StreamReader reader = new StreamReader(stream))
+                                                {
+                                                    string responseText = await reader.ReadToEndAsync();
+                                                }
                                             }
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            Console.WriteLine("//------------ SMS Error ---: " + ex.Message);
                                         }
 
                                         #endregion

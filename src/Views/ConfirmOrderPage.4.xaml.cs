@@ -389,12 +389,21 @@ namespace CalmeTo.Views
                                                 "&msisdn=" + encodedMsg +
                                                 "&csms_id=12345678";
 
-                                            var wRequest = (HttpWebRequest)WebRequest.Create(url + data);
-                                            wRequest.AutomaticDecompression = DecompressionMethods.GZip;
+                                            // The order is placed by now: a failed SMS is logged, as a failed mail is, and
+                                            // the cart is still emptied and the confirmation shown.
+                                            try
+                                            {
+                                                var wRequest = (HttpWebRequest)WebRequest.Create(url + data);
+                                                wRequest.AutomaticDecompression = DecompressionMethods.GZip;
 
-                                            using (var wResponse = (HttpWebResponse)wRequest.GetResponse())
-                                            using (var responseStream = wResponse.GetResponseStream())
-                                            using (var rReader = new StreamReader(responseStream)) { rReader.ReadToEnd(); }
+                                                using (var wResponse = (HttpWebResponse)await wRequest.GetResponseAsync())
+                                                using (var responseStream = wResponse.GetResponseStream())
+                                                using (var rReader = new StreamReader(responseStream)) { await rReader.ReadToEndAsync(); }
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                Console.WriteLine("//------------ SMS Error ---: " + ex.Message.ToString());
+                                            }
 
 
 

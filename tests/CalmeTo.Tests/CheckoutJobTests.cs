@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using CalmeTo.Services;
@@ -81,7 +82,8 @@ namespace CalmeTo.Tests
         public void WithoutAMethodOrTheTermsOrSigningInNoOrderIsPlacedAndAfterSigningInByEmailThePlacedOrderLeavesNoReturnToCheckout()
         {
             using var shop = new ShopServer();
-            using var phone = new PhoneSession(shop.Settings);
+            // the SMS gateway answers 404: the order is placed all the same
+            using var phone = new PhoneSession(new Dictionary<string, string>(shop.Settings) { ["CALMETO_SMS"] = shop.Settings["CALMETO_SMS"] + "-gone" });
             phone.Until("tap plus.png", "Product add successfully.");
             phone.Until("tap ShoppingBag", "Totalfee] ৳ 510");
             phone.Until("tap Place Order", "Payment Mode");
@@ -100,6 +102,8 @@ namespace CalmeTo.Tests
             phone.Until("tap ShoppingBag", "Totalfee] ৳ 510");
             phone.Until("tap Place Order", "Label [AddressLabel] House 12");
             phone.Until("tap Place Order", "Continue Shopping");
+            Assert.Single(JArray.Parse(shop.Get("/_test/orders")));
+            Assert.Equal("[]", shop.Get("/_test/sms"));
             phone.Until("tap Continue Shopping", "Popular Items");
             phone.Send("menu");
             phone.AddAddressFromProfile("FirstName Rahim", "LastName Uddin", "MobileNumber 01711000000", "Password Rahim1234", "Address House 1, Road 1");
