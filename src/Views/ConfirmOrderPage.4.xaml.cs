@@ -188,9 +188,11 @@ namespace CalmeTo.Views
                                         List<Cart> cart = await _cartDatabase.GetItemsAsync();
                                         if (cart.Count > 0)
                                         {
-                                            
+                                            totalItems = cart.Count;
+                                            totalQty = 0;
                                             foreach (var items in cart)
                                             {
+                                                totalQty += items.Quantity;
                                                 CartName = items.Name.ToString();
                                                 CartPrice = (items.Quantity.ToString() == "0.5") ? items.CartPrice.ToString() : items.CartPrice.ToString();
                                                 CartItemId = items.Item_ID.ToString();
@@ -442,6 +444,7 @@ namespace CalmeTo.Views
                                         {
                                             Application.Current.Properties.Remove("CouponCode");
                                         }
+                                        Application.Current.Properties.Remove("Discount_amount");
                                         if (Application.Current.Properties.ContainsKey("ChkAgreed"))
                                         {
                                             Application.Current.Properties.Remove("ChkAgreed");
@@ -450,6 +453,7 @@ namespace CalmeTo.Views
                                         {
                                             Application.Current.Properties.Remove("SelectedPaymentMethod");
                                         }
+                                        Application.Current.Properties.Remove("from_page");
                                         //-------------- End -------------
 
                                         //---- Truncate Cart Table after confirm Order ----
