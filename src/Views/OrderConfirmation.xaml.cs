@@ -35,9 +35,14 @@ namespace CalmeTo.Views
             // payment options visible for a manual choice.
             if (payMethod == "Pay via SSLCommerz")
             {
-                Task.Delay(5000);
+                // The options hide at once (so no second gateway can be opened by hand), and the order
+                // id shows for five seconds before the gateway opens.
                 FramePayMethod.IsVisible = false;
-                CallPaymentPage();
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Task.Delay(5000);
+                    CallPaymentPage();
+                });
             }
         }
 

@@ -117,7 +117,7 @@ namespace CalmeTo.Tests
                 + "'firstname': 'Rahim', 'lastname': 'Uddin', 'region': {'region_code': 'BD-13', 'region': 'Dhaka', 'region_id': 577}, 'region_id': 577, 'default_shipping': true, 'default_billing': true}]}}", 1).Wait();
             using var phone = new PhoneSession(shop.Settings);
             ToConfirmOrder(phone, "SSLCommerz Payment Gateway");
-            phone.Send("tap Place Order");
+            phone.Until("tap Place Order", "Label [OrderNumber] 000000001");  // the order's page shows before the gateway opens
             Assert.Contains("Label [lblStatus] Payment failed.", phone.Wait("Payment Status"));
             var order = Order(shop, "000000001");
             Assert.Equal("Pay via SSLCommerz", (string)order["payment"]["method"]);
