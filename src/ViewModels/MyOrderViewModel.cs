@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using CalmeTo.CustomControls;
 using CalmeTo.Data;
 using CalmeTo.Models;
 using CalmeTo.Services;
@@ -59,63 +60,72 @@ namespace CalmeTo.ViewModels
                 OnLoadMore = async () =>
                 {
                     IsBusy = true;
-                    if (Application.Current.Properties.ContainsKey("UserEmail"))
+                    try
                     {
-                        cusEmail = Application.Current.Properties["UserEmail"].ToString();
-                    }
-                    int page;
-                    // The page after the ones already shown (pages start at 1): 10 shown gives 2.
-                    if (Items.Count > PageSize)
-                    {
-                        page = (Items.Count / PageSize) + 1;
-                    }
-                    else
-                    {
-                        page = (Items.Count / PageSize) + 1;
-                    }
-                    var items = await _dataServiceAPI.GetCustomersOrderAsync(cusEmail, page, PageSize);
-                    // An empty page sets IsNotFound only when no order is listed.
-                    if (items.Count == 0)
-                    {
-                        IsNotFound = Items.Count == 0;
-                    }
-                    else
-                    {
-                        foreach (var myOrders in items)
+                        if (Application.Current.Properties.ContainsKey("UserEmail"))
                         {
-                            bool btnvisible = true;
-
-                            // Canceled orders hide their action button.
-                            if (myOrders.status == "canceled")
+                            cusEmail = Application.Current.Properties["UserEmail"].ToString();
+                        }
+                        int page;
+                        // The page after the ones already shown (pages start at 1): 10 shown gives 2.
+                        if (Items.Count > PageSize)
+                        {
+                            page = (Items.Count / PageSize) + 1;
+                        }
+                        else
+                        {
+                            page = (Items.Count / PageSize) + 1;
+                        }
+                        var items = await _dataServiceAPI.GetCustomersOrderAsync(cusEmail, page, PageSize);
+                        // An empty page sets IsNotFound only when no order is listed.
+                        if (items.Count == 0)
+                        {
+                            IsNotFound = Items.Count == 0;
+                        }
+                        else
+                        {
+                            foreach (var myOrders in items)
                             {
-                                btnvisible = false;
+                                bool btnvisible = true;
+
+                                // Canceled orders hide their action button.
+                                if (myOrders.status == "canceled")
+                                {
+                                    btnvisible = false;
+                                }
+
+                                Items.Add(new MyOrders
+                                {
+                                    base_currency_code = myOrders.base_currency_code,
+                                    base_grand_total = myOrders.base_grand_total,
+                                    base_subtotal = myOrders.base_subtotal,
+                                    base_total_due = myOrders.base_total_due,
+                                    button_visible = btnvisible,
+                                    created_at = myOrders.created_at,
+                                    customer_email = myOrders.customer_email,
+                                    customer_firstname = myOrders.customer_firstname,
+                                    customer_lastname = myOrders.customer_lastname,
+                                    entity_id = myOrders.entity_id,
+                                    grand_total = myOrders.grand_total,
+                                    increment_id = myOrders.increment_id,
+                                    shipping_description = myOrders.shipping_description,
+                                    state = myOrders.state,
+                                    status = myOrders.status,
+                                    updated_at = myOrders.updated_at
+                                });
+
+
                             }
-
-                            Items.Add(new MyOrders
-                            {
-                                base_currency_code = myOrders.base_currency_code,
-                                base_grand_total = myOrders.base_grand_total,
-                                base_subtotal = myOrders.base_subtotal,
-                                base_total_due = myOrders.base_total_due,
-                                button_visible = btnvisible,
-                                created_at = myOrders.created_at,
-                                customer_email = myOrders.customer_email,
-                                customer_firstname = myOrders.customer_firstname,
-                                customer_lastname = myOrders.customer_lastname,
-                                entity_id = myOrders.entity_id,
-                                grand_total = myOrders.grand_total,
-                                increment_id = myOrders.increment_id,
-                                shipping_description = myOrders.shipping_description,
-                                state = myOrders.state,
-                                status = myOrders.status,
-                                updated_at = myOrders.updated_at
-                            });
-
-
                         }
                     }
-
-                    IsBusy = false;
+                    catch (Exception ex)
+                    {
+                        DependencyService.Get<IMessage>().ShortAlert("Error:" + ex.Message);
+                    }
+                    finally
+                    {
+                        IsBusy = false;
+                    }
                     // The rows are added above; the collection appends what is returned.
                     return new MyOrders[0];
                 },
@@ -123,10 +133,8 @@ namespace CalmeTo.ViewModels
                 OnCanLoadMore = () => Items.Count % PageSize == 0
             };
 
-            // Not awaited, so the IsBusy = false below runs before any orders arrive.
+            // Not awaited: DownloadDataAsync clears IsBusy once the first page has come or failed.
             DownloadDataAsync();
-
-            IsBusy = false;
 
         }
 
@@ -136,48 +144,58 @@ namespace CalmeTo.ViewModels
         /// </summary>
         private async Task DownloadDataAsync()
         {
-            IsNotFound = false;
-            if (Application.Current.Properties.ContainsKey("UserEmail"))
+            try
             {
-                cusEmail = Application.Current.Properties["UserEmail"].ToString();
-            }
-            var items = await _dataServiceAPI.GetCustomersOrderAsync(cusEmail, 1, PageSize);
-            if (items.Count == 0)
-            {
-                IsNotFound = true;
-            }
-            else
-            {
-                foreach (var myOrders in items)
+                IsNotFound = false;
+                if (Application.Current.Properties.ContainsKey("UserEmail"))
                 {
-                    bool btnvisible = true;
+                    cusEmail = Application.Current.Properties["UserEmail"].ToString();
+                }
+                var items = await _dataServiceAPI.GetCustomersOrderAsync(cusEmail, 1, PageSize);
+                if (items.Count == 0)
+                {
+                    IsNotFound = true;
+                }
+                else
+                {
+                    foreach (var myOrders in items)
+                    {
+                        bool btnvisible = true;
 
-                    if (myOrders.status == "canceled")
-                    {
-                        btnvisible = false;
+                        if (myOrders.status == "canceled")
+                        {
+                            btnvisible = false;
+                        }
+                        Items.Add(new MyOrders
+                        {
+                            base_currency_code = myOrders.base_currency_code,
+                            base_grand_total = myOrders.base_grand_total,
+                            base_subtotal = myOrders.base_subtotal,
+                            base_total_due = myOrders.base_total_due,
+                            button_visible = btnvisible,
+                            created_at = myOrders.created_at,
+                            customer_email = myOrders.customer_email,
+                            customer_firstname = myOrders.customer_firstname,
+                            customer_lastname = myOrders.customer_lastname,
+                            entity_id = myOrders.entity_id,
+                            grand_total = myOrders.grand_total,
+                            increment_id = myOrders.increment_id,
+                            shipping_description = myOrders.shipping_description,
+                            state = myOrders.state,
+                            status = myOrders.status, 
+                            updated_at = myOrders.updated_at
+                        });
                     }
-                    Items.Add(new MyOrders
-                    {
-                        base_currency_code = myOrders.base_currency_code,
-                        base_grand_total = myOrders.base_grand_total,
-                        base_subtotal = myOrders.base_subtotal,
-                        base_total_due = myOrders.base_total_due,
-                        button_visible = btnvisible,
-                        created_at = myOrders.created_at,
-                        customer_email = myOrders.customer_email,
-                        customer_firstname = myOrders.customer_firstname,
-                        customer_lastname = myOrders.customer_lastname,
-                        entity_id = myOrders.entity_id,
-                        grand_total = myOrders.grand_total,
-                        increment_id = myOrders.increment_id,
-                        shipping_description = myOrders.shipping_description,
-                        state = myOrders.state,
-                        status = myOrders.status, 
-                        updated_at = myOrders.updated_at
-                    });
                 }
             }
-
+            catch (Exception ex)
+            {
+                DependencyService.Get<IMessage>().ShortAlert("Error:" + ex.Message);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)

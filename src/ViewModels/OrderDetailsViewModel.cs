@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using CalmeTo.CustomControls;
 using CalmeTo.Models;
 using CalmeTo.Services;
+using Xamarin.Forms;
 
 namespace CalmeTo.ViewModels
 {
@@ -97,10 +99,8 @@ namespace CalmeTo.ViewModels
 
             IsBusy = true;
             var Orderid = myOrders.entity_id.ToString();
-            // GrabData is not awaited, so IsBusy is set back to false before the data arrives, and
-            // any exception from the request is lost with the task.
+            // GrabData is not awaited: it clears IsBusy once the order has come or failed.
             GrabData(Orderid);
-            IsBusy = false;
 
         }
         /// <summary>
@@ -109,18 +109,28 @@ namespace CalmeTo.ViewModels
         /// </summary>
         public async System.Threading.Tasks.Task GrabData(string myorderid)
         { 
-             var result = await _dataServiceAPI.GetCustomersOrderDetailsAsync(myorderid);
+            try
+            {
+                var result = await _dataServiceAPI.GetCustomersOrderDetailsAsync(myorderid);
 
-            OrderID = result.IncrementId;
-            // ToString uses the current culture to format the date and the amount shown.
-            OrderDate = result.CreatedAt.ToString();
-            OrderAmount = result.GrandTotal.ToString();
-            OrderStatus = result.Status.ToString();
-            List<OrderItem> ITempItmes = new List<OrderItem>();
-            ITempItmes = result.Items;
-            // If result.Items is null, the ObservableCollection constructor throws.
-            Items = new ObservableCollection<OrderItem>(ITempItmes);
-
+                OrderID = result.IncrementId;
+                // ToString uses the current culture to format the date and the amount shown.
+                OrderDate = result.CreatedAt.ToString();
+                OrderAmount = result.GrandTotal.ToString();
+                OrderStatus = result.Status.ToString();
+                List<OrderItem> ITempItmes = new List<OrderItem>();
+                ITempItmes = result.Items;
+                // If result.Items is null, the ObservableCollection constructor throws.
+                Items = new ObservableCollection<OrderItem>(ITempItmes);
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<IMessage>().ShortAlert("Error:" + ex.Message);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
