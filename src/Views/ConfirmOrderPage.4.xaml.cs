@@ -188,9 +188,11 @@ namespace CalmeTo.Views
                                         List<Cart> cart = await _cartDatabase.GetItemsAsync();
                                         if (cart.Count > 0)
                                         {
-                                            
+                                            totalItems = cart.Count;
+                                            totalQty = 0;
                                             foreach (var items in cart)
                                             {
+                                                totalQty += items.Quantity;
                                                 CartName = items.Name.ToString();
                                                 CartPrice = (items.Quantity.ToString() == "0.5") ? items.CartPrice.ToString() : items.CartPrice.ToString();
                                                 CartItemId = items.Item_ID.ToString();
@@ -389,12 +391,21 @@ namespace CalmeTo.Views
                                                 "&msisdn=" + encodedMsg +
                                                 "&csms_id=12345678";
 
-                                            var wRequest = (HttpWebRequest)WebRequest.Create(url + data);
-                                            wRequest.AutomaticDecompression = DecompressionMethods.GZip;
+                                            // The order is placed by now: a failed SMS is logged, as a failed mail is, and
+                                            // the cart is still emptied and the confirmation shown.
+                                            try
+                                            {
+                                                var wRequest = (HttpWebRequest)WebRequest.Create(url + data);
+                                                wRequest.AutomaticDecompression = DecompressionMethods.GZip;
 
-                                            using (var wResponse = (HttpWebResponse)wRequest.GetResponse())
-                                            using (var responseStream = wResponse.GetResponseStream())
-                                            using (var rReader = new StreamReader(responseStream)) { rReader.ReadToEnd(); }
+                                                using (var wResponse = (HttpWebResponse)await wRequest.GetResponseAsync())
+                                                using (var responseStream = wResponse.GetResponseStream())
+                                                using (var rReader = new StreamReader(responseStream)) { await rReader.ReadToEndAsync(); }
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                Console.WriteLine("//------------ SMS Error ---: " + ex.Message.ToString());
+                                            }
 
 
 
@@ -433,6 +444,7 @@ namespace CalmeTo.Views
                                         {
                                             Application.Current.Properties.Remove("CouponCode");
                                         }
+                                        Application.Current.Properties.Remove("Discount_amount");
                                         if (Application.Current.Properties.ContainsKey("ChkAgreed"))
                                         {
                                             Application.Current.Properties.Remove("ChkAgreed");
@@ -441,6 +453,7 @@ namespace CalmeTo.Views
                                         {
                                             Application.Current.Properties.Remove("SelectedPaymentMethod");
                                         }
+                                        Application.Current.Properties.Remove("from_page");
                                         //-------------- End -------------
 
                                         //---- Truncate Cart Table after confirm Order ----

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using CalmeTo.Services;
@@ -61,6 +62,7 @@ namespace CalmeTo.Tests
             Assert.Equal(1, (int)order["total_item_count"]);
             Assert.Equal(1m, (decimal)order["total_qty_ordered"]);
             Assert.Equal("1001", (string)order["items"].Single()["sku"]);
+            Assert.Equal(450m, (decimal)order["items"].Single()["base_row_total_incl_tax"]);  // untaxed: its price
             Assert.Equal("House 12, Road 5, Dhanmondi", (string)order["billing_address"]["street"].Single());
             var sms = (JObject)JArray.Parse(shop.Get("/_test/sms")).Single();
             Assert.Equal("8801711000000", (string)sms["msisdn"]);
@@ -80,7 +82,8 @@ namespace CalmeTo.Tests
         public void WithoutAMethodOrTheTermsOrSigningInNoOrderIsPlacedAndAfterSigningInByEmailThePlacedOrderLeavesNoReturnToCheckout()
         {
             using var shop = new ShopServer();
-            using var phone = new PhoneSession(shop.Settings);
+            // the SMS gateway answers 404: the order is placed all the same
+            using var phone = new PhoneSession(new Dictionary<string, string>(shop.Settings) { ["CALMETO_SMS"] = shop.Settings["CALMETO_SMS"] + "-gone" });
             phone.Until("tap plus.png", "Product add successfully.");
             phone.Until("tap ShoppingBag", "Totalfee] ৳ 510");
             phone.Until("tap Place Order", "Payment Mode");
@@ -99,6 +102,8 @@ namespace CalmeTo.Tests
             phone.Until("tap ShoppingBag", "Totalfee] ৳ 510");
             phone.Until("tap Place Order", "Label [AddressLabel] House 12");
             phone.Until("tap Place Order", "Continue Shopping");
+            Assert.Single(JArray.Parse(shop.Get("/_test/orders")));
+            Assert.Equal("[]", shop.Get("/_test/sms"));
             phone.Until("tap Continue Shopping", "Popular Items");
             phone.Send("menu");
             phone.AddAddressFromProfile("FirstName Rahim", "LastName Uddin", "MobileNumber 01711000000", "Password Rahim1234", "Address House 1, Road 1");
@@ -108,12 +113,15 @@ namespace CalmeTo.Tests
         public void AnUnpaidOnlinePaymentShowsTheFailureAndCancelsTheOrder()
         {
             using var shop = new ShopServer();
+            new DataServiceAPI().PutCustomersAsync("{'customer': {'addresses': [{'street': [\"House 12, Kazi's Lane\"], 'city': 'Dhaka', 'postcode': '1205', 'telephone': '01711000000', "
+                + "'firstname': 'Rahim', 'lastname': 'Uddin', 'region': {'region_code': 'BD-13', 'region': 'Dhaka', 'region_id': 577}, 'region_id': 577, 'default_shipping': true, 'default_billing': true}]}}", 1).Wait();
             using var phone = new PhoneSession(shop.Settings);
             ToConfirmOrder(phone, "SSLCommerz Payment Gateway");
-            phone.Send("tap Place Order");
+            phone.Until("tap Place Order", "Label [OrderNumber] 000000001");  // the order's page shows before the gateway opens
             Assert.Contains("Label [lblStatus] Payment failed.", phone.Wait("Payment Status"));
             var order = Order(shop, "000000001");
             Assert.Equal("Pay via SSLCommerz", (string)order["payment"]["method"]);
+            Assert.Equal("House 12, Kazi's Lane", (string)order["billing_address"]["street"].Single());
             Assert.Equal("canceled", CanceledStatus(shop, "000000001"));
         }
 
