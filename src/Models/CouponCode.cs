@@ -19,11 +19,10 @@ namespace CalmeTo.Models
         public int times_used { get; set; }
 
         /// <summary>
-        /// DateTime is not nullable, so a JSON null here makes deserialization throw. A missing key
-        /// leaves DateTime.MinValue.
+        /// Null when the coupon does not expire (the shop sends a JSON null) or the key is missing.
         /// </summary>
         [JsonProperty("expiration_date")]
-        public DateTime expiration_date { get; set; }
+        public DateTime? expiration_date { get; set; }
 
         [JsonProperty("is_primary")]
         public bool is_primary { get; set; }

@@ -39,16 +39,17 @@ namespace CalmeTo.Views
 
                     // Round-tripping through a short date string cuts the time of day, so both
                     // bounds become midnight of their day. The string is written and read back
-                    // with the current culture, so the format has to survive that round trip.
+                    // with the current culture, so the format has to survive that round trip. A
+                    // rule with no end date has no last day.
                     DateTime fromDate = DateTime.Parse(Convert.ToDateTime(salesrule.FromDate).ToShortDateString());
-                    DateTime toDate = DateTime.Parse(Convert.ToDateTime(salesrule.ToDate).ToShortDateString());
+                    DateTime toDate = salesrule.ToDate == null ? DateTime.MaxValue : DateTime.Parse(Convert.ToDateTime(salesrule.ToDate).ToShortDateString());
 
                     if (salesrule.IsActive)
                     {
                         // The check uses local device time against the day-truncated bounds. For
                         // example, if the rule runs from 1st to 10th, it passes from midnight on
-                        // the 1st up to the exact instant of midnight on the 10th.
-                        if (DateTime.Now >= fromDate && DateTime.Now <= toDate)
+                        // the 1st to the end of the 10th.
+                        if (DateTime.Now >= fromDate && DateTime.Now.Date <= toDate)
                         {
                             salesname = salesrule.Name;
                             Is_active = salesrule.IsActive;
@@ -219,10 +220,10 @@ namespace CalmeTo.Views
                                                         {
                                                             foreach (var v in getp)
                                                             {
-                                                                // Unlike the != and == branches, this loop does not
-                                                                // check for null CategoryIds, so a cart line without
-                                                                // categories throws NullReferenceException.
-                                                                int[] cartPids = v.CategoryIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                                                                // Unlike the != and == branches, a line with null
+                                                                // CategoryIds is not skipped: it has no category, so
+                                                                // it adds to the non-matching subtotal.
+                                                                int[] cartPids = (v.CategoryIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                                                                 int[] couponC = ACCvalue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
                                                                 if ((cartPids.Intersect(couponC)).Count() > 0)
@@ -244,7 +245,7 @@ namespace CalmeTo.Views
                                                         {
                                                             foreach (var v in getp)
                                                             {
-                                                                int[] cartPids = v.CategoryIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                                                                int[] cartPids = (v.CategoryIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                                                                 int[] couponC = ACCvalue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
                                                                 if ((cartPids.Intersect(couponC)).Count() > 0)
@@ -269,7 +270,7 @@ namespace CalmeTo.Views
                                                         {
                                                             foreach (var v in getp)
                                                             {
-                                                                int[] cartPids = v.CategoryIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                                                                int[] cartPids = (v.CategoryIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                                                                 int[] couponC = ACCvalue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
                                                                 if ((cartPids.Intersect(couponC)).Count() > 0)
@@ -293,7 +294,7 @@ namespace CalmeTo.Views
                                                         {
                                                             foreach (var v in getp)
                                                             {
-                                                                int[] cartPids = v.CategoryIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                                                                int[] cartPids = (v.CategoryIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                                                                 int[] couponC = ACCvalue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
                                                                 if ((cartPids.Intersect(couponC)).Count() > 0)
@@ -401,7 +402,7 @@ namespace CalmeTo.Views
                                                     {
                                                         foreach (var v in getp)
                                                         {
-                                                            int[] cartPids = v.CategoryIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                                                            int[] cartPids = (v.CategoryIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                                                             int[] couponC = ACCvalue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
                                                             if ((cartPids.Intersect(couponC)).Count() > 0)
@@ -423,7 +424,7 @@ namespace CalmeTo.Views
                                                     {
                                                         foreach (var v in getp)
                                                         {
-                                                            int[] cartPids = v.CategoryIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                                                            int[] cartPids = (v.CategoryIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                                                             int[] couponC = ACCvalue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
                                                             if ((cartPids.Intersect(couponC)).Count() > 0)
@@ -436,7 +437,7 @@ namespace CalmeTo.Views
                                                     if (PriceForDisCoupon == 0)
                                                         PriceForDisCoupon = existPriceInCoupon;
 
-                                                    CouponDis = await CouponCodeConditions(PriceForDisCoupon, totalQty);
+                                                    CouponDis = await CouponCodeConditions(existPriceInCoupon, totalQty);
                                                 }
                                                 else if (ACCoperator == "()")
                                                 {
@@ -445,7 +446,7 @@ namespace CalmeTo.Views
                                                     {
                                                         foreach (var v in getp)
                                                         {
-                                                            int[] cartPids = v.CategoryIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                                                            int[] cartPids = (v.CategoryIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                                                             int[] couponC = ACCvalue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
                                                             if ((cartPids.Intersect(couponC)).Count() > 0)
@@ -458,10 +459,10 @@ namespace CalmeTo.Views
                                                     if (PriceForDisCoupon == 0)
                                                         PriceForDisCoupon = existPriceInCoupon;
 
-                                                    // In this path, "()" passes the non-matching
-                                                    // subtotal, unlike the "()" branch inside the valid
-                                                    // check.
-                                                    CouponDis = await CouponCodeConditions(existPriceInCoupon, totalQty);
+                                                    // As in the "()" branch inside the valid check, the
+                                                    // matching subtotal is passed, falling back to the
+                                                    // non-matching one when nothing matched.
+                                                    CouponDis = await CouponCodeConditions(PriceForDisCoupon, totalQty);
                                                 }
                                                 else if (ACCoperator == "!()")
                                                 {
@@ -470,7 +471,7 @@ namespace CalmeTo.Views
                                                     {
                                                         foreach (var v in getp)
                                                         {
-                                                            int[] cartPids = v.CategoryIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                                                            int[] cartPids = (v.CategoryIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                                                             int[] couponC = ACCvalue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
                                                             if ((cartPids.Intersect(couponC)).Count() > 0)

@@ -23,14 +23,14 @@ namespace CalmeTo.Views
             decimal Value = 0;
             SalesRules salesrule = await _apiCategory.GetSalesRulesAsync(ruleid.ToString());
             // Dropping the time part makes fromdate midnight of the start day, so the whole first
-            // day counts.
+            // day counts. A rule with no end date has no last day.
             DateTime fromdate = DateTime.Parse(Convert.ToDateTime(salesrule.FromDate).ToShortDateString());
-            DateTime todate = DateTime.Parse(Convert.ToDateTime(salesrule.ToDate).ToShortDateString());
+            DateTime todate = salesrule.ToDate == null ? DateTime.MaxValue : DateTime.Parse(Convert.ToDateTime(salesrule.ToDate).ToShortDateString());
             if (salesrule.IsActive == true)
             {
-                // todate is midnight at the start of the end day, so DateTime.Now is past it for
-                // the rest of that day and the last day fails this check.
-                if (DateTime.Now >= fromdate && DateTime.Now <= todate)
+                // todate is midnight at the start of the end day, so today's date is compared with
+                // it and the whole last day passes this check.
+                if (DateTime.Now >= fromdate && DateTime.Now.Date <= todate)
                 {
                     salesname = salesrule.Name;
                     Is_active = salesrule.IsActive;
@@ -43,8 +43,8 @@ namespace CalmeTo.Views
                         foreach (ActionConditionElement item in conditionslist)
                         {
                             ConditionType = item.ConditionType;
-                            // Each matching element overwrites returnstr, so only the last element
-                            // in the list decides the result.
+                            // Each matching element overwrites returnstr, so the last element of a
+                            // handled type decides the result.
                             if (ConditionType.Contains("Magento\\SalesRule\\Model\\Rule\\Condition\\Address") || ConditionType.Contains("Magento\\SalesRule\\Model\\Rule\\Condition\\Product\\Found") || ConditionType.Contains("Magento\\SalesRule\\Model\\Rule\\Condition\\Product"))
                             {
                                 Operator = item.Operator;
@@ -54,9 +54,9 @@ namespace CalmeTo.Views
                             }
                             else
                             {
-                                // A non-matching element resets the result to no discount, even if
-                                // an earlier element matched.
-                                returnstr = 0 + "#" + subTotal.ToString("N0");
+                                // An element of another type gives no discount only while no
+                                // earlier element has decided the result; it does not overwrite it.
+                                if (returnstr == "") returnstr = 0 + "#" + subTotal.ToString("N0");
                             }
                         }
                     }
@@ -82,9 +82,10 @@ namespace CalmeTo.Views
                     {
                         if (subTotal != (decimal)0.00)
                         {
-                            string returnstr1 = Discount_amount.ToString("N0");
-                            // Nothing stops the total going negative; 50 off 30 gives -20.
-                            string returnstr2 = (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            // by_fixed takes its amount off each item, so 50 off with 3 items is 150.
+                            string returnstr1 = (Discount_amount * totalQty).ToString("N0");
+                            // The total stops at zero; 50 off 30 gives 0.
+                            string returnstr2 = Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                             returnstr = returnstr1 + "#" + returnstr2;
                         }
                         else
@@ -97,8 +98,8 @@ namespace CalmeTo.Views
                         if (subTotal != (decimal)0.00)
                         {
                             string returnstr1 = Discount_amount.ToString("N0");
-                            // cart_fixed gives the same figures as by_fixed here.
-                            string returnstr2 = (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            // cart_fixed takes its amount off the cart once, whatever the quantity.
+                            string returnstr2 = Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                             returnstr = returnstr1 + "#" + returnstr2;
                         }
                         else
@@ -116,7 +117,9 @@ namespace CalmeTo.Views
             {
                 returnstr = 0 + "#" + subTotal.ToString("N0");
             }
-            return returnstr;
+            // An empty condition list or an action of another type leaves returnstr empty: no
+            // discount.
+            return returnstr != "" ? returnstr : 0 + "#" + subTotal.ToString("N0");
         }
     }
 }

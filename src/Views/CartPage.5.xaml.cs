@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
@@ -17,8 +18,8 @@ namespace CalmeTo.Views
         /// en-US), and callers that split or parse the string must allow for that. AConAttribute
         /// picks the value that is tested, AConOperator picks the comparison against AConValue, and
         /// simple_action picks the formula. The amount itself comes from the instance member
-        /// Discount_amount. Nothing in the body awaits, so the task is already complete when the
-        /// method returns.
+        /// Discount_amount. Only a category condition awaits (it reads the cart); otherwise the task
+        /// is already complete when the method returns.
         /// </summary>
         public async Task<string> AttributeConditions(string AConAttribute, string AConOperator, string simple_action, decimal subTotal, decimal AConValue, decimal totalQty)
         {
@@ -63,11 +64,10 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal == AConValue)
                         {
-                            // Fixed discounts are subtracted with no floor at zero. A subtotal of
-                            // 300 with Discount_amount 500 gives "500#-200". The discount part is
-                            // formatted straight from Discount_amount, while the subtraction uses
-                            // its Convert.ToInt32 value, so the two parts are rounded separately.
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            // by_fixed takes Discount_amount off each of the totalQty items, and the
+                            // total stops at zero: a subtotal of 300 with Discount_amount 100 and 4
+                            // items gives "400#0".
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -76,10 +76,10 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal == AConValue)
                         {
-                            // cart_fixed builds the same string as by_fixed in every branch of
-                            // this method, except that the ">" and "<" branches use a different
-                            // conversion for Discount_amount.
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            // cart_fixed takes Discount_amount off the cart once, whatever the
+                            // quantity, and its total stops at zero too. The ">" and "<" branches
+                            // convert Discount_amount with Convert.ToDecimal.
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -101,7 +101,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal != AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -110,7 +110,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal != AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -132,7 +132,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal >= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -141,7 +141,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal >= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -163,7 +163,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal <= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -172,7 +172,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal <= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -194,7 +194,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal > AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -206,7 +206,7 @@ namespace CalmeTo.Views
                             // Unlike the by_fixed line above, this line converts Discount_amount
                             // with Convert.ToDecimal. The amount is subtracted unrounded from the
                             // rounded subtotal, and only the final N0 format rounds it.
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -237,7 +237,7 @@ namespace CalmeTo.Views
                             // The decimal subtraction keeps the subtotal's fraction until
                             // formatting. A subtotal of 1234.6 minus 100 gives 1134.6, shown as
                             // "1,135".
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -246,7 +246,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal < AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -271,7 +271,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "by_fixed")
                     if (subTotal < AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
@@ -280,7 +280,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "cart_fixed")
                     if (subTotal < AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -289,9 +289,9 @@ namespace CalmeTo.Views
             }
             else if (AConAttribute == "total_qty")
             {
-                // In the total_qty block, only the condition reads totalQty. Every discount is
-                // still worked out from subTotal. For example, the rule ">= 3" with 3 items, a
-                // subtotal of 500 and 10% gives "50#450".
+                // In the total_qty block, the condition reads totalQty. The discount is still
+                // worked out from subTotal (by_fixed counts the items, as everywhere). For example,
+                // the rule ">= 3" with 3 items, a subtotal of 500 and 10% gives "50#450".
                 if (AConOperator == "==")
                 {
                     if (simple_action == "by_percent")
@@ -307,7 +307,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (totalQty == AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -316,7 +316,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (totalQty == AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -338,7 +338,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (totalQty != AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -347,7 +347,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (totalQty != AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -369,7 +369,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (totalQty >= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -378,7 +378,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (totalQty >= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -400,7 +400,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (totalQty <= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -409,7 +409,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (totalQty <= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -431,7 +431,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (totalQty > AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -443,7 +443,7 @@ namespace CalmeTo.Views
                             // As in the subtotal ">" block, Discount_amount goes through
                             // Convert.ToDecimal here, while subTotal is still rounded by
                             // Convert.ToInt32.
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -467,7 +467,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (totalQty < AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -476,7 +476,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (totalQty < AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -497,7 +497,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "by_fixed")
                     if (totalQty < AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
@@ -506,7 +506,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "cart_fixed")
                     if (totalQty < AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -515,13 +515,14 @@ namespace CalmeTo.Views
             }
             else if (AConAttribute == "category_ids")
             {
-                // The category_ids block compares subTotal against AConValue, exactly like the
-                // subtotal block. No category value is among the parameters, so its results match
-                // the base_subtotal block for the same operator and action.
+                // A category condition asks whether a cart line is in the category AConValue, so
+                // "==" and "!=" test the cart's lines, not subTotal, and the set operators ("{}",
+                // "()" and their "!" forms) that fall to the last else test them the same way.
+                bool inCategory = (await _cartDatabase.GetItemsAsync()).Any(c => (c.CategoryIds ?? "").Split(',').Any(id => id.Trim() == AConValue.ToString()));
                 if (AConOperator == "==")
                 {
                     if (simple_action == "by_percent")
-                        if (subTotal == AConValue)
+                        if (inCategory)
                         {
                             var discountedPrice = Convert.ToDecimal(Discount_amount) / 100;
                             myAmnt = (Convert.ToDecimal(Discount_amount) / 100 * Convert.ToInt32(subTotal)).ToString("N0") + "#" + (Convert.ToInt32(subTotal) - discountedPrice * Convert.ToInt32(subTotal)).ToString("N0");
@@ -531,18 +532,18 @@ namespace CalmeTo.Views
                             myAmnt = 0.ToString() + "#" + subTotal.ToString("N0");
                         }
                     else if (simple_action == "by_fixed")
-                        if (subTotal == AConValue)
+                        if (inCategory)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
                             myAmnt = 0.ToString() + "#" + subTotal.ToString("N0");
                         }
                     else if (simple_action == "cart_fixed")
-                        if (subTotal == AConValue)
+                        if (inCategory)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -552,7 +553,7 @@ namespace CalmeTo.Views
                 else if (AConOperator == "!=")
                 {
                     if (simple_action == "by_percent")
-                        if (subTotal != AConValue)
+                        if (!inCategory)
                         {
                             var discountedPrice = Convert.ToDecimal(Discount_amount) / 100;
                             myAmnt = (Convert.ToDecimal(Discount_amount) / 100 * Convert.ToInt32(subTotal)).ToString("N0") + "#" + (Convert.ToInt32(subTotal) - discountedPrice * Convert.ToInt32(subTotal)).ToString("N0");
@@ -562,18 +563,18 @@ namespace CalmeTo.Views
                             myAmnt = 0.ToString() + "#" + subTotal.ToString("N0");
                         }
                     else if (simple_action == "by_fixed")
-                        if (subTotal != AConValue)
+                        if (!inCategory)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
                             myAmnt = 0.ToString() + "#" + subTotal.ToString("N0");
                         }
                     else if (simple_action == "cart_fixed")
-                        if (subTotal != AConValue)
+                        if (!inCategory)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -595,7 +596,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal >= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -604,7 +605,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal >= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -626,7 +627,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal <= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -635,7 +636,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal <= AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -657,7 +658,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal > AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -666,7 +667,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal > AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -688,7 +689,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "by_fixed")
                         if (subTotal < AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Discount_amount * totalQty).ToString("N0");
                         }
                         else
                         {
@@ -697,7 +698,7 @@ namespace CalmeTo.Views
                     else if (simple_action == "cart_fixed")
                         if (subTotal < AConValue)
                         {
-                            myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                            myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                         }
                         else
                         {
@@ -706,7 +707,7 @@ namespace CalmeTo.Views
                 }
                 else
                     if (simple_action == "by_percent")
-                    if (subTotal < AConValue)
+                    if (inCategory != (AConOperator ?? "").StartsWith("!"))
                     {
                         var discountedPrice = Convert.ToDecimal(Discount_amount) / 100;
                         myAmnt = (Convert.ToDecimal(Discount_amount) / 100 * Convert.ToDecimal(subTotal)).ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - discountedPrice * Convert.ToDecimal(subTotal)).ToString("N0");
@@ -716,18 +717,18 @@ namespace CalmeTo.Views
                         myAmnt = 0.ToString() + "#" + subTotal.ToString("N0");
                     }
                 else if (simple_action == "by_fixed")
-                    if (subTotal < AConValue)
+                    if (inCategory != (AConOperator ?? "").StartsWith("!"))
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
                         myAmnt = 0.ToString() + "#" + subTotal.ToString("N0");
                     }
                 else if (simple_action == "cart_fixed")
-                    if (subTotal < AConValue)
+                    if (inCategory != (AConOperator ?? "").StartsWith("!"))
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -747,9 +748,9 @@ namespace CalmeTo.Views
                     myAmnt = (Convert.ToDecimal(Discount_amount) / 100 * Convert.ToInt32(subTotal)).ToString("N0") + "#" + (Convert.ToInt32(subTotal) - discountedPrice * Convert.ToInt32(subTotal)).ToString("N0");
                 }
                 else if (simple_action == "by_fixed")
-                    myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                    myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                 else if (simple_action == "cart_fixed")
-                    myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                    myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
             }
             else if (AConOperator == "==")
             {
@@ -768,7 +769,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "by_fixed")
                     if (subTotal == AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
@@ -777,7 +778,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "cart_fixed")
                     if (subTotal == AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -799,7 +800,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "by_fixed")
                     if (subTotal != AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
@@ -808,7 +809,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "cart_fixed")
                     if (subTotal != AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -830,7 +831,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "by_fixed")
                     if (subTotal >= AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
@@ -839,7 +840,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "cart_fixed")
                     if (subTotal >= AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -861,7 +862,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "by_fixed")
                     if (subTotal <= AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
@@ -870,7 +871,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "cart_fixed")
                     if (subTotal <= AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -892,7 +893,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "by_fixed")
                     if (subTotal > AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToInt32(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
@@ -901,7 +902,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "cart_fixed")
                     if (subTotal > AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToInt32(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToInt32(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -923,7 +924,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "by_fixed")
                     if (subTotal < AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Discount_amount * totalQty).ToString("N0");
                     }
                     else
                     {
@@ -932,7 +933,7 @@ namespace CalmeTo.Views
                 else if (simple_action == "cart_fixed")
                     if (subTotal < AConValue)
                     {
-                        myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                        myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                     }
                     else
                     {
@@ -953,7 +954,7 @@ namespace CalmeTo.Views
             else if (simple_action == "by_fixed")
                 if (subTotal < AConValue)
                 {
-                    myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                    myAmnt = (Discount_amount * totalQty).ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Discount_amount * totalQty).ToString("N0");
                 }
                 else
                 {
@@ -962,7 +963,7 @@ namespace CalmeTo.Views
             else if (simple_action == "cart_fixed")
                 if (subTotal < AConValue)
                 {
-                    myAmnt = Discount_amount.ToString("N0") + "#" + (Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
+                    myAmnt = Discount_amount.ToString("N0") + "#" + Math.Max(0, Convert.ToDecimal(subTotal) - Convert.ToDecimal(Discount_amount)).ToString("N0");
                 }
                 else
                 {

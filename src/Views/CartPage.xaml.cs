@@ -50,7 +50,7 @@ namespace CalmeTo.Views
         public string Coupon_Code = "";
         public string CartPrice, CartName, CartSku, CartItemId, CartQty, salesname = "";
         public int ruleid, couponid;
-        public DateTime coupon_expiration;
+        public DateTime? coupon_expiration;
         public bool Is_active;
         public int Discount_amount;
         public decimal price_incl_tax, base_tax_amount;
@@ -602,8 +602,9 @@ namespace CalmeTo.Views
                     Application.Current.Properties["Minimun_amount"] = tprice;
                 }
                 // Example: a subtotal of 500, fee of 50, VAT of 25 and discount of 30 give a total
-                // of 545. A non-zero DiscountPrice replaces this sum.
-                var total = (DiscountPrice != 0) ? DiscountPrice : tprice + totalnew + taxprice - disamount;
+                // of 545; a discount larger than the sum gives 0. A non-zero DiscountPrice replaces
+                // this sum.
+                var total = (DiscountPrice != 0) ? DiscountPrice : Math.Max(0, tprice + totalnew + taxprice - disamount);
 
                 Totalfee.Text = "৳ " + total.ToString();
                 BottomTotal.Text = "৳ " + total.ToString();

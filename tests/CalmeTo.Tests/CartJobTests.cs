@@ -81,6 +81,8 @@ namespace CalmeTo.Tests
             var cart = phone.Wait("Totalfee] ৳ 460");
             Assert.Contains("Discount] ৳ 50", cart);
             Assert.Contains("Button [btnCouponsRemove] Remove", cart);
+            Assert.Contains("Discount] ৳ 100", phone.Until("tap Plusbtn", "Totalfee] ৳ 860"));  // by_fixed: 50 off each of two
+            phone.Until("tap Minusbtn", "Totalfee] ৳ 460");
 
             phone.Send("tap Remove");
             cart = phone.Wait("Totalfee] ৳ 510");
@@ -121,6 +123,16 @@ namespace CalmeTo.Tests
             phone.Send("type CouponCode QTY5");
             phone.Send("tap Apply");
             Assert.Contains("Discount] ৳ 1000", phone.Wait("Totalfee] ৳ 416.00"));
+
+            // 1000 off six biscuits (438) leaves a total of 0, not below.
+            phone.Until("tap Remove", "Totalfee] ৳ 1416.00");
+            phone.Until("tap Minusbtn", "Totalfee] ৳ 1026.00");
+            phone.Until("tap Minusbtn", "Totalfee] ৳ 636.00");
+            phone.Until("tap Minusbtn", "Totalfee] ৳ 186.00");
+            phone.Until("tap Plusbtn", "Totalfee] ৳ 312.00");
+            phone.Until("tap Plusbtn", "Totalfee] ৳ 438.00");
+            phone.Send("type CouponCode QTY5");
+            Assert.Contains("Label [Totalfee] ৳ 0\n", phone.Until("tap Apply", "Totalfee] ৳ 0"));
         }
     }
 }
