@@ -147,11 +147,13 @@ namespace CalmeTo.CustomControls
                 }
                 else
                 {
+                    // With no coupon no discount is taken off, not one kept from an earlier call.
+                    disamount = 0;
                 if (Application.Current.Properties.ContainsKey("Discount_amount"))
                     {
                         disamount = Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
                        
-                    discountprice = tprice + freeshippingammount + 0;
+                    discountprice = tprice + freeshippingammount + taxprice;
                         Application.Current.Properties.Remove("Discount_amount");
                     }
 
@@ -170,8 +172,8 @@ namespace CalmeTo.CustomControls
 
 
                 // With no one-off discount, a subtotal of 800, shipping of 60, tax of 40 and a
-                // discount of 100 give 800 - 100 = 800.
-                decimal price2 = discountprice != 0 ? discountprice : (tprice + freeshippingammount + taxprice) - disamount;
+                // discount of 100 give 800; a discount larger than the sum gives 0.
+                decimal price2 = discountprice != 0 ? discountprice : Math.Max(0, (tprice + freeshippingammount + taxprice) - disamount);
                     TotalPrice.Text = "৳ " + price2.ToString();
 
                     if (Application.Current.Properties.ContainsKey("total_amount"))

@@ -207,9 +207,9 @@ namespace CalmeTo.ViewModels
 
                 if (Application.Current.Properties.ContainsKey("Discount_amount"))
                 {
-                    // The stored discount must parse as a whole number; a value like "12.5" throws
-                    // and ends the calculation in the catch.
-                    disamount = (decimal)Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
+                    // The stored discount is read as a decimal, so a value like "12.5" keeps its
+                    // fraction.
+                    disamount = Convert.ToDecimal(Application.Current.Properties["Discount_amount"].ToString());
                     Discount = "৳ " + disamount.ToString();
                 }
                 else
@@ -271,9 +271,9 @@ namespace CalmeTo.ViewModels
                 SubTotal = "৳ " + tprice.ToString();
                 DeliveryFee = "৳ " + deliveryChr.ToString();
                 Vat = "৳ " + taxprice.ToString(); ;
-                // Total is subtotal + delivery + VAT - discount, e.g. 450 + 60 + 30 - 20 = 520;
-                // nothing keeps it from going below zero.
-                decimal total = (tprice + (decimal)deliveryChr + taxprice) - disamount;
+                // Total is subtotal + delivery + VAT - discount, e.g. 450 + 60 + 30 - 20 = 520; a
+                // discount larger than that gives 0.
+                decimal total = Math.Max(0, (tprice + (decimal)deliveryChr + taxprice) - disamount);
                 TotalFee = "৳ " + total.ToString();
                 BottomTotal = "৳ " + total.ToString();
                 subprice = tprice;
