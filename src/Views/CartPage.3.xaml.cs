@@ -12,11 +12,12 @@ namespace CalmeTo.Views
     public partial class CartPage : ContentPage
     {
         /// <summary>
-        /// Declared async void, so a caller cannot await it or catch what it throws. Every path
-        /// that returns normally still ends in GetSubTotal (without re-applying the coupon), so the
-        /// totals on screen are refreshed whether the coupon was applied, rejected or not found.
+        /// The Apply button awaits it, so what it throws (no network) reaches that handler's catch;
+        /// GetSubTotal starts it without waiting. Every path that returns normally still ends in
+        /// GetSubTotal (without re-applying the coupon), so the totals on screen are refreshed
+        /// whether the coupon was applied, rejected or not found.
         /// </summary>
-        public async void SetDiscountByCouponCode(string couponText)
+        public async Task SetDiscountByCouponCode(string couponText)
         {
             List<CouponCode> m = await _apiCategory.GetCouponCodeAsync(couponText);
             if (m.Count > 0)

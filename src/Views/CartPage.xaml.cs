@@ -74,8 +74,15 @@ namespace CalmeTo.Views
             GetJSON();
             
             // Awaited before GetSubTotal so base_tax_amount already holds the fetched rate when
-            // VAT is worked out.
-            await GetTaxOfProduct();
+            // VAT is worked out. A failed fetch (no network) is only logged.
+            try
+            {
+                await GetTaxOfProduct();
+            }
+            catch (Exception x)
+            {
+                Console.WriteLine("---------- Cart Error: --------" + x.Message.ToString());
+            }
 
             // GetMinimumOrder and GetSubTotal are async void and not awaited, so they run
             // concurrently and finish in no fixed order after OnAppearing returns.
@@ -562,7 +569,7 @@ namespace CalmeTo.Views
                         // awaited, so disamount below may still hold the previously stored amount
                         // until it ends by refreshing the totals.
                         if (reapplyCoupon)
-                            SetDiscountByCouponCode(CoupnCode);
+                            _ = SetDiscountByCouponCode(CoupnCode);
                         disamount = Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
                         Discount.Text = "৳ " + disamount.ToString();
                     }
@@ -676,7 +683,17 @@ namespace CalmeTo.Views
 
         public async void GetMinimumOrder()
         {
-            var mmOrder = await _apiCategory.GetMinimumOrderAsync();
+            // A failed fetch (no network) is only logged and keeps any stored MinimumOrder.
+            List<MinimumOrderAmt> mmOrder;
+            try
+            {
+                mmOrder = await _apiCategory.GetMinimumOrderAsync();
+            }
+            catch (Exception x)
+            {
+                Console.WriteLine("---------- Cart Error: --------" + x.Message.ToString());
+                return;
+            }
             int mm_amt = 0;
             if (mmOrder.Count > 0)
             {
@@ -789,10 +806,9 @@ namespace CalmeTo.Views
                             CouponCd = CouponCd + "_MOB";
                         }
                         
-                        // This call is not awaited. Only failures raised before its first await
-                        // reach the catch below, which clears the stored coupon and unlocks the
-                        // input.
-                        SetDiscountByCouponCode(CouponCd);
+                        // Awaited, so a failure anywhere in it (no network) reaches the catch
+                        // below, which clears the stored coupon and unlocks the input.
+                        await SetDiscountByCouponCode(CouponCd);
                     }
                     else{
 

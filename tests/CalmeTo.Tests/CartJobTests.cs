@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace CalmeTo.Tests
@@ -42,6 +43,14 @@ namespace CalmeTo.Tests
             phone.Until("tap Plusbtn", "৳ 2150.00 | 5");
             phone.Until("tap Plusbtn", "SNACKBAR: The maximum you may purchase is 5. [Exit]");
             Assert.Contains("== Wish List (WishList)", phone.Send("tap Exit"));
+
+            // With the shop out of reach the cart still opens (its failed fetches are logged), and a coupon's Apply comes back.
+            using var offline = new PhoneSession(new Dictionary<string, string>(shop.Settings) { ["CALMETO_API"] = "http://127.0.0.1:1/rest/" });
+            Assert.Contains("(CartPage)", offline.Until("tap ShoppingBag", "(CartPage)"));
+            Assert.Contains("(CartPage)", offline.Send("show"));
+            offline.Send("tap Have a Discount Code?");
+            offline.Send("type CouponCode GROCAPP");
+            Assert.Contains("Button [btnCoupons] Apply", offline.Until("tap Apply", "Button [btnCoupons] Apply"));
         }
 
         [Fact]
