@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 using CalmeTo.Data;
@@ -126,8 +127,9 @@ namespace CalmeTo.CustomControls
                 string t_qty = "";
                 string t_value = "";
 
-                // Each pass overwrites t_qty and t_value, so only the last tier in the list is
-                // used for pricing below. Percentage and website id are read but not used.
+                // Each pass overwrites t_qty and t_value, so they hold the last tier; the price
+                // below takes the tier with the highest quantity the new quantity reaches.
+                // Percentage and website id are read but not used.
                 if (productCart.tier_prices.Count > 0)
                 {
                     for (int p = 0; p < productCart.tier_prices.Count; p++)
@@ -147,8 +149,10 @@ namespace CalmeTo.CustomControls
                 if (Stepper > _Minimum)
                 {
                     // The step size is MinSaleQty, not one. For example, with MinSaleQty 2, a
-                    // stepper at 6 becomes 4.
+                    // stepper at 6 becomes 4; one that would end below MinSaleQty (3 or 2) becomes
+                    // 0, so the line is deleted below.
                     Stepper -= productCart.extension_attributes.stock_item.MinSaleQty;
+                    if (Stepper < productCart.extension_attributes.stock_item.MinSaleQty) Stepper = 0;
                     var textstr = System.Convert.ToDouble(Stepper);
                     Text = System.Convert.ToString(textstr);
                 }
@@ -195,9 +199,9 @@ namespace CalmeTo.CustomControls
                                 // price applies.
                                 if (tier_qty != 0)
                                 {
-                                    if (nqty >= tier_qty)
+                                    if (productCart.tier_prices.Any(t => nqty >= t.qty))
                                     {
-                                        this.price = tier_value;
+                                        this.price = productCart.tier_prices.Where(t => nqty >= t.qty).OrderBy(t => t.qty).Last().value;
                                     }
                                     else
                                     {
@@ -237,9 +241,9 @@ namespace CalmeTo.CustomControls
                                 // its quantity unchanged.
                                 if (tier_qty != 0)
                                 {
-                                    if (qty >= tier_qty)
+                                    if (productCart.tier_prices.Any(t => qty >= t.qty))
                                     {
-                                        this.price = tier_value;
+                                        this.price = productCart.tier_prices.Where(t => qty >= t.qty).OrderBy(t => t.qty).Last().value;
                                     }
                                     else
                                     {
@@ -471,9 +475,9 @@ namespace CalmeTo.CustomControls
                                         // Reaching the tier quantity switches the unit price to
                                         // the tier value for the whole quantity. For example, nqty
                                         // 3 at a tier of 3 for 8.00 gives netPrice 24.00.
-                                        if (nqty >= tier_qty)
+                                        if (productCart.tier_prices.Any(t => nqty >= t.qty))
                                         {
-                                            this.price = tier_value;
+                                            this.price = productCart.tier_prices.Where(t => nqty >= t.qty).OrderBy(t => t.qty).Last().value;
                                         }
                                         else
                                         {

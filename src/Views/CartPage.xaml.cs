@@ -145,8 +145,8 @@ namespace CalmeTo.Views
 
                 string t_qty = "", t_value = "";
 
-                // Only the last entry in tier_prices is kept in t_qty and t_value; earlier tiers
-                // are overwritten on each pass.
+                // Only the last entry in tier_prices is kept in t_qty and t_value; the price below
+                // takes the tier with the highest quantity the new quantity reaches.
                 if (uacc.tier_prices.Count > 0)
                 {
                     for (int j = 0; j < uacc.tier_prices.Count; j++)
@@ -210,9 +210,9 @@ namespace CalmeTo.Views
 
                         if (ss != 0)
                         {
-                            if (qq >= ss)
+                            if (uacc.tier_prices.Any(t => qq >= t.qty))
                             {
-                                price = ft;
+                                price = uacc.tier_prices.Where(t => qq >= t.qty).OrderBy(t => t.qty).Last().value;
                             }
                             else
                             {
@@ -256,9 +256,9 @@ namespace CalmeTo.Views
                         // reduced.
                         if (ss != 0)
                         {
-                            if (qty >= ss)
+                            if (uacc.tier_prices.Any(t => qty >= t.qty))
                             {
-                                price = ft;
+                                price = uacc.tier_prices.Where(t => qty >= t.qty).OrderBy(t => t.qty).Last().value;
                             }
                             else
                             {
@@ -383,9 +383,9 @@ namespace CalmeTo.Views
 
                         if (ss != 0)
                         {
-                            if (qq >= ss)
+                            if (uacc.tier_prices.Any(t => qq >= t.qty))
                             {
-                                price = ft;
+                                price = uacc.tier_prices.Where(t => qq >= t.qty).OrderBy(t => t.qty).Last().value;
                             }
                             else
                             {
@@ -426,10 +426,8 @@ namespace CalmeTo.Views
                 }
                 else
                 { 
-                    // The netprice here multiplies the price by the qty field, which holds
-                    // whatever quantity was last used on the page, while the new row stores
-                    // Quantity 1.
-                    var netprice = (Convert.ToDecimal(uacc.price) * qty);
+                    // The new row stores Quantity 1, so its netprice is the price of one.
+                    var netprice = Convert.ToDecimal(uacc.price);
                     Cart cart = new Cart()
                     {
                         Item_ID = uacc.id,

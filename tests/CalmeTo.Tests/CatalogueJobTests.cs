@@ -81,6 +81,20 @@ namespace CalmeTo.Tests
         {
             using var shop = new ShopServer();
             using var phone = new PhoneSession(shop.Settings);
+            // Three biscuits (minimum 2) from the product page; in the search list plus makes five, minus three, and a
+            // minus that would leave one, below the minimum, deletes the line.
+            phone.Until("tap Butter Biscuits 200g", "(ItemDetailPage)");
+            phone.Until("tap Plusbtn", "Product add successfully.");
+            phone.Until("tap Plusbtn", "StrQuantityCount] 3");
+            phone.Send("back");
+            phone.Send("tap Search");
+            phone.Until("type SearchBarText Bis", "Butter Biscuits 200g");
+            phone.Until("tap plus.png", "Butter Biscuits 200g | 2001 | ৳ 60.00 | 5");
+            phone.Until("tap minus.png", "Butter Biscuits 200g | 2001 | ৳ 60.00 | 3");
+            phone.Until("tap minus.png", "Item deleted successfully.");
+            phone.Send("back");
+            Assert.Contains("Subtotal] ৳ 0", phone.Until("tap ShoppingBag", "Subtotal] ৳ 0"));
+            phone.Send("back");
             // The list's stepper starts its minus and its plus from what the cart holds, changed on the product page.
             Assert.Contains("Miniket Rice 5kg | 1001 | ৳ 450.00 | 1 |", phone.Until("tap plus.png", "Product add successfully."));
             phone.Until("tap Miniket Rice 5kg", "(ItemDetailPage)");
