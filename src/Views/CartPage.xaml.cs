@@ -50,7 +50,7 @@ namespace CalmeTo.Views
         public string Coupon_Code = "";
         public string CartPrice, CartName, CartSku, CartItemId, CartQty, salesname = "";
         public int ruleid, couponid;
-        public DateTime coupon_expiration;
+        public DateTime? coupon_expiration;
         public bool Is_active;
         public int Discount_amount;
         public decimal price_incl_tax, base_tax_amount;
@@ -74,8 +74,15 @@ namespace CalmeTo.Views
             GetJSON();
             
             // Awaited before GetSubTotal so base_tax_amount already holds the fetched rate when
-            // VAT is worked out.
-            await GetTaxOfProduct();
+            // VAT is worked out. A failed fetch (no network) is only logged.
+            try
+            {
+                await GetTaxOfProduct();
+            }
+            catch (Exception x)
+            {
+                Console.WriteLine("---------- Cart Error: --------" + x.Message.ToString());
+            }
 
             // GetMinimumOrder and GetSubTotal are async void and not awaited, so they run
             // concurrently and finish in no fixed order after OnAppearing returns.
@@ -138,8 +145,8 @@ namespace CalmeTo.Views
 
                 string t_qty = "", t_value = "";
 
-                // Only the last entry in tier_prices is kept in t_qty and t_value; earlier tiers
-                // are overwritten on each pass.
+                // Only the last entry in tier_prices is kept in t_qty and t_value; the price below
+                // takes the tier with the highest quantity the new quantity reaches.
                 if (uacc.tier_prices.Count > 0)
                 {
                     for (int j = 0; j < uacc.tier_prices.Count; j++)
@@ -203,9 +210,9 @@ namespace CalmeTo.Views
 
                         if (ss != 0)
                         {
-                            if (qq >= ss)
+                            if (uacc.tier_prices.Any(t => qq >= t.qty))
                             {
-                                price = ft;
+                                price = uacc.tier_prices.Where(t => qq >= t.qty).OrderBy(t => t.qty).Last().value;
                             }
                             else
                             {
@@ -249,9 +256,9 @@ namespace CalmeTo.Views
                         // reduced.
                         if (ss != 0)
                         {
-                            if (qty >= ss)
+                            if (uacc.tier_prices.Any(t => qty >= t.qty))
                             {
-                                price = ft;
+                                price = uacc.tier_prices.Where(t => qty >= t.qty).OrderBy(t => t.qty).Last().value;
                             }
                             else
                             {
@@ -376,9 +383,9 @@ namespace CalmeTo.Views
 
                         if (ss != 0)
                         {
-                            if (qq >= ss)
+                            if (uacc.tier_prices.Any(t => qq >= t.qty))
                             {
-                                price = ft;
+                                price = uacc.tier_prices.Where(t => qq >= t.qty).OrderBy(t => t.qty).Last().value;
                             }
                             else
                             {
@@ -419,10 +426,8 @@ namespace CalmeTo.Views
                 }
                 else
                 { 
-                    // The netprice here multiplies the price by the qty field, which holds
-                    // whatever quantity was last used on the page, while the new row stores
-                    // Quantity 1.
-                    var netprice = (Convert.ToDecimal(uacc.price) * qty);
+                    // The new row stores Quantity 1, so its netprice is the price of one.
+                    var netprice = Convert.ToDecimal(uacc.price);
                     Cart cart = new Cart()
                     {
                         Item_ID = uacc.id,
@@ -562,7 +567,7 @@ namespace CalmeTo.Views
                         // awaited, so disamount below may still hold the previously stored amount
                         // until it ends by refreshing the totals.
                         if (reapplyCoupon)
-                            SetDiscountByCouponCode(CoupnCode);
+                            _ = SetDiscountByCouponCode(CoupnCode);
                         disamount = Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
                         Discount.Text = "৳ " + disamount.ToString();
                     }
@@ -602,8 +607,9 @@ namespace CalmeTo.Views
                     Application.Current.Properties["Minimun_amount"] = tprice;
                 }
                 // Example: a subtotal of 500, fee of 50, VAT of 25 and discount of 30 give a total
-                // of 545. A non-zero DiscountPrice replaces this sum.
-                var total = (DiscountPrice != 0) ? DiscountPrice : tprice + totalnew + taxprice - disamount;
+                // of 545; a discount larger than the sum gives 0. A non-zero DiscountPrice replaces
+                // this sum.
+                var total = (DiscountPrice != 0) ? DiscountPrice : Math.Max(0, tprice + totalnew + taxprice - disamount);
 
                 Totalfee.Text = "৳ " + total.ToString();
                 BottomTotal.Text = "৳ " + total.ToString();
@@ -675,7 +681,17 @@ namespace CalmeTo.Views
 
         public async void GetMinimumOrder()
         {
-            var mmOrder = await _apiCategory.GetMinimumOrderAsync();
+            // A failed fetch (no network) is only logged and keeps any stored MinimumOrder.
+            List<MinimumOrderAmt> mmOrder;
+            try
+            {
+                mmOrder = await _apiCategory.GetMinimumOrderAsync();
+            }
+            catch (Exception x)
+            {
+                Console.WriteLine("---------- Cart Error: --------" + x.Message.ToString());
+                return;
+            }
             int mm_amt = 0;
             if (mmOrder.Count > 0)
             {
@@ -788,10 +804,9 @@ namespace CalmeTo.Views
                             CouponCd = CouponCd + "_MOB";
                         }
                         
-                        // This call is not awaited. Only failures raised before its first await
-                        // reach the catch below, which clears the stored coupon and unlocks the
-                        // input.
-                        SetDiscountByCouponCode(CouponCd);
+                        // Awaited, so a failure anywhere in it (no network) reaches the catch
+                        // below, which clears the stored coupon and unlocks the input.
+                        await SetDiscountByCouponCode(CouponCd);
                     }
                     else{
 
