@@ -63,7 +63,7 @@ namespace CalmeTo.Services
 
                 var data = Task.Run(() => { return _dataServiceAPI_static.GetItemStockAsync(skustr); }).Result;
 
-                IsInStock = (bool)data.IsInStock;
+                IsInStock = data.IsInStock;
             }
             catch(Exception e)
             {
