@@ -142,7 +142,7 @@ namespace CalmeTo.ViewModels
         /// </summary>
         async void GetNextPageOfData()
         {
-            if (itemCount < 50)
+            if (itemCount < MaximumItemCount)
             {
                 itemCount += PageSize;
             }
