@@ -401,7 +401,7 @@ namespace CalmeTo.ViewModels
 
                 var data = Task.Run(() => { return _dataServiceAPI.GetItemStockAsync(skustr); }).Result;
 
-                IsInStock = (bool)data.IsInStock;
+                IsInStock = data.IsInStock;
 
             }
             catch (Exception e)

@@ -109,7 +109,7 @@ namespace CalmeTo.Views
             {
                 qty = 0;
 
-                int cCount = (int)cartLst.Count;
+                int cCount = cartLst.Count;
                 // Once the loop ends, qty equals the number of cart lines, not the sum of item
                 // quantities.
                 for (int quantityCart = 1; quantityCart <= cCount; quantityCart++)
