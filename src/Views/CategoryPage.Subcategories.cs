@@ -17,14 +17,13 @@ namespace CalmeTo.Views
         /// </summary>
         private async void UpdateSelectionData(IEnumerable<object> previousSelectedContact, IEnumerable<object> currentSelectedContact)
         {
-#pragma warning disable CS8602 // Dereference of a possibly null reference.
             if (currentSelectedContact.FirstOrDefault() is ChildrenData)
 
             {
                 // The null-conditional yields null only when the cast fails, which the type check
                 // above already excludes. A null name would still throw at ToString.
-                string? id = (currentSelectedContact.FirstOrDefault() as ChildrenData)?.id.ToString();
-                string? name = (currentSelectedContact.FirstOrDefault() as ChildrenData)?.name.ToString();
+                string id = (currentSelectedContact.FirstOrDefault() as ChildrenData)?.id.ToString();
+                string name = (currentSelectedContact.FirstOrDefault() as ChildrenData)?.name.ToString();
 
                 // SubCategoryPage receives the name first and the id second.
                 await Navigation.PushAsync(new SubCategoryPage(name, id));
