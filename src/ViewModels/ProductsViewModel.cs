@@ -321,10 +321,10 @@ namespace CalmeTo.ViewModels
                         }
 
 
-                        var hashasspecialprice = GetHasSpecialPrice(specialfromdate, specialtodate, specialPrice);
+                        var hasSpecialPrice = GetHasSpecialPrice(specialfromdate, specialtodate, specialPrice);
                         // Makes one blocking stock call per product, so the batch takes as long as
                         // all the calls together.
-                        var hashasitemstock = GetItemsStock(producitem.sku);
+                        var hasItemInStock = GetItemsStock(producitem.sku);
                         productlist.Add(new Products()
                         {
                             id = producitem.id,
@@ -340,8 +340,8 @@ namespace CalmeTo.ViewModels
                             featured = featured,
                             taxclassid = taxclassid,
                             quantityandstockstatus = quantityandstockstatus,
-                            HasSpecialPrice = hashasspecialprice,
-                            HasItemInStock = hashasitemstock
+                            HasSpecialPrice = hasSpecialPrice,
+                            HasItemInStock = hasItemInStock
                         });
 
                     }
