@@ -171,8 +171,6 @@ namespace CalmeTo.CustomControls
         /// </summary>
         void GetSpecialPrice()
         {
-            var item = sku;
-
             var provider = new CultureInfo("en-US");
             var tdate = ToDate;
             var fdate = FromDate;
