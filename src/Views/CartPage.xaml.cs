@@ -136,8 +136,8 @@ namespace CalmeTo.Views
         private async void Minusbtn_Clicked(object sender, EventArgs e)
         {
             try{
-                var tapgr = (ImageButton)sender;
-                var skustr = tapgr.CommandParameter.ToString();
+                var button = (ImageButton)sender;
+                var skustr = button.CommandParameter.ToString();
 
                 var uacc = await _apiCategory.GetItemBySkuAsync(skustr);
                 // While a special price is active it is the product's price below.
@@ -185,10 +185,10 @@ namespace CalmeTo.Views
                 if (items.Count > 0)
                 {
 
-                    // A missing tier means ss is 0, which later selects the regular price instead
+                    // A missing tier means tierQty is 0, which later selects the regular price instead
                     // of the tier price.
-                    var ss = ((t_qty != "") ? Convert.ToDecimal(t_qty) : 0);
-                    var ft = ((t_value != "") ? Convert.ToDecimal(t_value) : 0);
+                    var tierQty = ((t_qty != "") ? Convert.ToDecimal(t_qty) : 0);
+                    var tierValue = ((t_value != "") ? Convert.ToDecimal(t_value) : 0);
                     // If several rows share the SKU, the fields keep the values of the last row.
                     foreach (var item in items)
                     {
@@ -206,13 +206,13 @@ namespace CalmeTo.Views
                     // still reaches the tier quantity.
                     if (qty > 1)
                     {
-                        var qq = qty - Convert.ToDecimal(uacc.extension_attributes.stock_item.MinSaleQty);
+                        var newQty = qty - Convert.ToDecimal(uacc.extension_attributes.stock_item.MinSaleQty);
 
-                        if (ss != 0)
+                        if (tierQty != 0)
                         {
-                            if (uacc.tier_prices.Any(t => qq >= t.qty))
+                            if (uacc.tier_prices.Any(t => newQty >= t.qty))
                             {
-                                price = uacc.tier_prices.Where(t => qq >= t.qty).OrderBy(t => t.qty).Last().value;
+                                price = uacc.tier_prices.Where(t => newQty >= t.qty).OrderBy(t => t.qty).Last().value;
                             }
                             else
                             {
@@ -227,7 +227,7 @@ namespace CalmeTo.Views
 
                         // This local shadows the netprice field, so the field keeps the value read
                         // from the row.
-                        var netprice = (price * qq);
+                        var netprice = (price * newQty);
                         // Reusing CartID makes SaveItemAsync replace the existing row instead of
                         // adding a new one; a quantity below MinSaleQty deletes it.
                         Cart cart = new Cart()
@@ -239,12 +239,12 @@ namespace CalmeTo.Views
                             CategoryIds = cat_id,
                             Price = Convert.ToDecimal(price),
                             netPrice = netprice,
-                            Quantity = qq,
+                            Quantity = newQty,
                             Imageurl = imgurl,
                             IsTaxClass = ((uacc.taxclassid != "0") || uacc.taxclassid != "") ? uacc.taxclassid.ToString() : "0",
                             Done = false
                         };
-                        if (qq >= Convert.ToDecimal(uacc.extension_attributes.stock_item.MinSaleQty))
+                        if (newQty >= Convert.ToDecimal(uacc.extension_attributes.stock_item.MinSaleQty))
                             await _cartDatabase.SaveItemAsync(cart);
                         else
                             await _cartDatabase.DeleteItemAsync(cart);
@@ -254,7 +254,7 @@ namespace CalmeTo.Views
                         // When qty is 1 or less, it is reduced only on the regular-price paths. If
                         // qty has reached the tier quantity, it is kept at the tier price and not
                         // reduced.
-                        if (ss != 0)
+                        if (tierQty != 0)
                         {
                             if (uacc.tier_prices.Any(t => qty >= t.qty))
                             {
@@ -317,8 +317,8 @@ namespace CalmeTo.Views
         {
             try
             {
-                var tapgr = (ImageButton)sender;
-                var skustr = tapgr.CommandParameter.ToString();
+                var button = (ImageButton)sender;
+                var skustr = button.CommandParameter.ToString();
 
                 var uacc = await _apiCategory.GetItemBySkuAsync(skustr);
                 // While a special price is active it is the product's price below.
@@ -374,18 +374,18 @@ namespace CalmeTo.Views
 
                     if (Convert.ToDouble(qty) < maxqty)
                     {
-                        var ss = ((t_qty != "") ? Convert.ToDecimal(t_qty) : 0);
-                        var ft = ((t_value != "") ? Convert.ToDecimal(t_value) : 0);
+                        var tierQty = ((t_qty != "") ? Convert.ToDecimal(t_qty) : 0);
+                        var tierValue = ((t_value != "") ? Convert.ToDecimal(t_value) : 0);
 
                         // Quantities step up by MinSaleQty. Example: qty 2 with MinSaleQty 1 gives
                         // 3, and the tier price applies once the result reaches the tier quantity.
-                        var qq = qty + Convert.ToDecimal(uacc.extension_attributes.stock_item.MinSaleQty);
+                        var newQty = qty + Convert.ToDecimal(uacc.extension_attributes.stock_item.MinSaleQty);
 
-                        if (ss != 0)
+                        if (tierQty != 0)
                         {
-                            if (uacc.tier_prices.Any(t => qq >= t.qty))
+                            if (uacc.tier_prices.Any(t => newQty >= t.qty))
                             {
-                                price = uacc.tier_prices.Where(t => qq >= t.qty).OrderBy(t => t.qty).Last().value;
+                                price = uacc.tier_prices.Where(t => newQty >= t.qty).OrderBy(t => t.qty).Last().value;
                             }
                             else
                             {
@@ -398,7 +398,7 @@ namespace CalmeTo.Views
                         }
 
 
-                        var netprice = (price * qq);
+                        var netprice = (price * newQty);
                         Cart cart = new Cart()
                         {
                             CartID = newid,
@@ -407,7 +407,7 @@ namespace CalmeTo.Views
                             Sku = uacc.sku,
                             CategoryIds = cat_id,
                             Price = Convert.ToDecimal(price),
-                            Quantity = qq,
+                            Quantity = newQty,
                             netPrice = netprice,
                             Imageurl = uacc.fullImage,
                             IsTaxClass = ((uacc.taxclassid != "0") || uacc.taxclassid != "") ? uacc.taxclassid.ToString() : "0",
@@ -513,7 +513,7 @@ namespace CalmeTo.Views
                         
                     }
                 }
-                int totalnew = 0;
+                int deliveryCharge = 0;
                 if(hasCart == true)
                 {
                     if (IsEnableShipping == "Yes")
@@ -522,19 +522,19 @@ namespace CalmeTo.Views
                         // the threshold. Otherwise the flat rate applies if it is enabled.
                         // Example: a threshold of 1000 with a subtotal of 800 charges the flat
                         // rate.
-                        totalnew = (tprice >= Convert.ToDecimal(MinimumOrderAmt)) ? 00 : ((IsEnableFlatShip == "Yes") ? Convert.ToInt32(FlatRate) : 00);
+                        deliveryCharge = (tprice >= Convert.ToDecimal(MinimumOrderAmt)) ? 00 : ((IsEnableFlatShip == "Yes") ? Convert.ToInt32(FlatRate) : 00);
                     }
                     else
                     {
-                        totalnew = (IsEnableFlatShip == "Yes") ? Convert.ToInt32(FlatRate) : 00;
+                        deliveryCharge = (IsEnableFlatShip == "Yes") ? Convert.ToInt32(FlatRate) : 00;
                     }
                 }
                 else
                 {
-                    totalnew = 0;
+                    deliveryCharge = 0;
                 }
                 Subtotal.Text = "৳ " + tprice.ToString();
-                Deliveryfee.Text = "৳ " + totalnew.ToString();
+                Deliveryfee.Text = "৳ " + deliveryCharge.ToString();
                 Vat.Text = "৳ " + taxprice.ToString();
 
                 // Remove followed by assignment has the same effect as the indexer alone. The
@@ -542,11 +542,11 @@ namespace CalmeTo.Views
                 if (Application.Current.Properties.ContainsKey("Deliveryfee"))
                 {
                     Application.Current.Properties.Remove("Deliveryfee");
-                    Application.Current.Properties["Deliveryfee"] = totalnew;
+                    Application.Current.Properties["Deliveryfee"] = deliveryCharge;
                 }
                 else
                 {
-                    Application.Current.Properties["Deliveryfee"] = totalnew;
+                    Application.Current.Properties["Deliveryfee"] = deliveryCharge;
                 }
                 if (Application.Current.Properties.ContainsKey("Vat"))
                 {
@@ -582,7 +582,7 @@ namespace CalmeTo.Views
                         Discount.Text = "৳ " + 0.ToString();
                         // With no coupon a leftover discount is not taken off: the total is the
                         // subtotal, fee and VAT, and the stale discount is then removed.
-                        DiscountPrice = tprice + totalnew + taxprice;
+                        DiscountPrice = tprice + deliveryCharge + taxprice;
                         Application.Current.Properties.Remove("Discount_amount");
                     }
                     else
@@ -609,7 +609,7 @@ namespace CalmeTo.Views
                 // Example: a subtotal of 500, fee of 50, VAT of 25 and discount of 30 give a total
                 // of 545; a discount larger than the sum gives 0. A non-zero DiscountPrice replaces
                 // this sum.
-                var total = (DiscountPrice != 0) ? DiscountPrice : Math.Max(0, tprice + totalnew + taxprice - disamount);
+                var total = (DiscountPrice != 0) ? DiscountPrice : Math.Max(0, tprice + deliveryCharge + taxprice - disamount);
 
                 Totalfee.Text = "৳ " + total.ToString();
                 BottomTotal.Text = "৳ " + total.ToString();
