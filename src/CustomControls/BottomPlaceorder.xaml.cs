@@ -88,49 +88,49 @@ namespace CalmeTo.CustomControls
                 }
 
 
-                var ingfree = await _apiCategory.GetFreeShippingAsync();
+                var shippingFree = await _apiCategory.GetFreeShippingAsync();
                 string IsEnableShipping = "";
                 int MinimumOrderAmt = 0;
-                if (ingfree.Count > 0)
+                if (shippingFree.Count > 0)
                 {
                     // Only the last entry's values survive the loop.
-                    foreach (var itemngfree in ingfree)
+                    foreach (var freeShipping in shippingFree)
                     {
-                        IsEnableShipping = itemngfree.IsEnabled;
-                        MinimumOrderAmt = Convert.ToInt32(itemngfree.MinimumOrderAmount);
+                        IsEnableShipping = freeShipping.IsEnabled;
+                        MinimumOrderAmt = Convert.ToInt32(freeShipping.MinimumOrderAmount);
                     }
                 }
 
 
-                var ingflatate = await _apiCategory.GetFlatRateAsync();
-                string IsEnflatate = "";
-                int fateammount = 0;
-                if (ingflatate.Count > 0)
+                var shippingRate = await _apiCategory.GetFlatRateAsync();
+                string IsEnableFlatShip = "";
+                int FlatRate = 0;
+                if (shippingRate.Count > 0)
                 {
-                    foreach (var itemflatate in ingflatate)
+                    foreach (var flatRate in shippingRate)
                     {
-                        IsEnflatate = itemflatate.IsEnabled;
-                        string FlatRateType = itemflatate.FlatRateType;
-                         fateammount = Convert.ToInt32(itemflatate.FlatRate);
-                        string HandlingFeeType = itemflatate.HandlingFeeType;
+                        IsEnableFlatShip = flatRate.IsEnabled;
+                        string FlatRateType = flatRate.FlatRateType;
+                         FlatRate = Convert.ToInt32(flatRate.FlatRate);
+                        string HandlingFeeType = flatRate.HandlingFeeType;
                     }
                 }
 
 
 
 
-                int freeshippingammount = 0;
+                int deliveryCharge = 0;
                 if (IsEnableShipping == "Yes")
                 {
                     // A flat fee applies only when free shipping is on and the subtotal is
                     // strictly below the minimum, and the flat rate is enabled. With a minimum of
                     // 1000 and a flat rate of 60, an 800 subtotal pays 60, while 1000 or more pays
                     // 0.
-                    freeshippingammount = tprice < Convert.ToDecimal(MinimumOrderAmt) ? (IsEnflatate == "Yes" ? Convert.ToInt32(fateammount) : 0) : 0;
+                    deliveryCharge = tprice < Convert.ToDecimal(MinimumOrderAmt) ? (IsEnableFlatShip == "Yes" ? Convert.ToInt32(FlatRate) : 0) : 0;
                 }
                 else
                 {
-                    freeshippingammount = IsEnflatate=="Yes" ? Convert.ToInt32(fateammount) : 0;
+                    deliveryCharge = IsEnableFlatShip=="Yes" ? Convert.ToInt32(FlatRate) : 0;
                 }
 
                 decimal discountprice = 0;
@@ -153,7 +153,7 @@ namespace CalmeTo.CustomControls
                     {
                         disamount = Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
                        
-                    discountprice = tprice + freeshippingammount + taxprice;
+                    discountprice = tprice + deliveryCharge + taxprice;
                         Application.Current.Properties.Remove("Discount_amount");
                     }
 
@@ -173,7 +173,7 @@ namespace CalmeTo.CustomControls
 
                 // With no one-off discount, a subtotal of 800, shipping of 60, tax of 40 and a
                 // discount of 100 give 800; a discount larger than the sum gives 0.
-                decimal price2 = discountprice != 0 ? discountprice : Math.Max(0, (tprice + freeshippingammount + taxprice) - disamount);
+                decimal price2 = discountprice != 0 ? discountprice : Math.Max(0, (tprice + deliveryCharge + taxprice) - disamount);
                     TotalPrice.Text = "৳ " + price2.ToString();
 
                     if (Application.Current.Properties.ContainsKey("total_amount"))
