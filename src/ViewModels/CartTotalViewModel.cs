@@ -148,9 +148,9 @@ namespace CalmeTo.ViewModels
                 string rateValue = "";
                 if (customer_tax_class_ids != "")
                 {
-                    var itemsFullorders = await _apiCategory.GetTaxRatesAsync(customer_tax_class_ids);
-                    var taxId = itemsFullorders.Code;
-                    rateValue = itemsFullorders.Rate;
+                    var taxRate = await _apiCategory.GetTaxRatesAsync(customer_tax_class_ids);
+                    var taxId = taxRate.Code;
+                    rateValue = taxRate.Rate;
                 }
 
                 #region Vat Tax Calculation
@@ -319,9 +319,9 @@ namespace CalmeTo.ViewModels
             string rateValue = "";
             if (customer_tax_class_ids != "")
             {
-                var itemsFullorders = await _apiCategory.GetTaxRatesAsync(customer_tax_class_ids);
-                var taxId = itemsFullorders.Code;
-                rateValue = itemsFullorders.Rate;
+                var taxRate = await _apiCategory.GetTaxRatesAsync(customer_tax_class_ids);
+                var taxId = taxRate.Code;
+                rateValue = taxRate.Rate;
             }
 
             #region Vat Tax Calculation
