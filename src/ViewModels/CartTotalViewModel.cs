@@ -159,7 +159,7 @@ namespace CalmeTo.ViewModels
                 // previous base_tax_amount stays, which starts at zero.
                 if (rateValue != "")
                 {
-                    base_tax_amount = decimal.Divide(Convert.ToDecimal(rateValue), (decimal)100);
+                    base_tax_amount = decimal.Divide(Convert.ToDecimal(rateValue), 100);
 
                     // The rate is saved to app properties so other screens can read the same
                     // value.
@@ -270,10 +270,10 @@ namespace CalmeTo.ViewModels
 
                 SubTotal = "৳ " + tprice.ToString();
                 DeliveryFee = "৳ " + deliveryChr.ToString();
-                Vat = "৳ " + taxprice.ToString(); ;
+                Vat = "৳ " + taxprice.ToString();
                 // Total is subtotal + delivery + VAT - discount, e.g. 450 + 60 + 30 - 20 = 520; a
                 // discount larger than that gives 0.
-                decimal total = Math.Max(0, (tprice + (decimal)deliveryChr + taxprice) - disamount);
+                decimal total = Math.Max(0, (tprice + deliveryChr + taxprice) - disamount);
                 TotalFee = "৳ " + total.ToString();
                 BottomTotal = "৳ " + total.ToString();
                 subprice = tprice;
@@ -328,7 +328,7 @@ namespace CalmeTo.ViewModels
 
             if (rateValue != "")
             {
-                base_tax_amount = decimal.Divide(Convert.ToDecimal(rateValue), (decimal)100);
+                base_tax_amount = decimal.Divide(Convert.ToDecimal(rateValue), 100);
 
                 if (Application.Current.Properties.ContainsKey("Rate"))
                 {

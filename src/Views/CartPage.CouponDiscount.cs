@@ -569,7 +569,7 @@ namespace CalmeTo.Views
                                     Application.Current.Properties.Remove("CouponCode");
                                 }
 
-                                (CouponCode).Text = "";
+                                CouponCode.Text = "";
 
                                 CouponCode.IsEnabled = true;
                                 btnCoupons.IsEnabled = true;
