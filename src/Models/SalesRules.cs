@@ -22,12 +22,12 @@ namespace CalmeTo.Models
         [JsonProperty("discount_amount")]
         public decimal DiscountAmount { get; set; }
         [JsonProperty("condition")]
-        public PurpleCondition Condition { get; set; }
+        public SalesRuleCondition Condition { get; set; }
         [JsonProperty("action_condition")]
         public ActionCondition ActionCondition { get; set; }
     }
 
-    public class PurpleCondition
+    public class SalesRuleCondition
     {
         [JsonProperty("conditions")]
         public List<ActionConditionElement> Conditions { get; set; }

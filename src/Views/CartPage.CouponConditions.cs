@@ -36,7 +36,7 @@ namespace CalmeTo.Views
                     Is_active = salesrule.IsActive;
                     Discount_amount = Convert.ToInt32(salesrule.DiscountAmount);
                     string actiontype = salesrule.SimpleAction;
-                    PurpleCondition cond = salesrule.Condition;
+                    SalesRuleCondition cond = salesrule.Condition;
                     List<ActionConditionElement> conditionslist = cond.Conditions;
                     if (conditionslist != null)
                     {
