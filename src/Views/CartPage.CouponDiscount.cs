@@ -19,13 +19,13 @@ namespace CalmeTo.Views
         /// </summary>
         public async Task SetDiscountByCouponCode(string couponText)
         {
-            List<CouponCode> m = await _apiCategory.GetCouponCodeAsync(couponText);
-            if (m.Count > 0)
+            List<CouponCode> coupons = await _apiCategory.GetCouponCodeAsync(couponText);
+            if (coupons.Count > 0)
             {
                 // When the lookup returns more than one coupon, each pass overwrites the same
                 // fields, so only the last coupon's rule, id, expiry and code are used from here
                 // on.
-                foreach (var v in m)
+                foreach (var v in coupons)
                 {
                     ruleid = v.rule_id;
                     couponid = v.coupon_id;
