@@ -225,10 +225,10 @@ namespace CalmeTo.ViewModels
                 int MinimumOrderAmt = 0;
                 if (shippingfrees.Count > 0)
                 {
-                    foreach (var add in shippingfrees)
+                    foreach (var freeShipping in shippingfrees)
                     {
-                        IsEnableShipping = add.IsEnabled;
-                        MinimumOrderAmt = Convert.ToInt32(add.MinimumOrderAmount);
+                        IsEnableShipping = freeShipping.IsEnabled;
+                        MinimumOrderAmt = Convert.ToInt32(freeShipping.MinimumOrderAmount);
                     }
                 }
 
@@ -237,12 +237,12 @@ namespace CalmeTo.ViewModels
                 int FlatRate = 0;
                 if (shippingflats.Count > 0)
                 {
-                    foreach (var add in shippingflats)
+                    foreach (var flatRate in shippingflats)
                     {
-                        IsEnableflat = add.IsEnabled;
-                        var FlatRateType = add.FlatRateType;
-                        FlatRate = Convert.ToInt32(add.FlatRate);
-                        var HandlingFeeType = add.HandlingFeeType;
+                        IsEnableflat = flatRate.IsEnabled;
+                        var FlatRateType = flatRate.FlatRateType;
+                        FlatRate = Convert.ToInt32(flatRate.FlatRate);
+                        var HandlingFeeType = flatRate.HandlingFeeType;
                     }
                 }
 
