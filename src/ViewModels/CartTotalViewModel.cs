@@ -148,9 +148,9 @@ namespace CalmeTo.ViewModels
                 string rateValue = "";
                 if (customer_tax_class_ids != "")
                 {
-                    var itemsFullorders = await _apiCategory.GetTaxRatesAsync(customer_tax_class_ids);
-                    var taxId = itemsFullorders.Code;
-                    rateValue = itemsFullorders.Rate;
+                    var taxRate = await _apiCategory.GetTaxRatesAsync(customer_tax_class_ids);
+                    var taxId = taxRate.Code;
+                    rateValue = taxRate.Rate;
                 }
 
                 #region Vat Tax Calculation
@@ -159,7 +159,7 @@ namespace CalmeTo.ViewModels
                 // previous base_tax_amount stays, which starts at zero.
                 if (rateValue != "")
                 {
-                    base_tax_amount = decimal.Divide(Convert.ToDecimal(rateValue), (decimal)100);
+                    base_tax_amount = decimal.Divide(Convert.ToDecimal(rateValue), 100);
 
                     // The rate is saved to app properties so other screens can read the same
                     // value.
@@ -225,10 +225,10 @@ namespace CalmeTo.ViewModels
                 int MinimumOrderAmt = 0;
                 if (shippingfrees.Count > 0)
                 {
-                    foreach (var add in shippingfrees)
+                    foreach (var freeShipping in shippingfrees)
                     {
-                        IsEnableShipping = add.IsEnabled;
-                        MinimumOrderAmt = Convert.ToInt32(add.MinimumOrderAmount);
+                        IsEnableShipping = freeShipping.IsEnabled;
+                        MinimumOrderAmt = Convert.ToInt32(freeShipping.MinimumOrderAmount);
                     }
                 }
 
@@ -237,12 +237,12 @@ namespace CalmeTo.ViewModels
                 int FlatRate = 0;
                 if (shippingflats.Count > 0)
                 {
-                    foreach (var add in shippingflats)
+                    foreach (var flatRate in shippingflats)
                     {
-                        IsEnableflat = add.IsEnabled;
-                        var FlatRateType = add.FlatRateType;
-                        FlatRate = Convert.ToInt32(add.FlatRate);
-                        var HandlingFeeType = add.HandlingFeeType;
+                        IsEnableflat = flatRate.IsEnabled;
+                        var FlatRateType = flatRate.FlatRateType;
+                        FlatRate = Convert.ToInt32(flatRate.FlatRate);
+                        var HandlingFeeType = flatRate.HandlingFeeType;
                     }
                 }
 
@@ -270,10 +270,10 @@ namespace CalmeTo.ViewModels
 
                 SubTotal = "৳ " + tprice.ToString();
                 DeliveryFee = "৳ " + deliveryChr.ToString();
-                Vat = "৳ " + taxprice.ToString(); ;
+                Vat = "৳ " + taxprice.ToString();
                 // Total is subtotal + delivery + VAT - discount, e.g. 450 + 60 + 30 - 20 = 520; a
                 // discount larger than that gives 0.
-                decimal total = Math.Max(0, (tprice + (decimal)deliveryChr + taxprice) - disamount);
+                decimal total = Math.Max(0, (tprice + deliveryChr + taxprice) - disamount);
                 TotalFee = "৳ " + total.ToString();
                 BottomTotal = "৳ " + total.ToString();
                 subprice = tprice;
@@ -319,16 +319,16 @@ namespace CalmeTo.ViewModels
             string rateValue = "";
             if (customer_tax_class_ids != "")
             {
-                var itemsFullorders = await _apiCategory.GetTaxRatesAsync(customer_tax_class_ids);
-                var taxId = itemsFullorders.Code;
-                rateValue = itemsFullorders.Rate;
+                var taxRate = await _apiCategory.GetTaxRatesAsync(customer_tax_class_ids);
+                var taxId = taxRate.Code;
+                rateValue = taxRate.Rate;
             }
 
             #region Vat Tax Calculation
 
             if (rateValue != "")
             {
-                base_tax_amount = decimal.Divide(Convert.ToDecimal(rateValue), (decimal)100);
+                base_tax_amount = decimal.Divide(Convert.ToDecimal(rateValue), 100);
 
                 if (Application.Current.Properties.ContainsKey("Rate"))
                 {
