@@ -279,7 +279,7 @@ namespace CalmeTo.Views
                                         }
                                         if (Application.Current.Properties.ContainsKey("Discount_amount"))
                                         {
-                                            disamount = (decimal)Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
+                                            disamount = Convert.ToInt32(Application.Current.Properties["Discount_amount"].ToString());
                                             grandTotal = ((subprice - disamount) + deliveryChr)+TotalTaxAmount;
                                         }
                                         else

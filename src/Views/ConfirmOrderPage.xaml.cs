@@ -169,7 +169,7 @@ namespace CalmeTo.Views
                     {
 
                         itemprice = pp.CartPrice;
-                        tprice = tprice + (decimal)pp.CartPrice;
+                        tprice = tprice + pp.CartPrice;
                         // totalQty is a field and is never reset here, so each call adds the cart
                         // quantities again on top of the previous total.
                         totalQty = totalQty + pp.Quantity;
@@ -277,7 +277,7 @@ namespace CalmeTo.Views
                 var gtotal = tprice + deliveryChr + taxprice - disamount;
                 this.Totalfee.Text = "৳ " + gtotal.ToString();
 
-                this.BottomTotal.Text = "৳ " + (decimal)gtotal;
+                this.BottomTotal.Text = "৳ " + gtotal;
 
                 subprice = tprice;
                 netprice = gtotal;
