@@ -11,8 +11,8 @@ namespace CalmeTo.Views {
     /// <summary>
     /// ExternalLinkWebViewPage
     /// </summary>
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ExternalLinkWebViewPage : global::Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ExternalLinkWebViewPage : ContentPage {
 
         public string PageName = "";
         public string PageUrl = "";
