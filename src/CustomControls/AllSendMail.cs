@@ -102,8 +102,7 @@ namespace CalmeTo.CustomControls
 				System.Net.Mail.MailMessage mailmsg = new System.Net.Mail.MailMessage();
 				mailmsg.From = new System.Net.Mail.MailAddress("invoice@shop.example", "Green Market");
 
-				string toast = ToEmail;
-				mailmsg.To.Add(toast);
+				mailmsg.To.Add(ToEmail);
 				mailmsg.Subject = Subject;
 				mailmsg.Priority = System.Net.Mail.MailPriority.Normal;
 				if (!string.IsNullOrEmpty(CC))
