@@ -30,11 +30,11 @@ namespace CalmeTo.Views
             Xamarin.Essentials.Preferences.Set("PageFrom", "child");
         }
 
-        public EditAddress(CustomerAddresss localLogin)
+        public EditAddress(CustomerAddresss address)
         {
             InitializeComponent();
             var Showdata = new EditCustomerViewModel();
-            Showdata.customerAddresss = localLogin;
+            Showdata.customerAddresss = address;
 
             CountryPicker.SelectedIndex = 0;
             this.BindingContext = Showdata;
