@@ -52,9 +52,9 @@ namespace CalmeTo.Data
             return await Database.Table<CustomerAddresss>().CountAsync();
         }
 
-        public async Task<List<CustomerAddresss>> GetItemsByIDAsync(string LocalLoginID)
+        public async Task<List<CustomerAddresss>> GetItemsByIDAsync(string ID)
         {
-            return await Database.QueryAsync<CustomerAddresss>("SELECT * FROM [CustomerAddresss] WHERE ID = ?", LocalLoginID);
+            return await Database.QueryAsync<CustomerAddresss>("SELECT * FROM [CustomerAddresss] WHERE ID = ?", ID);
 
         }
 
