@@ -25,7 +25,7 @@ namespace CalmeTo.Models
         /// Joins FirstName and LastName with one space. A null part counts as empty, so FirstName
         /// "Jo" with no LastName gives "Jo ".
         /// </summary>
-        public string fullAddress
+        public string FullName
         {
             get
             {
