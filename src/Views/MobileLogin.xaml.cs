@@ -87,9 +87,9 @@ namespace CalmeTo.Views
                             App.Current.Properties["MobileNumber"] = NewMobileNumber.ToString();
                         }
                         var msg = "Your Basket One-Time PIN is " + OtpCode.ToString() + "-Basket. It will expire in 5 minutes.";
-                        string newMsgSms = System.Web.HttpUtility.UrlEncode(NewMobileNumber);
-                        string message123 = System.Web.HttpUtility.UrlEncode(msg);
-                        await _apiCategory.SendSMSAsync(newMsgSms, message123);
+                        string encodedNumber = System.Web.HttpUtility.UrlEncode(NewMobileNumber);
+                        string encodedMessage = System.Web.HttpUtility.UrlEncode(msg);
+                        await _apiCategory.SendSMSAsync(encodedNumber, encodedMessage);
                         await Navigation.PushModalAsync(new NavigationPage(new OTPMobileLogin()));
                     }
                     else
