@@ -89,16 +89,16 @@ namespace CalmeTo.Views
 
             auth.AllowCancel = true;
             // If authorization succeeds or is canceled, .Completed will be fired.
-            auth.Completed += async (obj, senderr) =>
+            auth.Completed += async (obj, args) =>
             {
-                if (senderr.IsAuthenticated)
+                if (args.IsAuthenticated)
                 {
                     var Client = new HttpClient();
                     // Throws KeyNotFoundException if the account lacks access_token. Because this
                     // lambda is async void, an exception is not caught here.
-                    string requestUrlforProfile = "https://www.googleapis.com/oauth2/v3/userinfo?access_token=" + senderr.Account.Properties["access_token"];
-                    string Reader = await (await Client.GetAsync(requestUrlforProfile)).Content.ReadAsStringAsync();
-                    GoogleAuthClass UserData = JsonConvert.DeserializeObject<GoogleAuthClass>(Reader);
+                    string requestUrlforProfile = "https://www.googleapis.com/oauth2/v3/userinfo?access_token=" + args.Account.Properties["access_token"];
+                    string profileJson = await (await Client.GetAsync(requestUrlforProfile)).Content.ReadAsStringAsync();
+                    GoogleAuthClass UserData = JsonConvert.DeserializeObject<GoogleAuthClass>(profileJson);
 
 
                     string Email = UserData.email;
@@ -277,8 +277,8 @@ namespace CalmeTo.Views
                     var responseForProfile = await requestForProfile.GetResponseAsync();
                     if (responseForProfile != null)
                     {
-                        string Reader = await responseForProfile.GetResponseTextAsync();
-                        UserData = JsonConvert.DeserializeObject<GoogleAuthClass>(Reader);
+                        string profileJson = await responseForProfile.GetResponseTextAsync();
+                        UserData = JsonConvert.DeserializeObject<GoogleAuthClass>(profileJson);
                     }
                     // UserData stays null when the profile response is null, so this line throws
                     // and control goes to the catch, not to the main page.
