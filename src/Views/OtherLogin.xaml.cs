@@ -323,7 +323,6 @@ namespace CalmeTo.Views
                             aiLayout.IsVisible = false;
                             ai.IsRunning = false;
 
-                            var mainpage = Application.Current.MainPage;
                             Application.Current.MainPage = new MainPage();
                         }
                     }
@@ -338,7 +337,6 @@ namespace CalmeTo.Views
                             aiLayout.IsVisible = false;
                             ai.IsRunning = false;
 
-                            var mainpage = Application.Current.MainPage;
                             Application.Current.MainPage = new MainPage();
                         }
                     }
