@@ -31,8 +31,8 @@ namespace CalmeTo.Views
             ((DefaultAddressViewModel)BindingContext).LoadItems();
             // If several login rows exist, the last one enumerated wins; with none, localloginid
             // keeps its previous value (zero on first appearance).
-            var PageLogin = await loginDatabase.GetItemsAsync();
-            foreach (var item in PageLogin)
+            var logins = await loginDatabase.GetItemsAsync();
+            foreach (var item in logins)
             {
                 localloginid = item.LocalLoginID;
             }
