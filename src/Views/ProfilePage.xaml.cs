@@ -51,8 +51,8 @@ namespace CalmeTo.Views
         {
             // The tapped button's CommandParameter must be a CustomerAddresss. Otherwise
             // EditAddress receives null.
-            EditAddress addPage = new EditAddress((sender as Button).CommandParameter as CustomerAddresss);
-            await Navigation.PushAsync(addPage);
+            EditAddress editPage = new EditAddress((sender as Button).CommandParameter as CustomerAddresss);
+            await Navigation.PushAsync(editPage);
         }
         async void btnPlaceOrder_Clicked(object sender, EventArgs e)
         {
